@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace Data
+{
+    public class ConsumableDropRateData : ScriptableObject
+    {
+        public bool m_DropConsumables = true;
+
+        /// <summary>
+        /// These are independent values that do not sum to 1, so they are not shares of a single
+        /// roll.
+        /// </summary>
+        public float m_CommonDropRate = 0.5f;
+        public float m_UncommonDropRate = 0.3f;
+        public float m_RareDropRate = 0.05f;
+        public float m_UltraRareDropRate = 0.5f;
+
+        public float m_MaxTimeBetweenBossDrops = 300.0f; // 5 Minutes
+        public float m_MinTimeBetwenBossDrops = 150.0f; // 2.5 Minutes
+    }
+}

@@ -1,0 +1,11 @@
+using BelroLix.Models;
+using UnityEngine;
+
+namespace Data
+{
+    public class OnlineStoreData : ScriptableObject
+    {
+        public string hardCurrencyHoustonTag;
+        public string slotUnlockHoustonTag;
+    }
+}

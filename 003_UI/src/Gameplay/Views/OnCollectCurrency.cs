@@ -1,0 +1,7 @@
+namespace Gameplay.Views
+{
+    /// <summary>
+    /// amount is a double, like EventReward.rewardAmount, not an integer count.
+    /// </summary>
+    public delegate void OnCollectCurrency(ECurrencyType ctype, double amount);
+}
