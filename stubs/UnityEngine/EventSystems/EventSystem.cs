@@ -1,0 +1,34 @@
+// Stand-in for the Unity engine: UnityEngine.EventSystems.EventSystem; pointer state comes from the host.
+namespace UnityEngine.EventSystems
+{
+    /// <summary>The scene's event system; the first one enabled becomes current.</summary>
+    public class EventSystem : UIBehaviour
+    {
+        private static EventSystem s_Current;
+
+        public static EventSystem current { get { return s_Current; } set { s_Current = value; } }
+
+        protected override void OnEnable()
+        {
+            base.OnEnable();
+            if (s_Current == null)
+            {
+                s_Current = this;
+            }
+        }
+
+        protected override void OnDisable()
+        {
+            if (s_Current == this)
+            {
+                s_Current = null;
+            }
+            base.OnDisable();
+        }
+
+        public bool IsPointerOverGameObject(int pointerId)
+        {
+            return Engine.pointerOverGameObject;
+        }
+    }
+}
