@@ -366,7 +366,15 @@ namespace UnityEngine
             if (record) Engine.RecordAndroidCall("new " + className);
         }
 
+        public AndroidJavaObject(string className, params object[] args) : this(className, true) { }
+
         public void Call(string methodName, params object[] args) { Engine.RecordAndroidCall(m_ClassName + "." + methodName, args); }
+
+        public ReturnType Call<ReturnType>(string methodName, params object[] args)
+        {
+            Engine.RecordAndroidCall(m_ClassName + "." + methodName, args);
+            return Result<ReturnType>(m_ClassName + "." + methodName + "()");
+        }
 
         public void CallStatic(string methodName, params object[] args) { Engine.RecordAndroidCall(m_ClassName + "." + methodName, args); }
 

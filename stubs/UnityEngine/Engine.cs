@@ -763,6 +763,41 @@ namespace UnityEngine
                 : RuntimeHelpers.GetUninitializedObject(type);
         }
 
+        /// <summary>Gives unset serialized fields the values Unity's serializer gives a new component or asset: "" for strings, empty lists and arrays, new [Serializable] objects.</summary>
+        internal static void InitSerialized(object o, int depth = 0)
+        {
+            if (depth > 7)
+            {
+                return;
+            }
+            foreach (FieldInfo f in CopiedFields(o.GetType()))
+            {
+                Type t = f.FieldType;
+                if (f.DeclaringType.Assembly == typeof(Object).Assembly || f.GetValue(o) != null || typeof(Object).IsAssignableFrom(t))
+                {
+                    continue;
+                }
+                if (t == typeof(string))
+                {
+                    f.SetValue(o, "");
+                }
+                else if (t.IsArray)
+                {
+                    f.SetValue(o, Array.CreateInstance(t.GetElementType(), 0));
+                }
+                else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>))
+                {
+                    f.SetValue(o, Activator.CreateInstance(t));
+                }
+                else if (t.IsClass && !t.IsAbstract && t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    object v = Activator.CreateInstance(t);
+                    InitSerialized(v, depth + 1);
+                    f.SetValue(o, v);
+                }
+            }
+        }
+
         /// <summary>The fields Instantiate copies: serialized ones (public or [SerializeField]) of the game's types, all of the engine's own.</summary>
         private static FieldInfo[] CopiedFields(Type type)
         {

@@ -110,6 +110,7 @@ namespace UnityEngine
                 return m_Transform as RectTransform ?? Engine.MakeRectTransform(this);
             }
             Component c = (Component)Activator.CreateInstance(componentType, true);
+            Engine.InitSerialized(c);
             Attach(c);
             Engine.Added(c);
             return c;

@@ -9,6 +9,7 @@ namespace UnityEngine
         public static ScriptableObject CreateInstance(Type type)
         {
             ScriptableObject so = (ScriptableObject)Activator.CreateInstance(type, true);
+            Engine.InitSerialized(so);
             Engine.SendMessage(so, "Awake");
             Engine.SendMessage(so, "OnEnable");
             return so;

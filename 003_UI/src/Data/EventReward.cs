@@ -10,7 +10,8 @@ namespace Data
         CommonConsumable,
         HardCurrency,
         UncommonConsumable,
-        Fans
+        Fans,
+        ChapterUnlock
     };
 
     /// <summary>

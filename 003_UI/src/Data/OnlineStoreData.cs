@@ -1,4 +1,3 @@
-using BelroLix.Models;
 using UnityEngine;
 
 namespace Data

@@ -38,7 +38,8 @@ namespace Data
             ReverbDurationIncrease,
             PowerChordsCooldownReduction,
             ExtraGold,
-            IncreaseRareConsumableChance
+            IncreaseRareConsumableChance,
+            BonusHeroDamagePercent
 		}
 
 

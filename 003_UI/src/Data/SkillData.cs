@@ -13,8 +13,9 @@ namespace Data
             /// </summary>
             InstantDamage,
             CriticalTaps,
-            SidekickSpeedBoost
-
+            SidekickSpeedBoost,
+            ClickRate,
+            AutoTap
         }
 
     //  ---------------------------------------------------------------------

@@ -86,6 +86,30 @@ namespace Data
             VideosWatched,
             // total amount of Daily Dungeons finished
             DailyDungeonsFinished,
+            // amount of times the crit boost skill is used
+            CritBoostsUsed,
+            // amount of times the speed boost skill is used
+            SpeedBoostsUsed,
+            // amount of times the instant kill skill is used
+            InstantKillsUsed,
+            // amount of era changes
+            EnemiesFled,
+            // total number of Stage Upgrade level-ups bought
+            PurchasedPerkUpgrades,
+            // total Bandmate levels bought
+            SidekickPurchases,
+            // total amount of Consumables purchased
+            consumablesPurchased,
+            // amount of gold-on-tap Consumables purchased
+            goldOnClicksPurchased,
+            // amount of instant death Consumables purchased
+            instantDeathConsumablesPurchased,
+            // amount of extra fleece chance Consumables purchased
+            increaseFleeceChancePurchased,
+            // amount of skill cooldown reset Consumables purchased
+            skillCooldownConsumablesPurchased,
+            // amount of tap damage boost Consumables purchased
+            tapDamageBoostConsumablesPurchased,
 
             #endregion
         }

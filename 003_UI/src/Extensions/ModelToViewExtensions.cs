@@ -53,7 +53,7 @@ namespace Extensions
 			viewData.level = model.level;
 			// AutoTap bonuses are formatted as stored; all other effects are fractions scaled by
 			// 100 to read as percentages.
-			if (model.skillData.skillEffect == MainHeroProgressSkillData.ESpecialSkillEffect.AutoTap) {
+			if (model.skillData.skillEffect == SkillData.ESkillEffect.AutoTap) {
 				viewData.info = 
 				string.Format (TextLocalizationHelper.ExpandLocPlaceholders (model.info), 
 				               (!model.isUnlocked) ? model.skillData.startingBonus : model.currentBonus);

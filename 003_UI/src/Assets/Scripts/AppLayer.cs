@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using HfxCore;
 using BelroLix.Houston.Services;
-using GameDefinition;
 using Assets.Scripts.Online.Controllers;
 using Scripts;
 using Extensions;

@@ -11,7 +11,7 @@ using System;
 using System.Collections.Generic;
 using BelroLix.Houston.Services;
 using BelroLix.Domain;
-using Assets.Scripts.UI.Models;
+using UI.Models;
 
 namespace Assets.Scripts 
 {

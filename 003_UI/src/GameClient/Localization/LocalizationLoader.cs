@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.Contracts;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
-using JsonFx.BeJSON;
 using UnityEngine;
 using UnityEngine.Assertions;
 using UnityEngine.Events;

@@ -1,7 +1,6 @@
 using UI.Models;
 using UI.Views;
 
-using MbUnity;
 
 using System.Collections.Generic;
 

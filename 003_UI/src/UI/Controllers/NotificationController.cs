@@ -11,7 +11,7 @@ namespace UI.Controllers
 	public class NotificationController 
 	{
 
-		public NotificationController( UI.DataContainer dataContainer, Views.NotificationView view )
+		public NotificationController( DataContainer dataContainer, Views.NotificationView view )
 		{
 			m_MainView = view;
 			m_DataContainer = dataContainer;
@@ -143,7 +143,7 @@ namespace UI.Controllers
 		}
 
 		private UI.Views.NotificationView m_MainView;
-		private UI.DataContainer m_DataContainer;
+		private DataContainer m_DataContainer;
 		private MSDK.msdk_LocalNotification m_IdleAbilityNotification;
 		private bool m_AbilityNotifValid;
 		private List<MSDK.msdk_LocalNotification> m_IdleGoldNotifications = new List<MSDK.msdk_LocalNotification>();

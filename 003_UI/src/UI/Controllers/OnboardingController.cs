@@ -1,4 +1,3 @@
-using Assets.Scripts.UI.Models;
 using System.Collections.Generic;
 using UI.Models;
 using UI.Models.OnboardingSequences;

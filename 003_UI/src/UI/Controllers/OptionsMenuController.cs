@@ -77,7 +77,7 @@ namespace UI.Controllers
 		}
 			
 		void OnUploadToCloudComplete (AsynCallStatus status) {
-			if (status == AsynCallStatus.OK) {
+			if (status == AsynCallStatus.SUCCESS) {
 				m_MainView.OnUploadSaveComplete(true);
 			} else {
 				m_MainView.OnUploadSaveComplete(false);

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using UI.Views;
 using UI.Models;
-using UI.Flow;
 
 namespace UI.Controllers
 {

@@ -128,7 +128,7 @@ namespace UI.Controllers
 				UpdatePrestigePoints ();
 				UpdateUpgradeDamage ();
 				SetNumberOfFansToBeEarned ();
-				m_StatTrackingModel[StatTrackingData.EStatType.PurchasedPerkModels] += 1;
+				m_StatTrackingModel[StatTrackingData.EStatType.StageUpgradesBought] += 1;
  				m_MainView.HideFanSacrificePopup ();
 				m_MainView.HidePurchaseScreen ();
 			}
@@ -156,7 +156,7 @@ namespace UI.Controllers
 
 			// With nothing left for sale the buy button turns grey and stops responding.
 			m_MainView.purchasePerksButton.GetComponent<ButtonColorizer> ().palletKey = m_RewindMenuModel.GetPerksForSale ().Count <= 0 ? 
-				ButtonPallet.EKey.YELLOW_OFF : ButtonPallet.EKey.YELLOW_ON;
+				ButtonPallet.EKey.Inactive : ButtonPallet.EKey.Ascend;
 			m_MainView.purchasePerksButton.interactable = m_RewindMenuModel.GetPerksForSale ().Count > 0;
 		}
 
@@ -251,7 +251,7 @@ namespace UI.Controllers
 			m_RewindMenuModel.CloseMenu ();
 			m_MainView.HideConfirmPopup ();
 			HideView ();
-			m_StatTrackingModel [StatTrackingData.EStatType.Prestiges] += 1;
+			m_StatTrackingModel [StatTrackingData.EStatType.Encores] += 1;
 			// The gained points come from the same pre-reset reward that is added to the total.
 			data.prestigePointsGained = m_RewindMenuModel.prestigeReward;
 			m_ProgressionModel.prestigePoints += m_RewindMenuModel.prestigeReward;

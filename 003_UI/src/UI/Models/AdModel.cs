@@ -84,7 +84,7 @@ namespace UI.Models
                 {
                     // Views are counted only when a claim listener exists, as the count sits
                     // inside that check.
-                    m_DataContainer.statTrackingModel[Data.StatTrackingData.EStatType.TotalRewardedViewsByPlayerCount]++;
+                    m_DataContainer.statTrackingModel[Data.StatTrackingData.EStatType.VideosWatched]++;
                     claimEvent();
                 }
             }

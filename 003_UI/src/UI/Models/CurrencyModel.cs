@@ -136,7 +136,7 @@ public class CurrencyModel
     {
         softCurrency += value;
 
-        m_StatTrackingModel[Data.StatTrackingData.EStatType.TotalMoney] += value;
+        m_StatTrackingModel[Data.StatTrackingData.EStatType.TotalCoinsCollected] += value;
         m_StatTrackingModel[Data.StatTrackingData.EStatType.MaxCoinsReached] = Math.Max(m_StatTrackingModel[Data.StatTrackingData.EStatType.MaxCoinsReached], softCurrency);
     }
 

@@ -188,7 +188,7 @@ namespace UI.Models
             {
                 consecutiveDays = 0;
             }
-            m_StatTrackingModel[StatTrackingData.EStatType.DailyCompleted]++;
+            m_StatTrackingModel[StatTrackingData.EStatType.DailyDungeonsFinished]++;
         }
 
         /// <summary>

@@ -165,7 +165,7 @@ namespace UI.Models
             }
 
             TakeDamage(dmgToDeal, isCrit, true);
-            m_StatTrackingModel[StatTrackingData.EStatType.ManualTaps]++;
+            m_StatTrackingModel[StatTrackingData.EStatType.TapCount]++;
         }
 
         public void TakeDamage(double damage, bool isCrit = false, bool isHero = false, bool isSidekick = false)
@@ -187,10 +187,10 @@ namespace UI.Models
                     damage = enemyHealth;
                 }
                 enemyHealth -= damage;
-                m_StatTrackingModel[StatTrackingData.EStatType.TotalDamageDelt] += damage;
+                m_StatTrackingModel[StatTrackingData.EStatType.TotalDamageDone] += damage;
                 if (isCrit)
                 {
-                    m_StatTrackingModel[StatTrackingData.EStatType.AmountOfCriticalHits]++;
+                    m_StatTrackingModel[StatTrackingData.EStatType.TotalCriticalStrums]++;
                 }
                 if (takeDamageEvent != null)
                 {
@@ -228,12 +228,12 @@ namespace UI.Models
                         baseMoneyDropped *= GetTotalGoldenFleeceMultiplier();
                         // Cleared here so the golden bonus applies to one kill only.
                         m_isEnemyGoldenFleece = false;
-                        m_StatTrackingModel[StatTrackingData.EStatType.AmountOfGoldenFleece]++;
+                        m_StatTrackingModel[StatTrackingData.EStatType.GoldenFleecesDefeated]++;
                     }
                     else
                     {
                         baseMoneyDropped *= m_CurrencyModel.enemyGoldMultiplier;
-                        m_StatTrackingModel[StatTrackingData.EStatType.AmountOfNormalEnemiesKilled]++;
+                        m_StatTrackingModel[StatTrackingData.EStatType.EnemiesDefeated]++;
                     }
                     break;
 
@@ -249,7 +249,7 @@ namespace UI.Models
                         m_CollectableMgrModel.SpawnConsummable(m_DropRateModel.GetRandomConsumable());
                         lastBossDropTime = DateTime.UtcNow;
                     }
-                    m_StatTrackingModel[StatTrackingData.EStatType.AmountOfBossesKilled]++;
+                    m_StatTrackingModel[StatTrackingData.EStatType.BossesDefeated]++;
                     break;
             }
             // Global multipliers apply after the state-specific ones, then the online multiplier.

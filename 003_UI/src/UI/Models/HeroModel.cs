@@ -277,7 +277,7 @@ namespace UI.Models
 
                     //apply bonus multiplier, if applies
                     m_PerkDamageMultiplier *=
-                        m_PerkModelList[i].perkData.m_Buff != Data.EBuffType.BonusHeroDamagePercent
+                        m_PerkModelList[i].perkData.m_Buff != Data.PerkData.EPerkBuff.BonusHeroDamagePercent
                         ? 1.0 : m_PerkModelList[i].totalBonusAmount;
                 }
             }

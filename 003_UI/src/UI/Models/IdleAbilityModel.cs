@@ -80,7 +80,7 @@ namespace UI.Models
             // Restarting during an active boost replaces the start time. It does not add to the
             // remaining time.
             timeLastBonusStarted = DateTime.UtcNow;
-            m_StatTrackingModel[Data.StatTrackingData.EStatType.IdleAbilityActivations] += 1.0;
+            m_StatTrackingModel[Data.StatTrackingData.EStatType.IdleAbilitiesUsed] += 1.0;
         }
     }
 }

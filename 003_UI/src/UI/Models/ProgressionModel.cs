@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using UI.Controllers;
-using Scripts.UI.ViewControllers;
 using Gameplay.Models;
 using BelroLix.Domain;
 
@@ -95,7 +94,7 @@ namespace UI.Models
 				// counts only decreases as points spent.
 				if (value < prestigePoints)
 				{
-					m_StatTrackingModel[Data.StatTrackingData.EStatType.PrestigePointsSpent] += (prestigePoints - value);
+					m_StatTrackingModel[Data.StatTrackingData.EStatType.FansSacrificed] += (prestigePoints - value);
 				}
 				m_PersistentData.SetValue(m_KeyPrestigePoints, value); 
 				m_CrowdModel.SetCrowdSize();
@@ -181,7 +180,7 @@ namespace UI.Models
 		{
 			switch(m_GameplayModel.currentState)
 			{
-			case GameplayModel.EGameplayState.Progression:
+			case EGameplayState.Progression:
 				// The increment is stored before the comparison; the battle counter is not reset
 				// here but when a boss fight ends.
 				if(++battleProgression >= enemiesPerStage)
@@ -189,23 +188,23 @@ namespace UI.Models
 					// Every fifth stage ends in a main boss; other stages end in a mini boss.
 					if(stageProgression % 5 == 0)
 					{
-						m_GameplayModel.SetGameplayState(GameplayModel.EGameplayState.MainBoss);
+						m_GameplayModel.SetGameplayState(EGameplayState.MainBoss);
 					}
 					else
 					{
-						m_GameplayModel.SetGameplayState(GameplayModel.EGameplayState.MiniBoss);
+						m_GameplayModel.SetGameplayState(EGameplayState.MiniBoss);
 					}
 				}
 				else
 				{
-					m_GameplayModel.SetGameplayState(GameplayModel.EGameplayState.Progression);
+					m_GameplayModel.SetGameplayState(EGameplayState.Progression);
 				}
 				break;
 
-			case GameplayModel.EGameplayState.MainBoss:	// passes to mini-boss
-			case GameplayModel.EGameplayState.MiniBoss:
+			case EGameplayState.MainBoss:	// passes to mini-boss
+			case EGameplayState.MiniBoss:
 				// Only a main boss beaten on a multiple-of-five stage moves to the next era.
-				if(m_GameplayModel.currentState == GameplayModel.EGameplayState.MainBoss && stageProgression % 5 == 0 )
+				if(m_GameplayModel.currentState == EGameplayState.MainBoss && stageProgression % 5 == 0 )
 				{
 					SetEra(eraProgression + 1);
 				}
@@ -223,15 +222,15 @@ namespace UI.Models
 					});
 				}
 				
-				m_GameplayModel.SetGameplayState(GameplayModel.EGameplayState.Progression);
+				m_GameplayModel.SetGameplayState(EGameplayState.Progression);
 				
 				break;
-			case GameplayModel.EGameplayState.Grind:
+			case EGameplayState.Grind:
 
-				m_GameplayModel.SetGameplayState(GameplayModel.EGameplayState.Grind);
+				m_GameplayModel.SetGameplayState(EGameplayState.Grind);
 
 				break;
-			case GameplayModel.EGameplayState.DailyProgression:
+			case EGameplayState.DailyProgression:
 				
 				m_DailyDungeonModel.dailyBattleProgression++;
 				
@@ -239,16 +238,16 @@ namespace UI.Models
 				// comes after 4 increments.
 				if(m_DailyDungeonModel.dailyBattleProgression == ((m_DailyDungeonModel.currentyDailyDungeonData.enemyDataList.Count)-1))
 				{
-					m_GameplayModel.SetGameplayState(GameplayModel.EGameplayState.DailyBoss);
+					m_GameplayModel.SetGameplayState(EGameplayState.DailyBoss);
 				}
 				else
 				{
-					m_GameplayModel.SetGameplayState(GameplayModel.EGameplayState.DailyProgression);
+					m_GameplayModel.SetGameplayState(EGameplayState.DailyProgression);
 				}
 				
 				break;
 				
-			case GameplayModel.EGameplayState.DailyBoss:
+			case EGameplayState.DailyBoss:
 
 				m_DailyDungeonModel.dailyBattleProgression++;
 				m_DailyDungeonModel.LeaveDungeon(true);

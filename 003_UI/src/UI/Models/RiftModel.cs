@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using DataKeys;
 using Data;
 using Gameplay.Models;
 using Scripts;
@@ -391,7 +390,7 @@ namespace UI.Models
             m_TimeOfLastSatyr = DateTime.UtcNow;
             DetermineNextSpawnTime();
 
-            m_StatTrackingModel[StatTrackingData.EStatType.Satyr_Counter_Watcher]++;
+            m_StatTrackingModel[StatTrackingData.EStatType.SatyrGiftsCollected]++;
 
             switch (m_CurrentRewardType)
             {

@@ -426,7 +426,7 @@ namespace UI.Models {
                 {
                     onSidekickPurchasedCB( m_ID );
                 }
-                m_StatTrackingModel[StatTrackingData.EStatType.UniqueSidekickPurchases] += 1;
+                m_StatTrackingModel[StatTrackingData.EStatType.BandmatesRecuited] += 1;
 
                 // Hero names are wrapped in dashes so one name cannot match inside another in the
                 // concatenated string; telemetry fires only once per character, even across

@@ -214,7 +214,7 @@ namespace UI.Models
                 EndEffect();
             }
 
-            m_StatTrackingModel[StatTrackingData.EStatType.SkillsUsed] += 1;
+            m_StatTrackingModel[StatTrackingData.EStatType.SkillsUsed_Any] += 1;
 
             // Shifts the start forward by the remaining time, so reactivating extends the
             // duration: 10 s left on a 30 s skill gives 40 s. This reads durationTimer after

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.IO;
-using UI.Presenters;
 using UI.Models;
 using Gameplay.Models;
 using Data;

@@ -3,7 +3,6 @@ using Data;
 using BelroLix.Domain;
 using BelroLix.Houston.DataModel;
 using Scripts;
-using Assets.Scripts.Online;
 using Assets.Scripts.Online.Controllers;
 
 namespace UI.Models {
@@ -62,15 +61,15 @@ namespace UI.Models {
         /// </summary>
         public bool unlocked { get { return m_PersistentData.GetValue(unlockKey, false); } private set {
                 if(value && !unlocked) {
-                    if(m_VariationData.unlockCriteria != HeroVariationData.EUnlockCriteria.HC) {
+                    if(m_VariationData.unlockCriteria != HeroVariationData.EUnlockCriteria.HardCurrency) {
                         if(m_VariationData.unlockThreshold > 0) {
                             m_DataContainer.telemetryModel.ContentUnlocked("customization", variationData.name);
-                            m_StatTrackingModel[StatTrackingData.EStatType.VariationUnlockCount]++;
+                            m_StatTrackingModel[StatTrackingData.EStatType.OutfitsCollected]++;
                         }
                     } else if(m_UnlockHCRequired > 0) {
                         m_DataContainer.telemetryModel.ContentUnlocked("customization", variationData.name);
                         m_DataContainer.telemetryModel.HCSpent("customization", variationData.name, m_VariationData.unlockThreshold);
-                        m_StatTrackingModel[StatTrackingData.EStatType.VariationUnlockCount]++;
+                        m_StatTrackingModel[StatTrackingData.EStatType.OutfitsCollected]++;
                     }
                 }
                 // The value is written even when unchanged, so setting false can relock a
@@ -89,7 +88,7 @@ namespace UI.Models {
         /// HC variations notify while still locked but affordable. Other variations notify once
         /// unlocked and not yet seen.
         /// </summary>
-        public bool shouldNotify { get { return m_VariationData.unlockCriteria == HeroVariationData.EUnlockCriteria.HC ? !unlocked && CanAfford() && !hasBeenSeen : unlocked && !hasBeenSeen; } }
+        public bool shouldNotify { get { return m_VariationData.unlockCriteria == HeroVariationData.EUnlockCriteria.HardCurrency ? !unlocked && CanAfford() && !hasBeenSeen : unlocked && !hasBeenSeen; } }
 
         // ================================== PUBLIC METHODS =======================
 
@@ -109,7 +108,7 @@ namespace UI.Models {
             // The price and store item id come from the store trade whose first gotten item
             // carries this variation's tag. If no trade matches, the cost stays 0 and the purchase
             // path stays closed.
-            if(data.unlockCriteria == HeroVariationData.EUnlockCriteria.HC) {
+            if(data.unlockCriteria == HeroVariationData.EUnlockCriteria.HardCurrency) {
                 storeData = m_OnlineService.GetStoreData(System.DateTime.UtcNow);
 
                 StoreData.SecondaryTrade _secondaryTrade = null;
@@ -142,7 +141,7 @@ namespace UI.Models {
             if(!unlocked) {
                 // A threshold of 0 outside HC means the variation is unlocked from the start. It
                 // is marked seen so it raises no notification.
-                if(m_VariationData.unlockThreshold == 0 && m_VariationData.unlockCriteria != HeroVariationData.EUnlockCriteria.HC) {
+                if(m_VariationData.unlockThreshold == 0 && m_VariationData.unlockCriteria != HeroVariationData.EUnlockCriteria.HardCurrency) {
                     UnlockVariation();
                     hasBeenSeen = true;
                 } else if(m_VariationData.unlockCriteria == HeroVariationData.EUnlockCriteria.FanCount && m_ProgressionModel.prestigePoints >= m_VariationData.unlockThreshold) {
@@ -164,7 +163,7 @@ namespace UI.Models {
         public void PurchaseWithHardCurrency() {
             // A cost of 0 means no store trade was found, so the purchase is refused even with
             // enough currency.
-            if(!unlocked && m_VariationData.unlockCriteria == HeroVariationData.EUnlockCriteria.HC && m_CurrencyModel.hardCurrency >= m_UnlockHCRequired && m_UnlockHCRequired > 0) {
+            if(!unlocked && m_VariationData.unlockCriteria == HeroVariationData.EUnlockCriteria.HardCurrency && m_CurrencyModel.hardCurrency >= m_UnlockHCRequired && m_UnlockHCRequired > 0) {
                 UserItem item = new UserItem();
                 item.id = m_StoreItemId;
                 item.amount = 1;
@@ -178,7 +177,7 @@ namespace UI.Models {
         }
 
         public bool CanAfford() {
-            if(!unlocked && m_VariationData.unlockCriteria == HeroVariationData.EUnlockCriteria.HC && m_CurrencyModel.hardCurrency >= m_UnlockHCRequired && m_UnlockHCRequired > 0) {
+            if(!unlocked && m_VariationData.unlockCriteria == HeroVariationData.EUnlockCriteria.HardCurrency && m_CurrencyModel.hardCurrency >= m_UnlockHCRequired && m_UnlockHCRequired > 0) {
                 return true;
             }
             // Being unaffordable or already unlocked resets hasBeenSeen. The notification can then

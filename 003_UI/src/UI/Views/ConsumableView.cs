@@ -2,7 +2,6 @@ using UnityEngine;
 using GameClient.Localization.UI;
 using HfxLocalization.UI;
 using UnityEngine.UI;
-using UI.MissionCanvas;
 
 namespace UI.Views
 {

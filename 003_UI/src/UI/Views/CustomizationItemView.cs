@@ -58,7 +58,7 @@ namespace UI.Views
 		{
 			actionButton.interactable = canAfford;
 			// An affordable item uses the highlighted palette.
-			actionButtonColorizer.palletKey = (canAfford) ? ButtonPallet.EKey.TutorialImportant : ButtonPallet.EKey.Default;
+			actionButtonColorizer.palletKey = (canAfford) ? ButtonPallet.EKey.PositiveActive : ButtonPallet.EKey.Inactive;
 		}
 
 		public void SetNotify(bool show)

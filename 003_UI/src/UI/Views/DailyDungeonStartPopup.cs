@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using GameClient.DataContainers;
-using UI.Service;
 using GameClient.Localization.UI;
 using UI.Style;
 using HfxLocalization.UI;

@@ -1,9 +1,7 @@
 using UnityEngine;
 using UnityEngine.UI;
 using GameClient;
-using GameClient.DataContainers;
 using UI.Style;
-using UI.Service;
 using HfxLocalization;
 using GameClient.Localization.UI;
 

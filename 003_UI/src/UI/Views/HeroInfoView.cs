@@ -154,7 +154,7 @@ namespace UI.Views
             string effectString = string.Format(TextLocalizationHelper.ExpandLocPlaceholders(data.effectString), 100d * data.buffAmount);
             civ.itemInfoTextEquiped.SetTemplateText(effectString);
             civ.itemInfoTextUnequiped.SetTemplateText(effectString);
-            civ.actionButtonColorizer.palletKey = unlocked ? ButtonPallet.EKey.Equipped : ButtonPallet.EKey.NeutralInactive;
+            civ.actionButtonColorizer.palletKey = unlocked ? ButtonPallet.EKey.NeutralActive : ButtonPallet.EKey.Inactive;
 
             if (unlocked)
             {

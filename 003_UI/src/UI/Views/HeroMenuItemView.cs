@@ -32,7 +32,7 @@ namespace UI.Views
 
                 // Percentage skills store fractions, so they are scaled by 100 for display. Other
                 // effects are shown as they are.
-                if (model.skillData.skillEffect == Data.SkillData.EEffectType.Percentage)
+                if (model.skillData.skillEffect != Data.SkillData.ESkillEffect.AutoTap)
                 {
                     // Locked skills show their starting bonus, because currentBonus has no meaning
                     // before unlock.
@@ -106,8 +106,8 @@ namespace UI.Views
             // Maxed skills stay disabled even when the player can afford them.
             upgradeButton.interactable = viewData.canAfford && !viewData.maxLevelReached;
             upgradeButtonColorizer.palletKey = viewData.canAfford && !viewData.maxLevelReached
-                ? ButtonPallet.EKey.Purchase
-                : ButtonPallet.EKey.NeutralInactive;
+                ? ButtonPallet.EKey.PositiveActive
+                : ButtonPallet.EKey.Inactive;
         }
     }
 }

@@ -159,8 +159,8 @@ namespace UI.Views
             denominationText.SetTemplateText(viewData.denomination);
             upgradeButton.interactable = viewData.canAfford;
             upgradeButtonColorizer.palletKey = viewData.canAfford
-                ? ButtonPallet.EKey.Purchase
-                : ButtonPallet.EKey.NeutralInactive;
+                ? ButtonPallet.EKey.PositiveActive
+                : ButtonPallet.EKey.Inactive;
         }
 
         public void UpdateHeroSkillView(int i, HeroMenuItemView.ViewData skillViewData)

@@ -54,7 +54,7 @@ namespace UI.Views
 		public void SetEnabled(bool canAfford)
 		{
 			purchaseButton.interactable = canAfford;
-			purchaseButtonColorizer.palletKey = canAfford ? ButtonPallet.EKey.Enabled : ButtonPallet.EKey.Disabled;
+			purchaseButtonColorizer.palletKey = canAfford ? ButtonPallet.EKey.PositiveActive : ButtonPallet.EKey.Inactive;
 		}
 	}
 }

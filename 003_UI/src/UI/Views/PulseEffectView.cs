@@ -1,4 +1,3 @@
-using UUI;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -153,7 +153,7 @@ namespace UI.Views
         /// This way -- you can use any available target types to have the purchase vfx show a visual on user confirmed purchase complete!
         /// </summary>
         /// <param name="type"></param>
-        public void Activate(PurchaseVFXTarget type, int index)
+        public void Activate(PurchaseVFXTarget type, int index = 0)
         {
             // Restarting mid-sequence reuses the pool from index zero, cutting short any particles
             // still moving.

@@ -7,10 +7,8 @@ using System.Linq;
 
 using GameClient.Localization;
 using GameClient.Localization.UI;
-using gaia.api;
 using HfxCore;
 
-using Processing.Texturing;
 
 using UI.Models;
 

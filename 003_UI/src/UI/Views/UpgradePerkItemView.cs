@@ -16,13 +16,13 @@ namespace UI.Views
         public LocalizedText infoText;
 
         /// <summary>
-        /// Keeps interactivity and the colour palette in step: STANDARD when affordable, DISABLED
+        /// Keeps interactivity and the colour palette in step: PositiveActive when affordable, Inactive
         /// otherwise.
         /// </summary>
         public void SetEnabled(bool canAfford)
         {
             levelUpBtn.interactable = canAfford;
-            levelUpBtnColorizer.palletKey = (canAfford == true) ? ButtonPallet.EKey.STANDARD : ButtonPallet.EKey.DISABLED;
+            levelUpBtnColorizer.palletKey = (canAfford == true) ? ButtonPallet.EKey.PositiveActive : ButtonPallet.EKey.Inactive;
         }
     }
 }

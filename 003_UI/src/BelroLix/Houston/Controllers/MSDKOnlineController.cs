@@ -11,7 +11,6 @@ using BelroLix.Houston.DataModel;
 using BelroLix.Houston.Services.Helpers;
 using BelroLix.Houston.Data;
 using System.Collections;
-using BelroLix.Houston.Services.ResponseModels;
 
 namespace BelroLix.Houston.Controllers
 {

@@ -261,10 +261,10 @@ namespace BelroLix.Houston.Services
 			msdk_Result res = UserProfile_SaveGameDataOnlineResult();
 			if (res != msdk_Result.MSDK_SUCCEED) {
 				// callback is not null-checked here.
-				callback(AsynCallStatus.FAILED);
+				callback(AsynCallStatus.FAIL);
 			}
 			else {
-				callback(AsynCallStatus.SUCCEED);
+				callback(AsynCallStatus.SUCCESS);
 			}
 		}
 
