@@ -13,7 +13,8 @@ namespace BelroLix.Houston.Services
     /// </summary>
     public class GameEnvironmentService
     {
-        private const string k_EnvironmentURL = "https://gamecfg.example/environment";
+        // GAME_SERVER_URL (e.g. http://127.0.0.1:5000) replaces the configuration server's address.
+        private static string environmentURL { get { return (System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://gamecfg.example") + "/environment"; } }
 
         private RequestManager m_HttpRequester;
         private OnlineDataContainer m_Database;
@@ -56,7 +57,7 @@ namespace BelroLix.Houston.Services
 
         private void GetEnvironmentFromCloud(OnAsynCallCompleteDel callback)
         {
-            string url = k_EnvironmentURL + "?product=" + m_Database.productConfig.id + "&portal=" + m_Database.productConfig.portal
+            string url = environmentURL + "?product=" + m_Database.productConfig.id + "&portal=" + m_Database.productConfig.portal
                        + "&version=" + m_Database.productConfig.version;
             m_HttpRequester.MakeGetRequestAsync(url, (response, status) => OnGetEnvironmentComplete(response, status, callback));
         }

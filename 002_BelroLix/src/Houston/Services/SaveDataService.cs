@@ -241,6 +241,9 @@ namespace BelroLix.Houston.Services
                 {
                     writer.Write(persistentValues[key]);
                 }
+                // The bumped version is written with the data, so the copy on disk never looks older
+                // than it is when it is compared with the server's.
+                SavePersistentValue(m_VersionKey, true);
             }
             else
             {

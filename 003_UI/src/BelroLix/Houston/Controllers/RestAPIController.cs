@@ -63,7 +63,7 @@ namespace BelroLix.Houston.Controllers
             string env = "gamecfg.example";
 
             // Keys are fetched uncompressed so the raw body can be parsed as JSON directly.
-            m_HoustonKeysEnvURL = "https://" + env + "/?product=" + productId+"&portal="+portal+"&version="+version + "&gzip=off";
+            m_HoustonKeysEnvURL = (System.Environment.GetEnvironmentVariable("GAME_SERVER_URL") ?? "https://" + env) + "/?product=" + productId+"&portal="+portal+"&version="+version + "&gzip=off";
         }
 
         RestAPIController()
@@ -84,7 +84,7 @@ namespace BelroLix.Houston.Controllers
         {
             // Keys load first, then environment, profile, save, store, MSDK init, user profile and
             // game data, each in the previous step's callback.
-            LoadHoustonKeys(() => gameEnvironmentService.Init(() => OnEnvironmentServiceInitComplete(callback),true));
+            LoadHoustonKeys(() => gameEnvironmentService.Init(() => OnEnvironmentServiceInitComplete(callback),false));
         }
 
         public void UnInit()
@@ -137,12 +137,12 @@ namespace BelroLix.Houston.Controllers
 
         void OnEnvironmentServiceInitComplete(OnAsynCallCompleteDel callback)
         {
-            userProfileService.Init(() => OnProfileServiceInitComplete(callback),true);
+            userProfileService.Init(() => OnProfileServiceInitComplete(callback),false);
         }
 
         void OnProfileServiceInitComplete(OnAsynCallCompleteDel callback)
         {
-            saveDataService.Init(() => OnSaveDataServiceComplete(callback),false);
+            saveDataService.Init(() => OnSaveDataServiceComplete(callback),true);
         }
 
         void OnSaveDataServiceComplete(OnAsynCallCompleteDel callback)
@@ -192,7 +192,8 @@ namespace BelroLix.Houston.Controllers
 
         public void BuyPrimaryItem(uint tradeitemId, Action<uint, bool> callback, UI.Models.TelemetryModel telemetryModel)
         {
-            callback(tradeitemId, true);
+            // No billing behind the REST back end: a real-money purchase is never paid.
+            callback(tradeitemId, false);
         }
 
         public bool BuySecondaryStoreItem(uint secondaryStoreItemId)
