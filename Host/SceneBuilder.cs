@@ -91,6 +91,7 @@ namespace Host
             JObject l = new JObject();
             Put(l, "EventSystem", "EventSystem");
             Put(l, "OnlineServiceFacade", "OnlineServiceFacade");
+            l["OnlineServiceFacade"]["OnlineServiceFacade"]["m_UseRestAPI"] = Environment.GetEnvironmentVariable("GAME_ONLINE") == "rest";
             Put(l, "LocalizationLoader", "LocalizationLoader");
             l["LocalizationLoader"]["LocalizationLoader"]["m_IsMaster"] = true;
             Put(l, "MATExtService", "MATExtService", "MATRespDelegate");

@@ -42,7 +42,8 @@ namespace BelroLix.Core {
 
         private static IEnumerator RunRequest(Task<KeyValuePair<string, bool>> request, Action<string, EResponseStatus> callback)
         {
-            while (!request.IsCompleted)
+            // Each frame waits a moment for the answer, so frames run no faster than the network.
+            while (!((IAsyncResult)request).AsyncWaitHandle.WaitOne(100))
             {
                 yield return null;
             }

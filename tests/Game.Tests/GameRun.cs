@@ -1,0 +1,38 @@
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Game.Tests {
+    /// <summary>A player's run of the game through the host, in a fresh save folder.</summary>
+    public abstract class GameRun : IDisposable {
+        protected readonly string m_Dir;
+
+        protected GameRun() {
+            m_Dir = Path.Combine(Path.GetTempPath(), "game-run-" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("GAME_DATA_DIR", m_Dir);
+            Engine.Reset();
+        }
+
+        public void Dispose() {
+            Engine.Reset();
+            if (Directory.Exists(m_Dir)) {
+                Directory.Delete(m_Dir, true);
+            }
+        }
+
+        /// <summary>The save file of one key, as the game writes it.</summary>
+        protected string Private(string key) {
+            return Path.Combine(m_Dir, "GameSave", "Private", key);
+        }
+
+        /// <summary>The host's start, past the privacy and permission popups, into the Main scene.</summary>
+        protected static Host.Session PlayToMain() {
+            Host.Session game = Host.Session.Start();
+            game.Execute("click LoadingCanvas/PrivacyPolicyPopupView/continueButton");
+            game.Execute("wait 1");
+            game.Execute("click LoadingCanvas/AndroidPermissionGranter/initialPermissionView/okButton");
+            game.Execute("wait 3");
+            return game;
+        }
+    }
+}
