@@ -94,7 +94,6 @@ namespace Host
             l["OnlineServiceFacade"]["OnlineServiceFacade"]["m_UseRestAPI"] = Environment.GetEnvironmentVariable("GAME_ONLINE") == "rest";
             Put(l, "LocalizationLoader", "LocalizationLoader");
             l["LocalizationLoader"]["LocalizationLoader"]["m_IsMaster"] = true;
-            Put(l, "MATExtService", "MATExtService", "MATRespDelegate");
             Put(l, "LoadingCanvas", "RectTransform");
             Put(l, "LoadingCanvas/LoadingScreen", "LoadingScreen");
             Put(l, "LoadingCanvas/PrivacyPolicyPopupView", "PrivacyPolicyPopupView");
@@ -128,6 +127,8 @@ namespace Host
                 'bossSceneGameplayObjects': '/bossSceneGameplayObjects', 'fullSceneHeroSpawn': '/fullSceneHeroSpawn',
                 'sidekickSpawn': '/sidekickSpawn', 'collectableManagerViews': '/uiRoot/CollectableManagerView',
                 'mainCamera': '/MainCamera' }");
+            // The attribution service is not kept across scene loads, so it lives in the long-lived Main scene.
+            Put(l, "MATExtService", "MATExtService", "MATRespDelegate");
             Put(l, "AppLayer/DataContainer", "DataContainer");
             Put(l, "AppLayer/ViewUpdateEvents", "ViewUpdateEvents");
             Put(l, "uiRoot", "RectTransform", "PopupNavigationController");

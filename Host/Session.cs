@@ -30,6 +30,7 @@ namespace Host
         public static Session Start()
         {
             Engine.Reset();
+            MoPubManager.ResetEvents();
             GameData data = new GameData();
             SceneBuilder builder = new SceneBuilder(data);
             data.builder = builder;

@@ -130,6 +130,23 @@ namespace UnityEngine
         internal readonly HashSet<string> m_Triggers = new HashSet<string>();
         internal readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
 
+        /// <summary>
+        /// Stands in for the controller asset's transitions (set from the scene data): "Trigger>State"
+        /// enters State on the base layer when Trigger is set, "1:Trigger>State" on layer 1; ">State"
+        /// (or "1:>State") is the state the layer enters at start and after the animator is re-enabled.
+        /// </summary>
+        public List<string> transitions = new List<string>();
+
+        /// <summary>
+        /// Stands in for the clips' animation events (set from the scene data): "State@0.5:Function" or
+        /// "State@0.5:Function(arg)" sends Function (arg as int, enum, float or string) to the scripts on
+        /// this object once the base layer has been in State for 0.5 s.
+        /// </summary>
+        public List<string> events = new List<string>();
+        internal string m_TimedState;
+        internal float m_StateTime;
+        internal int m_TimedFrame = -1;
+
         public static int StringToHash(string name)
         {
             unchecked
@@ -149,15 +166,35 @@ namespace UnityEngine
         public void Play(string stateName, int layer, float normalizedTime)
         {
             m_States[layer < 0 ? 0 : layer] = stateName;
+            if (layer <= 0)
+            {
+                m_TimedFrame = -1;
+            }
         }
 
-        public void SetTrigger(string name) { m_Triggers.Add(name); }
+        public void SetTrigger(string name)
+        {
+            m_Triggers.Add(name);
+            foreach (string t in transitions)
+            {
+                int colon = t.IndexOf(':'), arrow = t.IndexOf('>');
+                if (t.Substring(colon + 1, arrow - colon - 1) == name)
+                {
+                    m_States[colon < 0 ? 0 : int.Parse(t.Substring(0, colon))] = t.Substring(arrow + 1);
+                    m_Triggers.Remove(name);
+                }
+            }
+        }
         public void ResetTrigger(string name) { m_Triggers.Remove(name); }
         public void SetBool(string name, bool value) { m_Bools[name] = value; }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
-            m_States.TryGetValue(layerIndex, out string state);
+            if (!m_States.TryGetValue(layerIndex, out string state))
+            {
+                string entry = transitions.Find(t => t.StartsWith((layerIndex == 0 ? "" : layerIndex + ":") + ">"));
+                state = entry == null ? null : entry.Substring(entry.IndexOf('>') + 1);
+            }
             return new AnimatorStateInfo(state);
         }
     }
@@ -168,6 +205,8 @@ namespace UnityEngine
         readonly string m_Name;
 
         internal AnimatorStateInfo(string name) { m_Name = name; }
+
+        internal string stateName { get { return m_Name; } }
 
         public int shortNameHash { get { return m_Name == null ? 0 : Animator.StringToHash(m_Name); } }
 

@@ -122,6 +122,7 @@ namespace UnityEngine
                 }
             }
             SendToLive("Update");
+            RunAnimationEvents(deltaTime);
             foreach (InvokeEntry inv in s_Invokes.ToArray())
             {
                 if (inv.cancelled || inv.owner.m_Destroyed || Time.time < inv.next)
@@ -265,6 +266,73 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>
+        /// Advances the base-layer state time of the live animators that have events, and sends the
+        /// events passed to the scripts on the animator's object, as Unity's clips do. A new state, a
+        /// Play, or re-enabling starts the time again.
+        /// </summary>
+        private static void RunAnimationEvents(float deltaTime)
+        {
+            foreach (GameObject go in s_Objects.ToArray())
+            {
+                foreach (Component c in go.m_Components.ToArray())
+                {
+                    Animator a = c as Animator;
+                    if ((object)a == null || a.events.Count == 0 || !a.enabled || go.m_Destroyed || !go.activeInHierarchy)
+                    {
+                        continue;
+                    }
+                    string state = a.GetCurrentAnimatorStateInfo(0).stateName;
+                    if (a.m_TimedFrame != Time.frameCount - 1 || state != a.m_TimedState)
+                    {
+                        a.m_TimedState = state;
+                        a.m_StateTime = 0f;
+                    }
+                    a.m_TimedFrame = Time.frameCount;
+                    float from = a.m_StateTime;
+                    a.m_StateTime += deltaTime;
+                    foreach (string e in a.events.ToArray())
+                    {
+                        int at = e.IndexOf('@'), colon = e.IndexOf(':', at + 1);
+                        float time = float.Parse(e.Substring(at + 1, colon - at - 1), System.Globalization.CultureInfo.InvariantCulture);
+                        if (e.Substring(0, at) != state || time < from || time >= from + deltaTime)
+                        {
+                            continue;
+                        }
+                        SendAnimationEvent(go, e.Substring(colon + 1));
+                        if (a.m_TimedFrame != Time.frameCount || a.GetCurrentAnimatorStateInfo(0).stateName != state)
+                        {
+                            break;
+                        }
+                    }
+                }
+            }
+        }
+
+        /// <summary>Sends "Function" or "Function(arg)" to the enabled scripts of go that declare it.</summary>
+        private static void SendAnimationEvent(GameObject go, string call)
+        {
+            int paren = call.IndexOf('(');
+            string name = paren < 0 ? call : call.Substring(0, paren);
+            string arg = paren < 0 ? null : call.Substring(paren + 1, call.Length - paren - 2);
+            foreach (Component c in go.m_Components.ToArray())
+            {
+                MonoBehaviour mb = c as MonoBehaviour;
+                if ((object)mb == null || mb.m_Destroyed || !mb.m_Enabled)
+                {
+                    continue;
+                }
+                MethodInfo m = arg == null ? null : FindMethod(mb.GetType(), name, 1);
+                if (m == null)
+                {
+                    SendMessage(mb, name);
+                    continue;
+                }
+                Type t = m.GetParameters()[0].ParameterType;
+                SendMessage(mb, name, t.IsEnum ? Enum.Parse(t, arg) : t == typeof(string) ? arg : System.Convert.ChangeType(arg, t, System.Globalization.CultureInfo.InvariantCulture));
+            }
+        }
+
         // ---- messages ----
 
         private static MethodInfo FindMethod(Type type, string name, int argc)
@@ -405,6 +473,12 @@ namespace UnityEngine
                     {
                         SendDisable(mb);
                         StopRoutines(mb, r => true);
+                    }
+                    // A disabled animator drops its state and triggers, as Unity's does.
+                    if (c is Animator animator)
+                    {
+                        animator.m_States.Clear();
+                        animator.m_Triggers.Clear();
                     }
                 }
             }
@@ -789,7 +863,7 @@ namespace UnityEngine
                 {
                     f.SetValue(o, Activator.CreateInstance(t));
                 }
-                else if (t.IsClass && !t.IsAbstract && t.IsSerializable && t.GetConstructor(Type.EmptyTypes) != null)
+                else if (t.IsClass && !t.IsAbstract && t.IsDefined(typeof(SerializableAttribute), false) && t.GetConstructor(Type.EmptyTypes) != null)
                 {
                     object v = Activator.CreateInstance(t);
                     InitSerialized(v, depth + 1);

@@ -54,6 +54,9 @@ public static partial class MSDK
     /// </summary>
     public static bool purchasesPaid { get; set; }
 
+    /// <summary>Server keys a test sets; they answer before the keys file's values.</summary>
+    public static readonly Dictionary<string, string> houstonKeyOverrides = new Dictionary<string, string>();
+
     static string dataFolder { get { return Path.Combine(AppContext.BaseDirectory, "MSDK"); } }
 
     static string cloudFolder { get { return Path.Combine(Application.persistentDataPath, "MSDKCloud"); } }
@@ -103,7 +106,10 @@ public static partial class MSDK
             }
         }
         string value;
-        s_HoustonKeys.TryGetValue(key, out value);
+        if (!houstonKeyOverrides.TryGetValue(key, out value))
+        {
+            s_HoustonKeys.TryGetValue(key, out value);
+        }
         return value;
     }
 

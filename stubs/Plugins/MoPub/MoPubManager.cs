@@ -35,6 +35,18 @@ public class MoPubManager : MonoBehaviour
 
     static MoPubManager s_Runner;
 
+    /// <summary>Drops the listeners of an earlier run in this process, as a fresh app start has none (the host calls it on start).</summary>
+    public static void ResetEvents()
+    {
+        foreach (System.Reflection.FieldInfo f in typeof(MoPubManager).GetFields(System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic))
+        {
+            if (typeof(Delegate).IsAssignableFrom(f.FieldType))
+            {
+                f.SetValue(null, null);
+            }
+        }
+    }
+
     /// <summary>Ad units whose ad is loaded, for interstitials and rewarded videos apart.</summary>
     readonly HashSet<string> m_LoadedInterstitials = new HashSet<string>();
     readonly HashSet<string> m_LoadedRewarded = new HashSet<string>();

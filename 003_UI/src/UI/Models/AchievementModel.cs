@@ -23,8 +23,8 @@ namespace UI.Models
         private ViewUpdateEvents m_UpdateEvents;
 
         /// <summary>
-        /// Keys are the same for every instance, so all achievements share one stored progress and
-        /// level value.
+        /// Keys are the same for every instance; each achievement keeps them in its own save slot
+        /// (achievement_key_&lt;id&gt;), so progress and level stay apart.
         /// </summary>
         private string m_ProgressKey = "achievement_progress_key";
         private string m_LevelKey = "achievement_level_key";
