@@ -13,7 +13,7 @@ namespace Game.Tests {
             Engine.Reset();
         }
 
-        public void Dispose() {
+        public virtual void Dispose() {
             Engine.Reset();
             if (Directory.Exists(m_Dir)) {
                 Directory.Delete(m_Dir, true);

@@ -12,22 +12,7 @@ using Xunit;
 
 namespace Game.Tests {
     /// <summary>Saving, cloud save and the store, through the online facade on the MSDK stand-in.</summary>
-    public class OnlineTests : IDisposable {
-        private readonly string m_Dir;
-
-        public OnlineTests() {
-            m_Dir = Path.Combine(Path.GetTempPath(), "online-tests-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", m_Dir);
-            Engine.Reset();
-        }
-
-        public void Dispose() {
-            Engine.Reset();
-            if (Directory.Exists(m_Dir)) {
-                Directory.Delete(m_Dir, true);
-            }
-        }
-
+    public class OnlineTests : GameRun {
         private static void StepUntil(Func<bool> condition) {
             for (int i = 0; i < 300 && !condition(); ++i) {
                 Engine.Step(1f / 30f);
@@ -47,10 +32,6 @@ namespace Game.Tests {
         private static IOnlineController Restart() {
             Engine.Reset();
             return Start();
-        }
-
-        private string Private(string key) {
-            return Path.Combine(m_Dir, "GameSave", "Private", key);
         }
 
         [Fact]
@@ -79,16 +60,6 @@ namespace Game.Tests {
             Assert.Equal(when, back.GetValue("saved", DateTime.MinValue));
             Assert.Equal(DateTimeKind.Utc, back.GetValue("saved", DateTime.MinValue).Kind);
             Assert.Equal(7, back.GetPeristentDataValue("stage").GetValue("index", 0));
-        }
-
-        /// <summary>The host's start, past the privacy and permission popups, into the Main scene.</summary>
-        private static Host.Session PlayToMain() {
-            Host.Session game = Host.Session.Start();
-            game.Execute("click LoadingCanvas/PrivacyPolicyPopupView/continueButton");
-            game.Execute("wait 1");
-            game.Execute("click LoadingCanvas/AndroidPermissionGranter/initialPermissionView/okButton");
-            game.Execute("wait 3");
-            return game;
         }
 
         [Fact]

@@ -12,21 +12,18 @@ using Xunit;
 
 namespace Game.Tests {
     /// <summary>The REST back end (RestAPIController and 002_BelroLix's services) through the facade, against the game-server stand-in.</summary>
-    public class RestTests : IDisposable {
-        private readonly string m_Dir;
+    public class RestTests : GameRun {
         private readonly LocalGameServer m_Server;
 
         public RestTests() {
-            m_Dir = Path.Combine(Path.GetTempPath(), "rest-tests-" + Guid.NewGuid().ToString("N"));
-            Environment.SetEnvironmentVariable("GAME_DATA_DIR", m_Dir);
             m_Server = new LocalGameServer(Path.Combine(m_Dir, "server-state.json"));
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", m_Server.url);
         }
 
-        public void Dispose() {
-            Engine.Reset();
+        public override void Dispose() {
             m_Server.Dispose();
             Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+            base.Dispose();
         }
 
         /// <summary>A new start on the REST setting: Init, then frames until its callback fires.</summary>
