@@ -10,17 +10,6 @@ namespace Game.Tests {
         private const string k_Menu = "click uiRoot/MenuButtonsView/m_MenuButtons";
         private const string k_Item = "uiRoot/SidekickMenuView/sidekickContainer/sidekickItemPrefab(Clone)";
 
-        private static DataContainer Container { get { return Object.FindObjectOfType<DataContainer>(); } }
-
-        /// <summary>Taps the playfield a few times a second, as a player does, until done holds.</summary>
-        private static void TapUntil(Host.Session game, Func<bool> done) {
-            for (int i = 0; i < 2000 && !done(); i++) {
-                game.Execute("tap");
-                game.Execute("wait 0.1");
-            }
-            Assert.True(done());
-        }
-
         private static void Earn(Host.Session game, double gold) {
             TapUntil(game, () => Container.currencyModel.softCurrency >= gold);
         }

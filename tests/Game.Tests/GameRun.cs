@@ -1,6 +1,8 @@
 using System;
 using System.IO;
+using Data;
 using UnityEngine;
+using Xunit;
 
 namespace Game.Tests {
     /// <summary>A player's run of the game through the host, in a fresh save folder.</summary>
@@ -23,6 +25,28 @@ namespace Game.Tests {
         /// <summary>The save file of one key, as the game writes it.</summary>
         protected string Private(string key) {
             return Path.Combine(m_Dir, "GameSave", "Private", key);
+        }
+
+        protected static DataContainer Container { get { return UnityEngine.Object.FindObjectOfType<DataContainer>(); } }
+
+        protected static double Stat(StatTrackingData.EStatType type) {
+            return Container.statTrackingModel[type];
+        }
+
+        /// <summary>Writes a save file before the start, as an earlier session would have left it.</summary>
+        protected void Seed(string key, string data) {
+            Directory.CreateDirectory(Path.Combine(m_Dir, "GameSave", "Public"));
+            Directory.CreateDirectory(Path.GetDirectoryName(Private(key)));
+            File.WriteAllText(Private(key), "{\"m_Data\":{" + data + "},\"m_DataObjects\":{}}");
+        }
+
+        /// <summary>Taps the playfield a few times a second, as a player does, until done holds.</summary>
+        protected static void TapUntil(Host.Session game, Func<bool> done) {
+            for (int i = 0; i < 2000 && !done(); i++) {
+                game.Execute("tap");
+                game.Execute("wait 0.1");
+            }
+            Assert.True(done());
         }
 
         /// <summary>The host's start, past the privacy and permission popups, into the Main scene.</summary>

@@ -11,19 +11,6 @@ namespace Game.Tests {
         private const string k_Rewind = "click uiRoot/MenuButtonsView/m_MenuButtons2/menuButton";
         private const string k_Perk = "uiRoot/purchasePopup/upgradeContainer/PurchasePerkItemView(Clone)";
 
-        private static DataContainer Container { get { return Object.FindObjectOfType<DataContainer>(); } }
-
-        private static double Stat(StatTrackingData.EStatType type) {
-            return Container.statTrackingModel[type];
-        }
-
-        /// <summary>Writes a save file before the start, as an earlier session would have left it.</summary>
-        private void Seed(string key, string data) {
-            Directory.CreateDirectory(Path.Combine(m_Dir, "GameSave", "Public"));
-            Directory.CreateDirectory(Path.GetDirectoryName(Private(key)));
-            File.WriteAllText(Private(key), "{\"m_Data\":{" + data + "},\"m_DataObjects\":{}}");
-        }
-
         private static string Ago(TimeSpan span) {
             return (DateTime.UtcNow - span).ToString("o");
         }
@@ -34,15 +21,6 @@ namespace Game.Tests {
             game.Execute("click uiRoot/PrestigeMenuView/prestigeBtn");
             game.Execute("call uiRoot/confirmPopup ConfirmedPressed");
             game.Execute("wait 1");
-        }
-
-        /// <summary>Taps the playfield until done holds.</summary>
-        private static void TapUntil(Host.Session game, Func<bool> done) {
-            for (int i = 0; i < 300 && !done(); i++) {
-                game.Execute("tap");
-                game.Execute("wait 0.2");
-            }
-            Assert.True(done());
         }
 
         private static bool Active(string path) {

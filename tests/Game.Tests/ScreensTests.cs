@@ -11,13 +11,6 @@ namespace Game.Tests {
         private const string k_Ach = "uiRoot/AchievementScreenView/m_ScrollContentParent/AchievementScreenItemView(Clone)";
         private const string k_Stat = "uiRoot/StatsScreenView/m_ScollContentParentTransform/StatScreenItemView(Clone)";
 
-        /// <summary>Writes one save slot before the game starts, as an earlier session left it.</summary>
-        private void Seed(string key, string values) {
-            Directory.CreateDirectory(Path.Combine(m_Dir, "GameSave", "Public"));
-            Directory.CreateDirectory(Path.GetDirectoryName(Private(key)));
-            File.WriteAllText(Private(key), "{\"m_Data\":{" + values + "},\"m_DataObjects\":{}}");
-        }
-
         private static void Taps(Host.Session game, int n) {
             for (int i = 0; i < n; i++) {
                 game.Execute("tap");
@@ -118,7 +111,7 @@ namespace Game.Tests {
             Taps(game, 3);
             game.Execute("call uiRoot/StatsScreenView OpenPopup");
             string screen = game.Execute("show uiRoot/StatsScreenView");
-            Assert.Equal(Object.FindObjectOfType<DataContainer>().statTrackingData.Count, screen.Split('\n').Count(l => l.Contains("/m_Label: ")));
+            Assert.Equal(Container.statTrackingData.Count, screen.Split('\n').Count(l => l.Contains("/m_Label: ")));
             Assert.Contains(k_Stat + "/m_Label: Total taps\n" + k_Stat + "/m_Field: 3\n", screen.Replace("\r", ""));
             Assert.Matches("Time played\n[^\n]*m_Field: 00:00:0[4-6]\n", screen.Replace("\r", ""));
 
@@ -164,7 +157,7 @@ namespace Game.Tests {
             Assert.Contains("goldText: 1.23K", screen);
             Assert.Contains("currentStageText: 3", screen);
             Assert.Contains("battleProgressionText: 2/5", screen);
-            Assert.Equal(7, Object.FindObjectOfType<DataContainer>().currencyModel.hardCurrency);
+            Assert.Equal(7, Container.currencyModel.hardCurrency);
         }
 
         // J30
@@ -197,7 +190,7 @@ namespace Game.Tests {
             Assert.Contains(k_Ach + "#2/m_DescriptionText: Tap 1000 times", screen);
             Assert.Contains(k_Ach + "#2/m_RewardAmount: 10", screen);
             Assert.Contains(k_Ach + "#2/buttonText: REWARD", screen);
-            Assert.Equal(5, Object.FindObjectOfType<DataContainer>().currencyModel.hardCurrency);
+            Assert.Equal(5, Container.currencyModel.hardCurrency);
         }
 
         [Fact]
@@ -228,7 +221,7 @@ namespace Game.Tests {
             Assert.Contains(k_Ach + "#2/m_ProgressText: 10.00K / 10.00K", screen);
             Assert.Contains(k_Ach + "#2/m_RewardAmount: 0", screen);
             Assert.False(Host.Session.Find(k_Ach + "#2/m_CollectRewardButton").activeSelf);
-            Assert.Equal(5 + 10 + 25, Object.FindObjectOfType<DataContainer>().currencyModel.hardCurrency);
+            Assert.Equal(5 + 10 + 25, Container.currencyModel.hardCurrency);
         }
     }
 }

@@ -14,18 +14,12 @@ namespace Game.Tests {
         private const string k_SlotUnlock = "click " + k_Shop + "PrimaryShopItemView(Clone)/purchaseButton";
         private const string k_Outfits = "uiRoot/HeroInfoView/scrollContentTransform/itemViewPrefab(Clone)";
 
-        private static DataContainer Container { get { return Object.FindObjectOfType<DataContainer>(); } }
-
         private static int Events(string name) {
             return MSDK.sentEvents.Count(e => e.name == name);
         }
 
         private static bool Interactable(string path) {
             return Host.Session.Find(path).GetComponent<UnityEngine.UI.Button>().interactable;
-        }
-
-        private static double Stat(StatTrackingData.EStatType type) {
-            return Container.statTrackingModel[type];
         }
 
         /// <summary>Opens the shop and buys the 100 platinum pack with a paid answer from the store.</summary>
