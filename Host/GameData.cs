@@ -17,8 +17,8 @@ namespace Host
     /// "$type"), a TextAsset ("text") or a prefab (an inactive-parented GameObject template built from
     /// "components" and per-component field objects). Fields are set by reflection from JSON: numbers,
     /// strings, bools, enums by name, [Serializable] classes and structs as objects, lists/arrays,
-    /// Vector/Color/Quaternion/Rect by their x/y/z/w or r/g/b/a, AnimationCurve {"keys":[...]},
-    /// DateTime as ISO strings; "@Name" is a reference to another asset, "blank:Name" a blank art
+    /// Vector/Color/Quaternion/Rect by their x/y/z/w or r/g/b/a, AnimationCurve {"keys":[...]};
+    /// "@Name" is a reference to another asset, "blank:Name" a blank art
     /// placeholder, "/root/child" a GameObject (or one of its components) of the scene. A JSON object
     /// given for a component field creates a child GameObject named after the field holding that
     /// component (arrays: one child per element, named field0, field1, ...).
@@ -34,7 +34,6 @@ namespace Host
 
         public JObject scene { get { return m_Scene; } }
         public GameObject prefabRoot { get { return m_PrefabRoot; } }
-        public IEnumerable<Object> assets { get { return m_Assets.Values; } }
 
         /// <summary>The scene builder, for "/path" references and the filler of created components.</summary>
         public SceneBuilder builder;
@@ -45,11 +44,6 @@ namespace Host
             m_PrefabRoot = new GameObject("Prefabs");
             m_PrefabRoot.SetActive(false);
             Object.DontDestroyOnLoad(m_PrefabRoot);
-            if (!File.Exists(path))
-            {
-                Console.Error.WriteLine("Game data not found: " + path);
-                return;
-            }
             JObject root = JObject.Parse(File.ReadAllText(path));
             m_Scene = root["scene"] as JObject ?? new JObject();
             JObject assets = root["assets"] as JObject ?? new JObject();
@@ -105,7 +99,7 @@ namespace Host
             {
                 if (asset is ScriptableObject)
                 {
-                    SceneBuilder.FillFields(asset, null, 0, builder);
+                    builder.FillFields(asset, null);
                     Message(asset, "Awake");
                     Message(asset, "OnEnable");
                 }
@@ -145,7 +139,7 @@ namespace Host
                 Console.Error.WriteLine("Unknown component type " + typeName + " on " + go.name);
                 return null;
             }
-            return go.GetComponent(t) ?? SceneBuilder.Add(go, t);
+            return SceneBuilder.Add(go, t);
         }
 
         public Object Asset(string name)
@@ -206,15 +200,6 @@ namespace Host
         /// <summary>The value of token as type; current is the field's present value (populated in place for objects).</summary>
         public object Convert(JToken tok, Type type, string name, GameObject owner, object current)
         {
-            if (tok == null || tok.Type == JTokenType.Null)
-            {
-                return type.IsValueType ? Activator.CreateInstance(type) : null;
-            }
-            Type nullable = Nullable.GetUnderlyingType(type);
-            if (nullable != null)
-            {
-                type = nullable;
-            }
             if (tok.Type == JTokenType.String)
             {
                 string s = (string)tok;
@@ -239,14 +224,6 @@ namespace Host
                 {
                     return Enum.Parse(type, s, true);
                 }
-                if (type == typeof(DateTime))
-                {
-                    return DateTime.Parse(s, null, System.Globalization.DateTimeStyles.RoundtripKind);
-                }
-            }
-            if (type.IsEnum)
-            {
-                return Enum.ToObject(type, (long)tok);
             }
             if (type == typeof(string) || type.IsPrimitive || type == typeof(decimal))
             {
@@ -275,11 +252,7 @@ namespace Host
                 }
                 return list;
             }
-            JObject obj = tok as JObject;
-            if (obj == null)
-            {
-                return tok.ToObject(type);
-            }
+            JObject obj = (JObject)tok;
             if (typeof(Component).IsAssignableFrom(type) || type == typeof(GameObject))
             {
                 bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
@@ -289,17 +262,9 @@ namespace Host
                     ApplyComponents(child, obj);
                     return child;
                 }
-                Type ct = obj["$type"] != null ? FindType((string)obj["$type"]) : type;
-                Component comp = child.GetComponent(ct) ?? SceneBuilder.Add(child, ct);
+                Component comp = SceneBuilder.Add(child, type);
                 Populate(comp, obj, child);
                 return comp;
-            }
-            if (typeof(ScriptableObject).IsAssignableFrom(type))
-            {
-                Type st = obj["$type"] != null ? FindType((string)obj["$type"]) : type;
-                Object so = (Object)Activator.CreateInstance(st, true);
-                Populate(so, obj, null);
-                return so;
             }
             object target = current ?? NewInstance(type);
             Populate(target, obj, owner);
@@ -308,30 +273,18 @@ namespace Host
 
         private static object Cast(Object o, Type type)
         {
-            if (o == null)
-            {
-                return null;
-            }
             GameObject go = o as GameObject;
             if (go != null && typeof(Component).IsAssignableFrom(type))
             {
                 return go.GetComponent(type);
             }
-            if (o is Component && type == typeof(GameObject))
-            {
-                return ((Component)o).gameObject;
-            }
             return type.IsInstanceOfType(o) ? o : null;
         }
 
-        /// <summary>A curve through the keys; tangents as given, else the slope between the neighbouring keys.</summary>
+        /// <summary>A curve through the keys; each key's tangents are the slope between its neighbouring keys.</summary>
         private static AnimationCurve Curve(JArray keys)
         {
             AnimationCurve curve = new AnimationCurve();
-            if (keys == null)
-            {
-                return curve;
-            }
             FieldInfo listField = typeof(AnimationCurve).GetField("m_Keys", BindingFlags.Instance | BindingFlags.NonPublic);
             IList list = (IList)listField.GetValue(curve);
             Type keyType = typeof(AnimationCurve).GetNestedType("Key", BindingFlags.NonPublic);
@@ -341,9 +294,7 @@ namespace Host
             {
                 int a = Math.Max(i - 1, 0), b = Math.Min(i + 1, t.Length - 1);
                 float slope = t[b] != t[a] ? (v[b] - v[a]) / (t[b] - t[a]) : 0f;
-                float inT = keys[i]["inTangent"] != null ? (float)keys[i]["inTangent"] : slope;
-                float outT = keys[i]["outTangent"] != null ? (float)keys[i]["outTangent"] : slope;
-                list.Add(Activator.CreateInstance(keyType, t[i], v[i], inT, outT));
+                list.Add(Activator.CreateInstance(keyType, t[i], v[i], slope, slope));
             }
             return curve;
         }
@@ -383,7 +334,7 @@ namespace Host
                 return found;
             }
             Assembly[] assemblies = { typeof(DataContainer).Assembly, typeof(Object).Assembly };
-            Type[] all = assemblies.SelectMany(a => { try { return a.GetTypes(); } catch (ReflectionTypeLoadException e) { return e.Types.Where(x => x != null).ToArray(); } }).ToArray();
+            Type[] all = assemblies.SelectMany(a => a.GetTypes()).ToArray();
             found = all.FirstOrDefault(t => t.FullName == name || t.FullName.Replace('+', '.') == name);
             if (found == null)
             {
@@ -391,10 +342,6 @@ namespace Host
                 if (named.Length == 0)
                 {
                     named = all.Where(t => t.Name == name).ToArray();
-                }
-                if (named.Length > 1)
-                {
-                    Console.Error.WriteLine("Type name " + name + " is ambiguous; using " + named[0].FullName);
                 }
                 found = named.FirstOrDefault();
             }

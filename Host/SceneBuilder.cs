@@ -23,11 +23,10 @@ namespace Host
     /// lists of components get one child (or every placed one); art gets a blank placeholder named
     /// after the field; a data asset field gets the only asset of its type; strings, lists, events and
     /// [Serializable] objects are never null (serializable objects holding components get a child
-    /// named after the field). Children are created to a small depth. Popups start inactive.
+    /// named after the field). Popups start inactive.
     /// </summary>
     public sealed class SceneBuilder
     {
-        private const int k_MaxDepth = 4;
         private const BindingFlags k_Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
         private static readonly Dictionary<Type, FieldInfo[]> s_Serialized = new Dictionary<Type, FieldInfo[]>();
 
@@ -68,7 +67,6 @@ namespace Host
 
         private readonly GameData m_Data;
         private readonly List<Component> m_Placed = new List<Component>();
-        private readonly Dictionary<GameObject, int> m_Depth = new Dictionary<GameObject, int>();
         private readonly HashSet<Component> m_Filled = new HashSet<Component>();
         private readonly HashSet<GameObject> m_KeepActive = new HashSet<GameObject>();
         private GameObject m_UiRoot;
@@ -76,12 +74,6 @@ namespace Host
         public SceneBuilder(GameData data)
         {
             m_Data = data;
-        }
-
-        /// <summary>Remembers that a layout or the data set this object's active state itself.</summary>
-        public void KeepActiveState(GameObject go)
-        {
-            m_KeepActive.Add(go);
         }
 
         // ---- the scenes ----
@@ -229,7 +221,7 @@ namespace Host
                 m_Data.ApplyComponents(Path(e.Name), (JObject)e.Value);
                 if (e.Value["GameObject"] != null && e.Value["GameObject"]["active"] != null)
                 {
-                    KeepActiveState(Path(e.Name));
+                    m_KeepActive.Add(Path(e.Name));
                 }
             }
             FillAll();
@@ -253,7 +245,7 @@ namespace Host
         }
 
         /// <summary>Fills every component of the live scene and the prefab templates until nothing new is created; new popups start inactive.</summary>
-        public void FillAll()
+        private void FillAll()
         {
             while (true)
             {
@@ -275,19 +267,13 @@ namespace Host
                 foreach (Component c in todo)
                 {
                     GameObject go = c.gameObject;
-                    FillFields(c, () => go, DepthOf(go), this);
+                    FillFields(c, () => go);
                     if (c is UI.Views.PopupBaseView && !m_KeepActive.Contains(go) && go.transform.parent != null)
                     {
                         go.SetActive(false);
                     }
                 }
             }
-        }
-
-        private int DepthOf(GameObject go)
-        {
-            int d;
-            return go != null && m_Depth.TryGetValue(go, out d) ? d : 0;
         }
 
         // ---- the filler ----
@@ -320,12 +306,12 @@ namespace Host
         }
 
         /// <summary>Completes target's unset serialized fields; owner gives the GameObject new children go under (null: none are made).</summary>
-        public static void FillFields(object target, Func<GameObject> owner, int depth, SceneBuilder b)
+        public void FillFields(object target, Func<GameObject> owner)
         {
             foreach (FieldInfo f in Serialized(target.GetType()))
             {
                 object v = f.GetValue(target);
-                object n = b.FillValue(v, f.FieldType, f.Name, owner, depth);
+                object n = FillValue(v, f.FieldType, f.Name, owner);
                 if (!ReferenceEquals(v, n) || f.FieldType.IsValueType)
                 {
                     f.SetValue(target, n);
@@ -333,7 +319,7 @@ namespace Host
             }
         }
 
-        private object FillValue(object v, Type t, string name, Func<GameObject> owner, int depth)
+        private object FillValue(object v, Type t, string name, Func<GameObject> owner)
         {
             if (t == typeof(string))
             {
@@ -345,7 +331,7 @@ namespace Host
             }
             if (typeof(Object).IsAssignableFrom(t))
             {
-                return (Object)v != null ? v : ObjectFor(t, name, owner, depth);
+                return (Object)v != null ? v : ObjectFor(t, name, owner);
             }
             Type e = t.IsArray ? t.GetElementType() : t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) ? t.GetGenericArguments()[0] : null;
             if (e != null)
@@ -365,7 +351,7 @@ namespace Host
                     }
                     else
                     {
-                        object one = ObjectFor(e, name + "0", owner, depth);
+                        object one = ObjectFor(e, name + "0", owner);
                         if (one != null)
                         {
                             items.Add(one);
@@ -378,11 +364,11 @@ namespace Host
                     {
                         if (typeof(Object).IsAssignableFrom(e) && scene)
                         {
-                            items[i] = (Object)items[i] != null ? items[i] : ObjectFor(e, name + i, owner, depth);
+                            items[i] = (Object)items[i] != null ? items[i] : ObjectFor(e, name + i, owner);
                         }
                         else if (!typeof(Object).IsAssignableFrom(e))
                         {
-                            items[i] = FillValue(items[i], e, name + i, owner, depth);
+                            items[i] = FillValue(items[i], e, name + i, owner);
                         }
                     }
                 }
@@ -398,19 +384,19 @@ namespace Host
                 object obj = v ?? GameData.NewInstance(t);
                 GameObject made = null;
                 Func<GameObject> sub = owner == null ? (Func<GameObject>)null : () => made ?? (made = Child(owner(), name));
-                FillFields(obj, sub, depth + 1, this);
+                FillFields(obj, sub);
                 return obj;
             }
             return v;
         }
 
-        private object ObjectFor(Type t, string name, Func<GameObject> owner, int depth)
+        private object ObjectFor(Type t, string name, Func<GameObject> owner)
         {
             bool prefab = name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0;
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
                 t = Concrete(t);
-                if (t == null || owner == null)
+                if (owner == null)
                 {
                     return null;
                 }
@@ -430,17 +416,12 @@ namespace Host
                         }
                     }
                 }
-                if (depth >= k_MaxDepth)
-                {
-                    return null;
-                }
                 GameObject parent = prefab ? m_Data.prefabRoot : owner();
                 if (typeof(UI.Views.PopupBaseView).IsAssignableFrom(t) && m_UiRoot != null && Under(parent.transform, m_UiRoot.transform))
                 {
                     parent = m_UiRoot;
                 }
                 GameObject go = Child(parent, prefab && t != typeof(GameObject) ? t.Name : name);
-                m_Depth[go] = depth + 1;
                 if (t == typeof(GameObject))
                 {
                     return go;
@@ -449,7 +430,7 @@ namespace Host
                 {
                     return t == typeof(RectTransform) ? go.AddComponent<RectTransform>() : go.transform;
                 }
-                return go.GetComponent(t) ?? Add(go, t);
+                return Add(go, t);
             }
             return IsArt(t) ? Blank(t, name) : typeof(ScriptableObject).IsAssignableFrom(t) ? m_Data.OnlyAssetOf(t) : null;
         }
@@ -461,24 +442,10 @@ namespace Host
                 && (!typeof(ScriptableObject).IsAssignableFrom(t) || (t.Namespace ?? "").StartsWith("SVGImporter"));
         }
 
-        /// <summary>The type itself, or for an abstract one the scene's usual concrete kind (a Graphic is an Image, a Renderer a SpriteRenderer).</summary>
+        /// <summary>The type itself, or for an abstract Graphic the scene's usual concrete kind, an Image.</summary>
         private static Type Concrete(Type t)
         {
-            if (!t.IsAbstract)
-            {
-                return t;
-            }
-            Type pick = typeof(UnityEngine.UI.Image);
-            if (t.IsAssignableFrom(pick))
-            {
-                return pick;
-            }
-            pick = typeof(SpriteRenderer);
-            if (t.IsAssignableFrom(pick))
-            {
-                return pick;
-            }
-            return t.Assembly.GetTypes().FirstOrDefault(x => !x.IsAbstract && t.IsAssignableFrom(x));
+            return t.IsAbstract && t.IsAssignableFrom(typeof(UnityEngine.UI.Image)) ? typeof(UnityEngine.UI.Image) : t;
         }
 
         private static bool Under(Transform t, Transform ancestor)
@@ -528,15 +495,11 @@ namespace Host
             return go;
         }
 
-        /// <summary>Adds a component with the ones it expects beside it.</summary>
+        /// <summary>The object's component of type t, else a new one added with the ones it expects beside it.</summary>
         public static Component Add(GameObject go, Type t)
         {
-            if (t.IsAbstract)
-            {
-                return null;
-            }
             Component c = go.GetComponent(t);
-            if (c != null && c.GetType() == t)
+            if (c != null)
             {
                 return c;
             }
@@ -546,11 +509,7 @@ namespace Host
             {
                 foreach (string name in companions)
                 {
-                    Type ct = GameData.FindType(name);
-                    if (ct != null && go.GetComponent(ct) == null)
-                    {
-                        Add(go, ct);
-                    }
+                    Add(go, GameData.FindType(name));
                 }
             }
             return c;
@@ -559,10 +518,6 @@ namespace Host
         /// <summary>A blank art placeholder (sprite, clip, material, SVG asset…) named name.</summary>
         public static Object Blank(Type t, string name)
         {
-            if (t.IsAbstract)
-            {
-                return null;
-            }
             Object o;
             if (typeof(ScriptableObject).IsAssignableFrom(t))
             {

@@ -3,10 +3,8 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using UnityEngine;
 using UnityEngine.UI;
-using Object = UnityEngine.Object;
 
 namespace Host
 {
@@ -193,14 +191,10 @@ namespace Host
                 {
                     continue;
                 }
-                object[] values = argc == 0 ? new object[0] : new[] { Arg(arg, m.GetParameters()[0].ParameterType) };
+                object[] values = argc == 0 ? new object[0] : new[] { System.Convert.ChangeType(arg, m.GetParameters()[0].ParameterType, CultureInfo.InvariantCulture) };
                 try
                 {
-                    object result = m.Invoke(c, values);
-                    if (m.ReturnType != typeof(void))
-                    {
-                        Console.WriteLine(result);
-                    }
+                    m.Invoke(c, values);
                 }
                 catch (TargetInvocationException e)
                 {
@@ -209,20 +203,6 @@ namespace Host
                 return;
             }
             Console.WriteLine("no public method " + method + " with " + argc + " argument(s) at " + go.name);
-        }
-
-        private static object Arg(string s, Type t)
-        {
-            if (t.IsEnum)
-            {
-                return Enum.Parse(t, s, true);
-            }
-            if (typeof(Object).IsAssignableFrom(t) || t == typeof(GameObject))
-            {
-                GameObject go = Require(s);
-                return t == typeof(GameObject) ? (object)go : go.GetComponent(t);
-            }
-            return System.Convert.ChangeType(s, t, CultureInfo.InvariantCulture);
         }
 
         /// <summary>Prints the active texts and slider values under go, with their paths.</summary>

@@ -15,8 +15,8 @@ namespace GameServer
     /// A plain HTTP server on a loopback port answering what RestAPIController and 002_BelroLix's
     /// services ask for: "/" the keys (GameServer/keys.json), "/environment" the profile and store
     /// addresses, "/profile?action=register|game_get|game_set" the profile and its save, "/store" the
-    /// catalogue (GameServer/store.json). Profiles and saves are kept in memory and, when a state file
-    /// is given, in that file. A request whose name is in <see cref="failing"/> is answered with 500.
+    /// catalogue (GameServer/store.json). Profiles and saves are kept in memory and in the state file.
+    /// A request whose name is in <see cref="failing"/> is answered with 500.
     /// </summary>
     public sealed class LocalGameServer : IDisposable
     {
@@ -37,21 +37,17 @@ namespace GameServer
         /// <summary>Names of requests ("keys", "environment", "register", "game_get", "game_set", "store") answered with a server error.</summary>
         public readonly HashSet<string> failing = new HashSet<string>();
 
-        public LocalGameServer(string stateFile = null, int port = 0)
+        public LocalGameServer(string stateFile)
         {
             m_StateFile = stateFile;
-            if (m_StateFile != null && File.Exists(m_StateFile))
+            if (File.Exists(m_StateFile))
             {
                 m_State = JsonSerializer.Deserialize<State>(File.ReadAllText(m_StateFile));
             }
-            if (port == 0)
-            {
-                TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            url = "http://127.0.0.1:" + port;
+            TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            url = "http://127.0.0.1:" + ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
             m_Listener.Prefixes.Add(url + "/");
             m_Listener.Start();
             Task.Run(Serve);
@@ -185,10 +181,7 @@ namespace GameServer
 
         private void Keep()
         {
-            if (m_StateFile != null)
-            {
-                File.WriteAllText(m_StateFile, JsonSerializer.Serialize(m_State));
-            }
+            File.WriteAllText(m_StateFile, JsonSerializer.Serialize(m_State));
         }
     }
 }

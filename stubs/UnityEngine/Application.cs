@@ -180,8 +180,6 @@ namespace UnityEngine
     {
         string m_Text;
 
-        public TextAsset() : this(string.Empty) { }
-
         internal TextAsset(string text) { m_Text = text; }
 
         public string text { get { return m_Text; } }
@@ -218,17 +216,13 @@ namespace UnityEngine
     }
 
     /// <summary>Web helpers; only URL escaping is used.</summary>
-    public class WWW : CustomYieldInstruction, IDisposable
+    public sealed class WWW
     {
-        public override bool keepWaiting { get { return false; } }
-
         /// <summary>Escapes a string for a URL or form body (UTF-8, spaces as '+', as Unity does).</summary>
         public static string EscapeURL(string s)
         {
             return System.Web.HttpUtility.UrlEncode(s);
         }
-
-        public void Dispose() { }
     }
 
     /// <summary>Host-facing hooks of the engine stand-in: input, opened URLs, reset.</summary>

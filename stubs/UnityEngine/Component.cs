@@ -14,8 +14,6 @@ namespace UnityEngine
 
         public Transform transform { get { return (object)m_GameObject != null ? m_GameObject.m_Transform : null; } }
 
-        public string tag { get { return m_GameObject.tag; } set { m_GameObject.tag = value; } }
-
         public bool CompareTag(string tag)
         {
             return m_GameObject.CompareTag(tag);
@@ -29,26 +27,6 @@ namespace UnityEngine
         public T GetComponent<T>()
         {
             return m_GameObject.GetComponent<T>();
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return m_GameObject.GetComponents<T>();
-        }
-
-        public T GetComponentInChildren<T>()
-        {
-            return m_GameObject.GetComponentInChildren<T>();
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            return m_GameObject.GetComponentInChildren<T>(includeInactive);
-        }
-
-        public T[] GetComponentsInChildren<T>()
-        {
-            return m_GameObject.GetComponentsInChildren<T>();
         }
 
         public T[] GetComponentsInChildren<T>(bool includeInactive)
@@ -122,23 +100,13 @@ namespace UnityEngine
 
         public Coroutine StartCoroutine(string methodName)
         {
-            return StartCoroutine(methodName, null);
-        }
-
-        public Coroutine StartCoroutine(string methodName, object value)
-        {
-            object r = Engine.CallByName(this, methodName, value == null ? new object[0] : new object[] { value });
+            object r = Engine.CallByName(this, methodName, new object[0]);
             return Engine.StartRoutine(this, r as IEnumerator, methodName);
         }
 
         public void StopCoroutine(IEnumerator routine)
         {
             Engine.StopRoutines(this, c => c.m_Routine == routine);
-        }
-
-        public void StopCoroutine(Coroutine routine)
-        {
-            Engine.StopRoutines(this, c => c == routine);
         }
 
         public void StopCoroutine(string methodName)
@@ -151,34 +119,9 @@ namespace UnityEngine
             Engine.StopRoutines(this, c => true);
         }
 
-        public void Invoke(string methodName, float time)
-        {
-            Engine.AddInvoke(this, methodName, time, -1f);
-        }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.AddInvoke(this, methodName, time, repeatRate);
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.CancelInvokes(this, null);
-        }
-
-        public void CancelInvoke(string methodName)
-        {
-            Engine.CancelInvokes(this, methodName);
-        }
-
-        public bool IsInvoking()
-        {
-            return Engine.HasInvoke(this, null);
-        }
-
-        public bool IsInvoking(string methodName)
-        {
-            return Engine.HasInvoke(this, methodName);
         }
     }
 }

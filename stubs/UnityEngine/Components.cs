@@ -121,14 +121,12 @@ namespace UnityEngine
     }
 
     /// <summary>
-    /// Animation state machine without a controller: Play sets a layer's current state, triggers and
-    /// bools are stored. A state's name also serves as its tag.
+    /// Animation state machine without a controller: Play or a trigger's transition sets a layer's
+    /// current state. A state's name also serves as its tag.
     /// </summary>
     public sealed class Animator : Behaviour
     {
         internal readonly Dictionary<int, string> m_States = new Dictionary<int, string>();
-        internal readonly HashSet<string> m_Triggers = new HashSet<string>();
-        internal readonly Dictionary<string, bool> m_Bools = new Dictionary<string, bool>();
 
         /// <summary>
         /// Stands in for the controller asset's transitions (set from the scene data): "Trigger>State"
@@ -174,19 +172,17 @@ namespace UnityEngine
 
         public void SetTrigger(string name)
         {
-            m_Triggers.Add(name);
             foreach (string t in transitions)
             {
                 int colon = t.IndexOf(':'), arrow = t.IndexOf('>');
                 if (t.Substring(colon + 1, arrow - colon - 1) == name)
                 {
                     m_States[colon < 0 ? 0 : int.Parse(t.Substring(0, colon))] = t.Substring(arrow + 1);
-                    m_Triggers.Remove(name);
                 }
             }
         }
-        public void ResetTrigger(string name) { m_Triggers.Remove(name); }
-        public void SetBool(string name, bool value) { m_Bools[name] = value; }
+        public void ResetTrigger(string name) { }
+        public void SetBool(string name, bool value) { }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
@@ -228,19 +224,15 @@ namespace UnityEngine
         public bool UnloadAudioData() { m_LoadState = AudioDataLoadState.Unloaded; return true; }
     }
 
-    /// <summary>The audio system's clock, following the engine's unscaled clock.</summary>
+    /// <summary>The audio system's clock, following the frame clock.</summary>
     public sealed class AudioSettings
     {
-        public static double dspTime { get { return Time.unscaledTime; } }
+        public static double dspTime { get { return Time.time; } }
     }
 
     /// <summary>Plays a clip; a state holder (no sound is made).</summary>
     public sealed class AudioSource : Behaviour
     {
-        internal bool m_Playing;
-        internal double m_ScheduledStart;
-        internal double m_ScheduledEnd = double.MaxValue;
-
         public AudioClip clip { get; set; }
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
@@ -257,10 +249,10 @@ namespace UnityEngine
             set { time = clip == null ? 0f : (float)value / clip.frequency; }
         }
 
-        public void Play() { m_Playing = true; m_ScheduledStart = AudioSettings.dspTime; m_ScheduledEnd = double.MaxValue; }
-        public void PlayScheduled(double time) { m_Playing = true; m_ScheduledStart = time; m_ScheduledEnd = double.MaxValue; }
-        public void SetScheduledEndTime(double time) { m_ScheduledEnd = time; }
-        public void Stop() { m_Playing = false; }
+        public void Play() { }
+        public void PlayScheduled(double time) { }
+        public void SetScheduledEndTime(double time) { }
+        public void Stop() { }
     }
 
     /// <summary>An orthographic camera at its transform's position, mapping screen pixels to world units.</summary>
@@ -336,12 +328,10 @@ namespace UnityEngine
     /// <summary>A 2D rigid body; a state holder (no simulation runs).</summary>
     public sealed class Rigidbody2D : Component
     {
-        internal bool m_Awake = true;
-
         public bool isKinematic { get; set; }
         public Vector2 velocity { get; set; }
 
-        public void WakeUp() { m_Awake = true; }
+        public void WakeUp() { }
     }
 
     /// <summary>2D physics queries.</summary>

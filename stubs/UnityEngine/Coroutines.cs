@@ -24,7 +24,7 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Suspends a coroutine for the given scaled game seconds.</summary>
+    /// <summary>Suspends a coroutine for the given game seconds.</summary>
     public sealed class WaitForSeconds : YieldInstruction
     {
         internal float m_Seconds;
@@ -38,26 +38,6 @@ namespace UnityEngine
     /// <summary>Suspends a coroutine until the end of the current frame.</summary>
     public sealed class WaitForEndOfFrame : YieldInstruction
     {
-        public WaitForEndOfFrame()
-        {
-        }
-    }
-
-    /// <summary>A yield instruction that waits while keepWaiting is true.</summary>
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-
-        public object Current { get { return null; } }
-
-        public bool MoveNext()
-        {
-            return keepWaiting;
-        }
-
-        public virtual void Reset()
-        {
-        }
     }
 
     /// <summary>An operation (e.g. a scene load) completed by the frame loop.</summary>
@@ -66,12 +46,7 @@ namespace UnityEngine
         internal bool m_IsDone;
         internal float m_Progress;
 
-        internal AsyncOperation()
-        {
-            allowSceneActivation = true;
-        }
-
-        internal AsyncOperation(bool done) : this()
+        internal AsyncOperation(bool done)
         {
             m_IsDone = done;
             m_Progress = done ? 1f : 0f;
@@ -80,7 +55,5 @@ namespace UnityEngine
         public bool isDone { get { return m_IsDone; } }
 
         public float progress { get { return m_Progress; } }
-
-        public bool allowSceneActivation { get; set; }
     }
 }

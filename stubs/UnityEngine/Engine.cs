@@ -21,13 +21,11 @@ namespace UnityEngine
             public string method;
             public float next;
             public float rate;
-            public bool cancelled;
         }
 
         private sealed class SceneLoad
         {
             public string name;
-            public bool additive;
             public AsyncOperation op;
             public int frame;
         }
@@ -48,7 +46,7 @@ namespace UnityEngine
 
         public static bool quitRequested { get { return s_QuitRequested; } }
 
-        public static void RequestQuit()
+        internal static void RequestQuit()
         {
             s_QuitRequested = true;
         }
@@ -61,19 +59,11 @@ namespace UnityEngine
         /// <summary>Loads a scene at once: the old scene's objects (not DontDestroyOnLoad) go, the builder runs, then Awake/OnEnable.</summary>
         public static void LoadScene(string name)
         {
-            LoadScene(name, false);
-        }
-
-        private static void LoadScene(string name, bool additive)
-        {
-            if (!additive)
+            foreach (GameObject root in RootObjects())
             {
-                foreach (GameObject root in RootObjects())
+                if (!root.m_DontDestroyOnLoad)
                 {
-                    if (!root.m_DontDestroyOnLoad)
-                    {
-                        DestroyNow(root);
-                    }
+                    DestroyNow(root);
                 }
             }
             Action build;
@@ -97,10 +87,10 @@ namespace UnityEngine
             }
         }
 
-        internal static AsyncOperation QueueSceneLoad(string name, bool additive)
+        internal static AsyncOperation QueueSceneLoad(string name)
         {
-            AsyncOperation op = new AsyncOperation();
-            s_Loads.Add(new SceneLoad { name = name, additive = additive, op = op, frame = Time.frameCount });
+            AsyncOperation op = new AsyncOperation(false);
+            s_Loads.Add(new SceneLoad { name = name, op = op, frame = Time.frameCount });
             return op;
         }
 
@@ -125,18 +115,14 @@ namespace UnityEngine
             RunAnimationEvents(deltaTime);
             foreach (InvokeEntry inv in s_Invokes.ToArray())
             {
-                if (inv.cancelled || inv.owner.m_Destroyed || Time.time < inv.next)
+                if (inv.owner.m_Destroyed || Time.time < inv.next)
                 {
                     continue;
                 }
-                if (inv.rate < 0f)
-                {
-                    inv.cancelled = true;
-                }
-                inv.next += Math.Max(inv.rate, 0f);
+                inv.next += inv.rate;
                 CallByName(inv.owner, inv.method, new object[0]);
             }
-            s_Invokes.RemoveAll(i => i.cancelled || i.owner.m_Destroyed);
+            s_Invokes.RemoveAll(i => i.owner.m_Destroyed);
             ResumeRoutines(false);
             SendToLive("LateUpdate");
             ResumeRoutines(true);
@@ -161,10 +147,10 @@ namespace UnityEngine
                         load.op.m_Progress = 0.9f;
                     }
                 }
-                else if (load.op.allowSceneActivation)
+                else
                 {
                     s_Loads.RemoveAt(0);
-                    LoadScene(load.name, load.additive);
+                    LoadScene(load.name);
                     load.op.m_Progress = 1f;
                     load.op.m_IsDone = true;
                 }
@@ -174,22 +160,22 @@ namespace UnityEngine
 
         public static void SendApplicationPause(bool paused)
         {
-            foreach (MonoBehaviour mb in s_Behaviours.ToArray())
-            {
-                if (mb.m_Awoken && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy)
-                {
-                    SendMessage(mb, "OnApplicationPause", paused);
-                }
-            }
+            SendToAwoken("OnApplicationPause", paused);
         }
 
         public static void SendApplicationQuit()
+        {
+            SendToAwoken("OnApplicationQuit");
+        }
+
+        /// <summary>Sends an application message to the awoken scripts of active objects, enabled or not.</summary>
+        private static void SendToAwoken(string message, params object[] args)
         {
             foreach (MonoBehaviour mb in s_Behaviours.ToArray())
             {
                 if (mb.m_Awoken && !mb.m_Destroyed && mb.m_GameObject.activeInHierarchy)
                 {
-                    SendMessage(mb, "OnApplicationQuit");
+                    SendMessage(mb, message, args);
                 }
             }
         }
@@ -212,7 +198,6 @@ namespace UnityEngine
             s_QuitRequested = false;
             Time.ResetClock();
             ResetMisc();
-            ResetUi();
         }
 
         /// <summary>The live scene roots, in creation order.</summary>
@@ -474,11 +459,10 @@ namespace UnityEngine
                         SendDisable(mb);
                         StopRoutines(mb, r => true);
                     }
-                    // A disabled animator drops its state and triggers, as Unity's does.
+                    // A disabled animator drops its state, as Unity's does.
                     if (c is Animator animator)
                     {
                         animator.m_States.Clear();
-                        animator.m_Triggers.Clear();
                     }
                 }
             }
@@ -579,7 +563,6 @@ namespace UnityEngine
             {
                 SendDisable(mb);
                 StopRoutines(mb, r => true);
-                CancelInvokes(mb, null);
                 if (mb.m_Awoken)
                 {
                     SendMessage(mb, "OnDestroy");
@@ -608,54 +591,28 @@ namespace UnityEngine
             return co;
         }
 
+        /// <summary>Runs the routine to its next yield: WaitForSeconds waits game time, WaitForEndOfFrame the frame's end, anything else a frame.</summary>
         private static void Resume(Coroutine co)
         {
-            while (true)
+            try
             {
-                try
+                if (!co.m_Routine.MoveNext())
                 {
-                    if (!co.m_Routine.MoveNext())
-                    {
-                        co.m_Done = true;
-                        foreach (Coroutine waiting in s_Coroutines.ToArray())
-                        {
-                            if (waiting.m_Wait == co && !waiting.m_Done)
-                            {
-                                Resume(waiting);
-                            }
-                        }
-                        return;
-                    }
-                }
-                catch (Exception e)
-                {
-                    Console.Error.WriteLine("Exception in coroutine of " + co.m_Owner.GetType().Name + ": " + e);
                     co.m_Done = true;
                     return;
                 }
-                object y = co.m_Routine.Current;
-                co.m_Wait = y;
-                co.m_WaitFrame = Time.frameCount;
-                if (y is WaitForSeconds)
-                {
-                    co.m_WaitUntil = Time.time + ((WaitForSeconds)y).m_Seconds;
-                }
-                else if (y is IEnumerator)
-                {
-                    Coroutine child = new Coroutine { m_Owner = co.m_Owner, m_Routine = (IEnumerator)y };
-                    s_Coroutines.Add(child);
-                    Resume(child);
-                    co.m_Wait = child;
-                }
-                else if (!(y is Coroutine || y is AsyncOperation || y is WaitForEndOfFrame))
-                {
-                    co.m_Wait = null;
-                }
-                Coroutine nested = co.m_Wait as Coroutine;
-                if ((object)nested == null || !nested.m_Done || co.m_Done)
-                {
-                    return;
-                }
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("Exception in coroutine of " + co.m_Owner.GetType().Name + ": " + e);
+                co.m_Done = true;
+                return;
+            }
+            co.m_Wait = co.m_Routine.Current;
+            co.m_WaitFrame = Time.frameCount;
+            if (co.m_Wait is WaitForSeconds)
+            {
+                co.m_WaitUntil = Time.time + ((WaitForSeconds)co.m_Wait).m_Seconds;
             }
         }
 
@@ -670,29 +627,17 @@ namespace UnityEngine
             {
                 return false;
             }
-            if (w == null)
-            {
-                return co.m_WaitFrame < Time.frameCount;
-            }
             if (w is WaitForSeconds)
             {
                 return Time.time >= co.m_WaitUntil;
             }
-            if (w is Coroutine)
-            {
-                return ((Coroutine)w).m_Done;
-            }
-            return ((AsyncOperation)w).isDone;
+            return co.m_WaitFrame < Time.frameCount;
         }
 
         private static void ResumeRoutines(bool endOfFrame)
         {
             foreach (Coroutine co in s_Coroutines.ToArray())
             {
-                if (co.m_Owner.m_Destroyed)
-                {
-                    co.m_Done = true;
-                }
                 if (!co.m_Done && IsReady(co, endOfFrame))
                 {
                     Resume(co);
@@ -715,22 +660,6 @@ namespace UnityEngine
         internal static void AddInvoke(MonoBehaviour owner, string method, float time, float rate)
         {
             s_Invokes.Add(new InvokeEntry { owner = owner, method = method, next = Time.time + time, rate = rate });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            foreach (InvokeEntry inv in s_Invokes)
-            {
-                if (inv.owner == (object)owner && (method == null || inv.method == method))
-                {
-                    inv.cancelled = true;
-                }
-            }
-        }
-
-        internal static bool HasInvoke(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Any(i => !i.cancelled && i.owner == (object)owner && (method == null || i.method == method));
         }
 
         // ---- instantiate ----
@@ -891,7 +820,7 @@ namespace UnityEngine
                     {
                         continue;
                     }
-                    if (engine || f.IsPublic || f.GetCustomAttributes(true).Any(a => a.GetType().Name == "SerializeField"))
+                    if (engine || f.IsPublic || f.IsDefined(typeof(SerializeField), false))
                     {
                         list.Add(f);
                     }
@@ -926,7 +855,7 @@ namespace UnityEngine
                 return map.TryGetValue(o, out mapped) ? mapped : o;
             }
             Type t = v.GetType();
-            if (depth > 7 || v is Delegate || IsUnityEvent(t))
+            if (depth > 7 || v is Delegate || v is Events.UnityEventBase)
             {
                 return s_Skip;
             }
@@ -959,18 +888,6 @@ namespace UnityEngine
             object copy = NewInstance(t);
             CopyFields(v, copy, map);
             return copy;
-        }
-
-        private static bool IsUnityEvent(Type t)
-        {
-            for (; t != null; t = t.BaseType)
-            {
-                if (t.Name == "UnityEventBase")
-                {
-                    return true;
-                }
-            }
-            return false;
         }
     }
 }

@@ -8,40 +8,36 @@ namespace UnityEngine
     public enum HideFlags
     {
         None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
         DontSaveInEditor = 4,
         NotEditable = 8,
         DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
+        DontSave = 52
     }
 
     /// <summary>Load state of an audio clip's data.</summary>
-    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2, Failed = 3 }
+    public enum AudioDataLoadState { Unloaded = 0, Loading = 1, Loaded = 2 }
 
     /// <summary>Text wrapping mode.</summary>
-    public enum HorizontalWrapMode { Wrap = 0, Overflow = 1 }
+    public enum HorizontalWrapMode { Wrap = 0 }
 
     /// <summary>Keyboard keys.</summary>
-    public enum KeyCode { None = 0, Return = 13, Escape = 27 }
+    public enum KeyCode { Return = 13, Escape = 27 }
 
     /// <summary>Network state.</summary>
-    public enum NetworkReachability { NotReachable = 0, ReachableViaCarrierDataNetwork = 1, ReachableViaLocalAreaNetwork = 2 }
+    public enum NetworkReachability { NotReachable = 0, ReachableViaLocalAreaNetwork = 2 }
 
     /// <summary>The platform the game runs on.</summary>
     public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     /// <summary>The device's language.</summary>
-    public enum SystemLanguage { English = 10, Unknown = 42 }
+    public enum SystemLanguage { English = 10 }
 
     /// <summary>Background loading thread priority.</summary>
-    public enum ThreadPriority { Low = 0, BelowNormal = 1, Normal = 2, High = 4 }
+    public enum ThreadPriority { BelowNormal = 1, Normal = 2 }
 
     /// <summary>Phase of a touch.</summary>
-    public enum TouchPhase { Began = 0, Moved = 1, Stationary = 2, Ended = 3, Canceled = 4 }
+    public enum TouchPhase { Began = 0, Ended = 3, Canceled = 4 }
 
     /// <summary>Kind of device.</summary>
-    public enum DeviceType { Unknown = 0, Handheld = 1, Console = 2, Desktop = 3 }
+    public enum DeviceType { Desktop = 3 }
 }

@@ -90,15 +90,10 @@ namespace UnityEngine
 
         public Component AddComponent(Type componentType)
         {
-            foreach (object a in componentType.GetCustomAttributes(true))
+            foreach (RequireComponent a in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                if (a.GetType().Name != "RequireComponent")
+                foreach (Type req in new[] { a.m_Type0, a.m_Type1, a.m_Type2 })
                 {
-                    continue;
-                }
-                foreach (System.Reflection.FieldInfo f in a.GetType().GetFields())
-                {
-                    Type req = f.GetValue(a) as Type;
                     if (req != null && !req.IsAbstract && req != componentType && GetComponent(req) == null)
                     {
                         AddComponent(req);
@@ -149,12 +144,7 @@ namespace UnityEngine
 
         public T GetComponentInChildren<T>()
         {
-            return GetComponentInChildren<T>(false);
-        }
-
-        public T GetComponentInChildren<T>(bool includeInactive)
-        {
-            T[] all = GetComponentsInChildren<T>(includeInactive);
+            T[] all = GetComponentsInChildren<T>(false);
             return all.Length > 0 ? all[0] : default(T);
         }
 

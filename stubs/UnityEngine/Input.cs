@@ -35,16 +35,10 @@ namespace UnityEngine
 
     public static partial class Engine
     {
-        /// <summary>Sets the touches that Input reports until the end of the next frame.</summary>
-        public static void SetTouches(params Touch[] touches)
-        {
-            Input.s_Touches = touches ?? new Touch[0];
-        }
-
         /// <summary>A touch that begins at position (screen pixels) and lasts the next frame.</summary>
         public static void Tap(Vector2 position)
         {
-            SetTouches(new Touch { position = position, phase = TouchPhase.Began });
+            Input.s_Touches = new[] { new Touch { position = position, phase = TouchPhase.Began } };
         }
 
         /// <summary>Reports key as pressed down during the next frame.</summary>

@@ -4,21 +4,15 @@ namespace UnityEngine.SceneManagement
     /// <summary>How a scene load treats the scene already loaded.</summary>
     public enum LoadSceneMode
     {
-        Single = 0,
-        Additive = 1
+        Single = 0
     }
 
-    /// <summary>Loads scenes over the next frames (see Engine.Step).</summary>
+    /// <summary>Loads scenes over the next frames (see Engine.Step); the old scene is replaced.</summary>
     public class SceneManager
     {
-        public static AsyncOperation LoadSceneAsync(string sceneName)
-        {
-            return LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        }
-
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode)
         {
-            return Engine.QueueSceneLoad(sceneName, mode == LoadSceneMode.Additive);
+            return Engine.QueueSceneLoad(sceneName);
         }
     }
 }

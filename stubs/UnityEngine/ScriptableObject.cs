@@ -14,10 +14,5 @@ namespace UnityEngine
             Engine.SendMessage(so, "OnEnable");
             return so;
         }
-
-        public static T CreateInstance<T>() where T : ScriptableObject
-        {
-            return (T)CreateInstance(typeof(T));
-        }
     }
 }

@@ -149,19 +149,6 @@ namespace UnityEngine
                 (xz - wy) * v.x + (yz + wx) * v.y + (1f - (xx + yy)) * v.z);
         }
 
-        /// <summary>Composes two rotations, b first (engine-internal helper for transforms).</summary>
-        internal static Quaternion Multiply(Quaternion a, Quaternion b)
-        {
-            return new Quaternion(
-                a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
-                a.w * b.y + a.y * b.w + a.z * b.x - a.x * b.z,
-                a.w * b.z + a.z * b.w + a.x * b.y - a.y * b.x,
-                a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
-        }
-
-        /// <summary>The inverse rotation (engine-internal helper for transforms).</summary>
-        internal static Quaternion Inverse(Quaternion q) { return new Quaternion(-q.x, -q.y, -q.z, q.w); }
-
         static Vector3 Cross(Vector3 a, Vector3 b) { return new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x); }
 
         static Vector3 Normalize(Vector3 v)
@@ -234,16 +221,6 @@ namespace UnityEngine
             m[0, 2] = cz.x; m[1, 2] = cz.y; m[2, 2] = cz.z;
             m[0, 3] = pos.x; m[1, 3] = pos.y; m[2, 3] = pos.z;
             m[3, 3] = 1f;
-            return m;
-        }
-
-        /// <summary>Matrix product a * b (engine-internal helper for transforms).</summary>
-        internal static Matrix4x4 Multiply(Matrix4x4 a, Matrix4x4 b)
-        {
-            var m = new Matrix4x4();
-            for (int r = 0; r < 4; r++)
-                for (int c = 0; c < 4; c++)
-                    m[r, c] = a[r, 0] * b[0, c] + a[r, 1] * b[1, c] + a[r, 2] * b[2, c] + a[r, 3] * b[3, c];
             return m;
         }
     }

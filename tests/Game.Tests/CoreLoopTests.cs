@@ -23,10 +23,6 @@ namespace Game.Tests {
             }
         }
 
-        private static bool Active(string path) {
-            return Host.Session.Find(path).activeInHierarchy;
-        }
-
         // J1
         [Fact]
         public void TapDamagesTheEnemyAndItsCoinsPayGold() {
@@ -103,6 +99,8 @@ namespace Game.Tests {
             string screen = game.Execute("show");
             Assert.Contains("StringParticle: " + 10 * Container.heroModel.tapDamage, screen);
             Assert.Contains("popupText: Deals 10x your tap damage at once!", screen);
+            Assert.Contains("HeroMenuItemView(Clone)/infoText: Deals 10x your tap damage at once!", screen);
+            Assert.Contains("HeroMenuItemView(Clone)#1/infoText: Critical chance +25%", screen);
             Assert.Matches(@"SkillView0/timerText: 00:(29|30)", screen);
             Assert.Equal(1, Container.statTrackingModel[StatTrackingData.EStatType.InstantKillsUsed]);
         }
@@ -193,6 +191,16 @@ namespace Game.Tests {
             Assert.Equal(EGameplayState.Grind, Container.gameplayModel.currentState);
             Assert.False(Active("uiRoot/GameplayView/bossSceneView/stageAnimator"));
             Assert.True(Active("uiRoot/GameplayView/fightBossButton"));
+        }
+
+        [Fact]
+        public void BackButtonClosesTheOpenMenu() {
+            Host.Session game = PlayToMain();
+            game.Execute(k_Menu + "0/menuButton");
+            Assert.True(Container.mainHeroMenuModel.menuVisible);
+            UnityEngine.Engine.SetKeyDown(UnityEngine.KeyCode.Escape);
+            game.Execute("wait 0.1");
+            Assert.False(Container.mainHeroMenuModel.menuVisible);
         }
     }
 }

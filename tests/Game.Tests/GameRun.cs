@@ -29,6 +29,10 @@ namespace Game.Tests {
 
         protected static DataContainer Container { get { return UnityEngine.Object.FindObjectOfType<DataContainer>(); } }
 
+        protected static bool Active(string path) {
+            return Host.Session.Find(path).activeInHierarchy;
+        }
+
         protected static double Stat(StatTrackingData.EStatType type) {
             return Container.statTrackingModel[type];
         }

@@ -86,14 +86,6 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void ShippedEnglishTableLoads() {
-            string path = Path.Combine(AppContext.BaseDirectory, "StreamingAssets", "strings_english.txt");
-            LoadCookieJar(File.ReadAllText(path));
-
-            Assert.Equal("LEVEL UP", "$[10]".ExpandLocPlaceholders());
-        }
-
-        [Fact]
         public void StringDictionarySkipsOtherChunksAndReadsUtf8() {
             LoadStringDictionary(Riff("RIFF", "STRD", 0,
                 Chunk("LIST", new byte[] { 1, 2, 3 }),

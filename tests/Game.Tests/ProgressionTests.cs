@@ -23,10 +23,6 @@ namespace Game.Tests {
             game.Execute("wait 1");
         }
 
-        private static bool Active(string path) {
-            return Host.Session.Find(path).activeInHierarchy;
-        }
-
         // J6
         [Fact]
         public void EncoreTradesTheStageForFans() {

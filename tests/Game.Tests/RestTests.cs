@@ -102,6 +102,7 @@ namespace Game.Tests {
             online.FlushAllDataToPersistentStore();
             Assert.True(File.Exists(Path.Combine(m_Dir, "GameSave", "Private", "currency_model")));
         }
+
         [Fact]
         public void HostStartOnRestReachesMainWithTheShopFromTheServersStore() {
             Host.Session game = Host.Session.Start();

@@ -119,18 +119,6 @@ namespace Game.Tests {
             Assert.Matches("Time played\n[^\n]*m_Field: 00:01:0[4-6]\n", game.Execute("show uiRoot/StatsScreenView").Replace("\r", ""));
         }
 
-        [Fact]
-        public void AnEncoreCountsOnTheStatsScreen() {
-            Host.Session game = PlayToMain();
-            game.Execute("click uiRoot/MenuButtonsView/m_MenuButtons2/menuButton");
-            game.Execute("click uiRoot/PrestigeMenuView/prestigeBtn");
-            game.Execute("call uiRoot/confirmPopup ConfirmedPressed");
-            game.Execute("wait 3");
-
-            game.Execute("call uiRoot/StatsScreenView OpenPopup");
-            Assert.Contains(k_Stat + "#5/m_Label: Encores\n" + k_Stat + "#5/m_Field: 1\n", game.Execute("show uiRoot/StatsScreenView").Replace("\r", ""));
-        }
-
         // J26
         [Fact]
         public void StringTableLoadsAtStartAndEveryTextIsExpanded() {

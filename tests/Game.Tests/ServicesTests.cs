@@ -8,7 +8,7 @@ using Xunit;
 
 namespace Game.Tests {
     /// <summary>Startup gates, notifications, analytics, A/B tests and attribution, through the host's scenes.</summary>
-    public class ServicesTests : GameRun, IDisposable {
+    public class ServicesTests : GameRun {
         private const string k_Privacy = "LoadingCanvas/PrivacyPolicyPopupView/";
         private const string k_Permission = "LoadingCanvas/AndroidPermissionGranter/";
 
@@ -20,24 +20,13 @@ namespace Game.Tests {
             MATBinding.calls.Clear();
         }
 
-        public new void Dispose() {
+        public override void Dispose() {
             MSDK.houstonKeyOverrides.Clear();
             base.Dispose();
         }
 
         private static int Sent(string name) {
             return MSDK.sentEvents.Count(e => e.name == name);
-        }
-
-        /// <summary>Taps until the first sidekick is affordable, then buys it.</summary>
-        private static void BuyFirstSidekick(Host.Session game) {
-            for (int i = 0; i < 300 && int.Parse(game.Execute("show uiRoot/GameplayView/goldText").Split(':')[1]) < 25; ++i) {
-                game.Execute("tap");
-                game.Execute("wait 0.1");
-            }
-            game.Execute("click uiRoot/MenuButtonsView/m_MenuButtons1/menuButton");
-            game.Execute("click uiRoot/SidekickMenuView/sidekickContainer/sidekickItemPrefab(Clone)/lvlUpBtn");
-            Assert.Contains("lvlText: 1", game.Execute("show uiRoot/SidekickMenuView/sidekickContainer/sidekickItemPrefab(Clone)"));
         }
 
         [Fact]
@@ -113,8 +102,8 @@ namespace Game.Tests {
 
         [Fact]
         public void PauseSchedulesIdleGoldRemindersAndResumeCancelsThem() {
+            Seed("sidekick_model_0", "\"level\":\"1\"");
             Host.Session game = PlayToMain();
-            BuyFirstSidekick(game);
             // Registration comes with a rewarded ad's claim dialogue (the shop's ad job); here the device registers directly.
             MSDK.Notification_RegisterForPush();
             game.Execute("pause");

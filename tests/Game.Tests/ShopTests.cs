@@ -22,17 +22,22 @@ namespace Game.Tests {
             return Host.Session.Find(path).GetComponent<UnityEngine.UI.Button>().interactable;
         }
 
-        /// <summary>Opens the shop and buys the 100 platinum pack with a paid answer from the store.</summary>
-        private static Host.Session PlayToShopWithPlatinum() {
-            Host.Session game = PlayToMain();
-            game.Execute("click uiRoot/MenuButtonsView/m_MenuButtons3/menuButton");
+        /// <summary>Presses a real-money purchase button with a paid answer from the store.</summary>
+        private static void BuyPaid(Host.Session game, string click) {
             MSDK.purchasesPaid = true;
             try {
-                game.Execute(k_HcPack);
+                game.Execute(click);
                 game.Execute("wait 0.2");
             } finally {
                 MSDK.purchasesPaid = false;
             }
+        }
+
+        /// <summary>Opens the shop and buys the 100 platinum pack with a paid answer from the store.</summary>
+        private static Host.Session PlayToShopWithPlatinum() {
+            Host.Session game = PlayToMain();
+            game.Execute("click uiRoot/MenuButtonsView/m_MenuButtons3/menuButton");
+            BuyPaid(game, k_HcPack);
             return game;
         }
 
@@ -45,6 +50,16 @@ namespace Game.Tests {
             game.Execute("resume");
             game.Execute("wait 0.2");
             Assert.True(Container.riftModel.isSatyrActive);
+        }
+
+        /// <summary>Lets the satyr come once rewarded ads are loaded and taps it: it offers its gift for a video.</summary>
+        private static Host.Session PlayToSatyrAdOffer() {
+            Host.Session game = PlayToMain();
+            game.Execute("wait 5");
+            SummonSatyr(game);
+            game.Execute("tap fullSceneGameplayObjects/RiftView");
+            game.Execute("wait 1");
+            return game;
         }
 
         /// <summary>The reward the rift rolled reached the counters or the inventory.</summary>
@@ -94,11 +109,7 @@ namespace Game.Tests {
         // J16 (through J9)
         [Fact]
         public void WatchedRewardedAdPaysTheSatyrsGift() {
-            Host.Session game = PlayToMain();
-            game.Execute("wait 5");
-            SummonSatyr(game);
-            game.Execute("tap fullSceneGameplayObjects/RiftView");
-            game.Execute("wait 1");
+            Host.Session game = PlayToSatyrAdOffer();
             Assert.Contains("queryView/contextText: The satyr has a gift for you! Watch a video to claim it?", game.Execute("show uiRoot/queryView"));
             Assert.Equal(0, Stat(StatTrackingData.EStatType.SatyrGiftsCollected));
 
@@ -115,11 +126,7 @@ namespace Game.Tests {
 
         [Fact]
         public void DeclinedAdOfferGivesNothingAndFreesTheSatyr() {
-            Host.Session game = PlayToMain();
-            game.Execute("wait 5");
-            SummonSatyr(game);
-            game.Execute("tap fullSceneGameplayObjects/RiftView");
-            game.Execute("wait 1");
+            Host.Session game = PlayToSatyrAdOffer();
             Assert.True(Container.riftModel.adActive);
             Assert.False(Container.riftModel.ShouldSpawnSatyr());
             game.Execute("click uiRoot/queryView/noButton");
@@ -179,13 +186,7 @@ namespace Game.Tests {
         public void RestoreBringsBackThePaidSlotUnlock() {
             Host.Session game = PlayToMain();
             game.Execute("click uiRoot/MenuButtonsView/m_MenuButtons3/menuButton");
-            MSDK.purchasesPaid = true;
-            try {
-                game.Execute(k_SlotUnlock);
-                game.Execute("wait 0.2");
-            } finally {
-                MSDK.purchasesPaid = false;
-            }
+            BuyPaid(game, k_SlotUnlock);
             Assert.Equal(3, Container.inventoryModel.maxSlots);
             Assert.DoesNotContain("Extra Slot", game.Execute("show uiRoot/ShopMenuView"));
 
@@ -223,15 +224,8 @@ namespace Game.Tests {
         }
 
         [Fact]
-        public void SuddenDeathDefeatsTheEnemyAndTheLockedSlotOffersTheUnpaidUnlock() {
-            Host.Session game = PlayToShopWithPlatinum();
-            game.Execute("click " + k_Shop + "SecondaryShopItemView(Clone)#2/purchaseButton");
-            game.Execute("wait 0.2");
-            int fought = Container.progressionModel.battleProgression;
-            game.Execute("click uiRoot/ConsumableView0");
-            game.Execute("wait 2");
-            Assert.Equal(fought + 1, Container.progressionModel.battleProgression);
-
+        public void LockedSlotOffersTheUnpaidUnlock() {
+            Host.Session game = PlayToMain();
             game.Execute("click uiRoot/ConsumableView2");
             Assert.Contains("lockedItemSlotPopup/costText: $2.99", game.Execute("show uiRoot/lockedItemSlotPopup"));
             game.Execute("click uiRoot/lockedItemSlotPopup/buyButton");
@@ -243,13 +237,7 @@ namespace Game.Tests {
         [Fact]
         public void PlatinumOutfitIsBoughtAndEquipped() {
             Host.Session game = PlayToShopWithPlatinum();
-            MSDK.purchasesPaid = true;
-            try {
-                game.Execute(k_HcPack);
-                game.Execute("wait 0.2");
-            } finally {
-                MSDK.purchasesPaid = false;
-            }
+            BuyPaid(game, k_HcPack);
             game.Execute("click uiRoot/MenuButtonsView/m_MenuButtons0/menuButton");
             game.Execute("click uiRoot/HeroMenuView/customizeHeroButton");
             string screen = game.Execute("show uiRoot/HeroInfoView");

@@ -19,14 +19,12 @@ namespace PrivoDex.Font {
         }
 
         private readonly Dictionary<char, Glyph> m_glyphs = new Dictionary<char, Glyph>();
-        private readonly float m_baseline;
 
         internal FontInfo(RawFontInfo raw) {
             var common = raw.m_commonInfo;
             float unit = common.m_lineHeight > 0 ? common.m_lineHeight : 1f;
             float atlasWidth = common.m_atlasWidth > 0 ? common.m_atlasWidth : 1f;
             float atlasHeight = common.m_atlasHeight > 0 ? common.m_atlasHeight : 1f;
-            m_baseline = common.m_base / unit;
 
             if (raw.m_charInfoDictionary == null) {
                 return;
@@ -54,9 +52,6 @@ namespace PrivoDex.Font {
                 m_glyphs[(char) info.m_id] = glyph;
             }
         }
-
-        /// <summary>Distance from a line's top to its baseline, in font units.</summary>
-        internal float baseline { get { return m_baseline; } }
 
         /// <summary>The glyph of c, or null when the font lacks it.</summary>
         internal Glyph GetGlyph(char c) {

@@ -50,7 +50,6 @@ namespace PrivoDex.TextMesh {
                     previous = glyph;
                 }
             }
-            RebuildEffects(style, ref vbo);
         }
 
         /// <summary>

@@ -47,9 +47,10 @@ namespace BelroLix.Core {
             {
                 yield return null;
             }
-            // A request that could not be sent at all gives no body.
-            string body = request.IsFaulted ? null : request.Result.Key;
-            bool succeeded = !request.IsFaulted && request.Result.Value;
+            // A request that could not be sent at all (or timed out) gives no body.
+            bool sent = request.IsCompletedSuccessfully;
+            string body = sent ? request.Result.Key : null;
+            bool succeeded = sent && request.Result.Value;
             if (callback != null)
             {
                 callback(body, succeeded ? EResponseStatus.OK : EResponseStatus.FAILED);

@@ -30,24 +30,16 @@ namespace BelroLix.Domain
         public T GetValue<T>(string key, T defaultValue)
         {
             string stored;
-            if (!m_Data.TryGetValue(key, out stored) || stored == null)
+            if (!m_Data.TryGetValue(key, out stored))
             {
                 return defaultValue;
             }
             Type type = typeof(T);
             try
             {
-                if (type == typeof(string))
-                {
-                    return (T)(object)stored;
-                }
                 if (type == typeof(DateTime))
                 {
                     return (T)(object)DateTime.Parse(stored, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);
-                }
-                if (type.IsEnum)
-                {
-                    return (T)Enum.Parse(type, stored);
                 }
                 return (T)Convert.ChangeType(stored, type, CultureInfo.InvariantCulture);
             }
@@ -56,10 +48,6 @@ namespace BelroLix.Domain
                 return defaultValue;
             }
             catch (OverflowException)
-            {
-                return defaultValue;
-            }
-            catch (ArgumentException)
             {
                 return defaultValue;
             }
@@ -95,7 +83,7 @@ namespace BelroLix.Domain
         public PersistentData GetPeristentDataValue(string key)
         {
             PersistentData child;
-            if (!m_DataObjects.TryGetValue(key, out child) || child == null)
+            if (!m_DataObjects.TryGetValue(key, out child))
             {
                 child = new PersistentData();
                 child.PassdownPeristentState(m_State);
@@ -115,20 +103,9 @@ namespace BelroLix.Domain
         public void PassdownPeristentState(PersistentDataState state)
         {
             m_State = state;
-            if (m_Data == null)
-            {
-                m_Data = new Dictionary<string, string>();
-            }
-            if (m_DataObjects == null)
-            {
-                m_DataObjects = new Dictionary<string, PersistentData>();
-            }
             foreach (PersistentData child in m_DataObjects.Values)
             {
-                if (child != null)
-                {
-                    child.PassdownPeristentState(state);
-                }
+                child.PassdownPeristentState(state);
             }
         }
     }

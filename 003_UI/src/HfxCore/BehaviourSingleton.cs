@@ -28,7 +28,7 @@ namespace HfxCore
                         GameObject go = new GameObject();
                         go.name = typeof(T).Name;
                         // AddComponent wakes the component, which registers it.
-                        go.AddComponent<T>().Register();
+                        go.AddComponent<T>();
                     }
                 }
                 return s_Instance;

@@ -30,15 +30,12 @@ public static partial class MSDK
     static Dictionary<string, string> s_HoustonKeys;
     static Dictionary<msdk_UserProfileDomain, Dictionary<string, string>> s_Profile;
     static msdk_Result s_SaveResult = msdk_Result.MSDK_SUCCESS;
-    static UserProfile_MergeData s_MergeCallback;
     static Dictionary<string, Dictionary<string, string>> s_PendingParams = new Dictionary<string, Dictionary<string, string>>();
     static Dictionary<MSDK_FACEBOOK_EVENT, Dictionary<MSDK_FACEBOOK_PARAM, string>> s_PendingFbParams = new Dictionary<MSDK_FACEBOOK_EVENT, Dictionary<MSDK_FACEBOOK_PARAM, string>>();
     static bool s_StoreInitialised;
-    static Action<char> s_StoreRefreshCallback;
     static Catalogue s_Catalogue;
     static Dictionary<uint, uint> s_UserItems;
     static bool s_RegisteredForPush;
-    static Action<string, int> s_NotificationCallback;
 
     /// <summary>Analytics events sent, in order.</summary>
     public static readonly List<RecordedEvent> sentEvents = new List<RecordedEvent>();
@@ -96,13 +93,9 @@ public static partial class MSDK
         if (s_HoustonKeys == null)
         {
             s_HoustonKeys = new Dictionary<string, string>();
-            string path = Path.Combine(dataFolder, "houston_keys.json");
-            if (File.Exists(path))
+            foreach (KeyValuePair<string, JToken> pair in JObject.Parse(File.ReadAllText(Path.Combine(dataFolder, "houston_keys.json"))))
             {
-                foreach (KeyValuePair<string, JToken> pair in JObject.Parse(File.ReadAllText(path)))
-                {
-                    s_HoustonKeys[pair.Key] = pair.Value.Type == JTokenType.String ? (string)pair.Value : pair.Value.ToString(Formatting.None);
-                }
+                s_HoustonKeys[pair.Key] = pair.Value.Type == JTokenType.String ? (string)pair.Value : pair.Value.ToString(Formatting.None);
             }
         }
         string value;
@@ -128,44 +121,24 @@ public static partial class MSDK
 
     public static void Analytics_AddEventParameter(string evt, string name, string value)
     {
-        Dictionary<string, string> parameters;
-        if (!s_PendingParams.TryGetValue(evt, out parameters))
-        {
-            s_PendingParams[evt] = parameters = new Dictionary<string, string>();
-        }
-        parameters[name] = value;
+        Pending(s_PendingParams, evt)[name] = value;
     }
 
     public static void Analytics_SendEvent(string evt, bool immediate)
     {
-        Dictionary<string, string> parameters;
-        if (!s_PendingParams.TryGetValue(evt, out parameters))
-        {
-            parameters = new Dictionary<string, string>();
-        }
+        sentEvents.Add(new RecordedEvent { name = evt, parameters = Pending(s_PendingParams, evt) });
         s_PendingParams.Remove(evt);
-        sentEvents.Add(new RecordedEvent { name = evt, parameters = parameters });
     }
 
     public static void Analytics_TrackFbEvent(MSDK_FACEBOOK_EVENT evt)
     {
-        Dictionary<MSDK_FACEBOOK_PARAM, string> parameters;
-        if (!s_PendingFbParams.TryGetValue(evt, out parameters))
-        {
-            parameters = new Dictionary<MSDK_FACEBOOK_PARAM, string>();
-        }
+        trackedFbEvents.Add(new KeyValuePair<MSDK_FACEBOOK_EVENT, Dictionary<MSDK_FACEBOOK_PARAM, string>>(evt, Pending(s_PendingFbParams, evt)));
         s_PendingFbParams.Remove(evt);
-        trackedFbEvents.Add(new KeyValuePair<MSDK_FACEBOOK_EVENT, Dictionary<MSDK_FACEBOOK_PARAM, string>>(evt, parameters));
     }
 
     public static void Analytics_AddParamFbString(MSDK_FACEBOOK_EVENT evt, MSDK_FACEBOOK_PARAM param, string value)
     {
-        Dictionary<MSDK_FACEBOOK_PARAM, string> parameters;
-        if (!s_PendingFbParams.TryGetValue(evt, out parameters))
-        {
-            s_PendingFbParams[evt] = parameters = new Dictionary<MSDK_FACEBOOK_PARAM, string>();
-        }
-        parameters[param] = value;
+        Pending(s_PendingFbParams, evt)[param] = value;
     }
 
     public static void Analytics_AddParamFbInt(MSDK_FACEBOOK_EVENT evt, MSDK_FACEBOOK_PARAM param, int value)
@@ -175,6 +148,17 @@ public static partial class MSDK
 
     public static void Analytics_ActivateDNAOnUAT()
     {
+    }
+
+    /// <summary>The parameters queued for evt, an empty set queued when there are none.</summary>
+    static Dictionary<TParam, string> Pending<TEvent, TParam>(Dictionary<TEvent, Dictionary<TParam, string>> pending, TEvent evt)
+    {
+        Dictionary<TParam, string> parameters;
+        if (!pending.TryGetValue(evt, out parameters))
+        {
+            pending[evt] = parameters = new Dictionary<TParam, string>();
+        }
+        return parameters;
     }
 
     // ------------------------------------------------------------------ user profile (cloud save)
@@ -282,10 +266,9 @@ public static partial class MSDK
         return s_SaveResult;
     }
 
-    /// <summary>Kept for an account merge, which never happens while no social network connects.</summary>
+    /// <summary>No account merge happens while no social network connects.</summary>
     public static void Userprofile_RegisterMergeCallback(UserProfile_MergeData callback)
     {
-        s_MergeCallback = callback;
     }
 
     public static void UserProfile_RegisterWindowCallbacks(UserProfile_DisplayAccountSelection accountSelection, UserProfile_DisplayMergeAccounts mergeAccounts, UserProfile_DisplayUnregisterAccount unregisterAccount)
@@ -377,12 +360,11 @@ public static partial class MSDK
 
     public static void Store_RegisterRefreshCallback(Action<char> callback)
     {
-        s_StoreRefreshCallback = callback;
     }
 
     public static void Store_CallInit()
     {
-        s_StoreInitialised = s_Initialised && LoadCatalogue() != null;
+        s_StoreInitialised = s_Initialised;
     }
 
     public static msdk_Status Store_StatusInit()
@@ -418,7 +400,7 @@ public static partial class MSDK
 
     public static msdk_StoreItem[] Store_GameItems()
     {
-        return s_StoreInitialised ? (msdk_StoreItem[])LoadCatalogue().items.Clone() : null;
+        return s_StoreInitialised ? LoadCatalogue().items : null;
     }
 
     public static void Store_CallBuyPrimaryItem(msdk_PrimaryStoreItem item)
@@ -510,17 +492,12 @@ public static partial class MSDK
     {
     }
 
-    /// <summary>Reads the catalogue file once; each trade's gettings and price take the details of the game item with their id.</summary>
+    /// <summary>Reads the catalogue file once; each trade's gettings take the details of the game item with their id.</summary>
     static Catalogue LoadCatalogue()
     {
         if (s_Catalogue == null)
         {
-            string path = Path.Combine(dataFolder, "store_catalogue.json");
-            if (!File.Exists(path))
-            {
-                return null;
-            }
-            s_Catalogue = JsonConvert.DeserializeObject<Catalogue>(File.ReadAllText(path));
+            s_Catalogue = JsonConvert.DeserializeObject<Catalogue>(File.ReadAllText(Path.Combine(dataFolder, "store_catalogue.json")));
             foreach (msdk_PrimaryStoreItem trade in s_Catalogue.primaryStore)
             {
                 FillDetails(trade.gettings);
@@ -528,7 +505,6 @@ public static partial class MSDK
             foreach (msdk_SecondaryStoreItem trade in s_Catalogue.secondaryStore)
             {
                 FillDetails(trade.gettings);
-                trade.priceItem = WithDetails(trade.priceItem.itemId, trade.priceItem.amount);
             }
         }
         return s_Catalogue;
@@ -544,14 +520,9 @@ public static partial class MSDK
 
     static msdk_StoreItem WithDetails(uint itemId, uint amount)
     {
-        Catalogue catalogue = s_Catalogue ?? LoadCatalogue();
-        msdk_StoreItem item = catalogue == null ? new msdk_StoreItem() : catalogue.items.FirstOrDefault(x => x.itemId == itemId);
+        msdk_StoreItem item = LoadCatalogue().items.FirstOrDefault(x => x.itemId == itemId);
         item.itemId = itemId;
         item.amount = amount;
-        if (item.args == null)
-        {
-            item.args = new Dictionary<string, string>();
-        }
         return item;
     }
 
@@ -590,7 +561,6 @@ public static partial class MSDK
 
     public static void Notification_RegisterCallback(Action<string, int> callback)
     {
-        s_NotificationCallback = callback;
     }
 
     public static void Notification_CancelAllLocalNotifications()

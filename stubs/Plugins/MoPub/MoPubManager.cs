@@ -12,9 +12,6 @@ public class MoPubManager : MonoBehaviour
     /// <summary>The reward of a watched rewarded video.</summary>
     public class RewardedVideoData
     {
-        public string adUnitId;
-        public string currencyType;
-        public float amount;
     }
 
     public static event Action onInterstitialLoadedEvent;
@@ -66,12 +63,11 @@ public class MoPubManager : MonoBehaviour
 
     internal void Load(string adUnitId, bool rewarded)
     {
-        StartCoroutine(LoadNextFrame(adUnitId ?? string.Empty, rewarded));
+        StartCoroutine(LoadNextFrame(adUnitId, rewarded));
     }
 
     internal void Show(string adUnitId, bool rewarded)
     {
-        adUnitId = adUnitId ?? string.Empty;
         if (!(rewarded ? m_LoadedRewarded : m_LoadedInterstitials).Remove(adUnitId))
         {
             if (rewarded && onRewardedVideoFailedToPlayEvent != null)
@@ -115,7 +111,7 @@ public class MoPubManager : MonoBehaviour
             yield return null;
             if (onRewardedVideoReceivedRewardEvent != null)
             {
-                onRewardedVideoReceivedRewardEvent(new RewardedVideoData { adUnitId = adUnitId, currencyType = "reward", amount = 1 });
+                onRewardedVideoReceivedRewardEvent(new RewardedVideoData());
             }
             if (onRewardedVideoClosedEvent != null)
             {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.EventSystems.EventSystem; pointer state comes from the host.
+// Stand-in for the Unity engine: UnityEngine.EventSystems.EventSystem; the host's taps land on the playfield, never over the UI.
 namespace UnityEngine.EventSystems
 {
     /// <summary>The scene's event system; the first one enabled becomes current.</summary>
@@ -6,7 +6,7 @@ namespace UnityEngine.EventSystems
     {
         private static EventSystem s_Current;
 
-        public static EventSystem current { get { return s_Current; } set { s_Current = value; } }
+        public static EventSystem current { get { return s_Current; } }
 
         protected override void OnEnable()
         {
@@ -28,7 +28,7 @@ namespace UnityEngine.EventSystems
 
         public bool IsPointerOverGameObject(int pointerId)
         {
-            return Engine.pointerOverGameObject;
+            return false;
         }
     }
 }

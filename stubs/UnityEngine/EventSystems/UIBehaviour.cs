@@ -4,29 +4,12 @@ namespace UnityEngine.EventSystems
     /// <summary>Base of the UI components; its messages are virtual so UI classes can override them.</summary>
     public abstract class UIBehaviour : MonoBehaviour
     {
-        protected virtual void Awake()
-        {
-        }
-
         protected virtual void OnEnable()
-        {
-        }
-
-        protected virtual void Start()
         {
         }
 
         protected virtual void OnDisable()
         {
-        }
-
-        protected virtual void OnDestroy()
-        {
-        }
-
-        public virtual bool IsActive()
-        {
-            return isActiveAndEnabled;
         }
     }
 }

@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: the host's hooks into the UI (pointer state, button clicks, mesh rebuilds).
-using UnityEngine.EventSystems;
+// Stand-in for the Unity engine: the host's hooks into the UI (button clicks, mesh rebuilds).
 using UnityEngine.UI;
 
 namespace UnityEngine
@@ -7,9 +6,6 @@ namespace UnityEngine
     /// <summary>Host hooks for the UI share of the engine.</summary>
     public static partial class Engine
     {
-        /// <summary>What EventSystem.IsPointerOverGameObject answers; set by the host.</summary>
-        public static bool pointerOverGameObject { get; set; }
-
         /// <summary>Presses the button as a click would: raises onClick if it is active and interactable; returns whether it did.</summary>
         public static bool Click(Button button)
         {
@@ -22,12 +18,6 @@ namespace UnityEngine
             VertexHelper vh = new VertexHelper();
             graphic.Rebuild(vh);
             return vh;
-        }
-
-        internal static void ResetUi()
-        {
-            pointerOverGameObject = false;
-            EventSystem.current = null;
         }
     }
 }

@@ -12,9 +12,6 @@ namespace UnityEngine.UI
         private Color m_Color = Color.white;
         private Material m_Material;
         private bool m_RaycastTarget = true;
-        private bool m_VerticesDirty;
-        private bool m_MaterialDirty;
-        private bool m_LayoutDirty;
 
         protected bool useLegacyMeshGeneration { get; set; }
 
@@ -50,25 +47,17 @@ namespace UnityEngine.UI
 
         public RectTransform rectTransform { get { return transform as RectTransform; } }
 
-        internal bool verticesDirty { get { return m_VerticesDirty; } }
-
-        internal bool materialDirty { get { return m_MaterialDirty; } }
-
-        internal bool layoutDirty { get { return m_LayoutDirty; } }
-
+        // There is no canvas that rebuilds dirty graphics: the host asks for the mesh (Engine.PopulateMesh).
         public virtual void SetVerticesDirty()
         {
-            m_VerticesDirty = true;
         }
 
         public virtual void SetMaterialDirty()
         {
-            m_MaterialDirty = true;
         }
 
         public virtual void SetLayoutDirty()
         {
-            m_LayoutDirty = true;
         }
 
         // There is no canvas to snap to, so the pixel-adjusted rect is the transform's rect.
@@ -91,22 +80,15 @@ namespace UnityEngine.UI
             vh.AddTriangle(2, 3, 0);
         }
 
-        // The rebuild a canvas would run: fills the mesh and clears the dirty flags.
+        // The rebuild a canvas would run: fills the mesh.
         internal void Rebuild(VertexHelper vh)
         {
             OnPopulateMesh(vh);
-            m_VerticesDirty = false;
-            m_MaterialDirty = false;
-            m_LayoutDirty = false;
         }
     }
 
     /// <summary>A graphic that a mask can clip.</summary>
     public abstract class MaskableGraphic : Graphic
     {
-        protected override void OnDisable()
-        {
-            base.OnDisable();
-        }
     }
 }

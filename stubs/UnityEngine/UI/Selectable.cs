@@ -28,10 +28,7 @@ namespace UnityEngine.UI
         /// <summary>How a selectable shows its state.</summary>
         public enum Transition
         {
-            None,
-            ColorTint,
-            SpriteSwap,
-            Animation
+            ColorTint = 1
         }
 
         private bool m_Interactable = true;
@@ -66,7 +63,7 @@ namespace UnityEngine.UI
         // A press on an inactive or non-interactable button does nothing.
         internal bool Press()
         {
-            if (!IsActive() || !IsInteractable())
+            if (!isActiveAndEnabled || !IsInteractable())
             {
                 return false;
             }

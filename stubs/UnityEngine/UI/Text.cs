@@ -53,10 +53,5 @@ namespace UnityEngine.UI
         {
             return new TextGenerationSettings();
         }
-
-        protected override void OnEnable()
-        {
-            base.OnEnable();
-        }
     }
 }

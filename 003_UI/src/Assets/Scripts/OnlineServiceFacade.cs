@@ -32,15 +32,9 @@ namespace Assets.Scripts
 		[SerializeField]
 		private string m_SQLLiteKey = "SQLITE_ENCRYPTION_KEY_PLACEHOLDER";
 
-		// The REST back end (RestAPIController) instead of the MSDK one, with what its requests name.
+		// The REST back end (RestAPIController) instead of the MSDK one.
 		[SerializeField]
 		private bool m_UseRestAPI;
-		[SerializeField]
-		private int m_ProductId;
-		[SerializeField]
-		private string m_Portal = "android";
-		[SerializeField]
-		private string m_Version = "1.0";
 
 		public bool resetSaves { get { return m_ResetSave; } }
 		public bool fetchGameSaveDataFromCloud { get { return m_FetchGameSaveFromCloud; } }
@@ -203,7 +197,7 @@ namespace Assets.Scripts
                 string playerObject = "currentActivity";
                 IntPtr jniPlayerActivity = IntPtr.Zero;
 
-                m_OnlineController = m_UseRestAPI ? (IOnlineController)new RestAPIController(this, m_ProductId, m_Version, m_Portal, m_SQLLiteKey, m_LogLevel, m_Mode)
+                m_OnlineController = m_UseRestAPI ? (IOnlineController)new RestAPIController(this, 0, "1.0", "android", m_SQLLiteKey, m_LogLevel, m_Mode)
                     : new MSDKOnlineController(this, m_SQLLiteKey, m_LogLevel, m_Mode, playerClassName, playerObject, jniPlayerActivity);
 		        m_OnlineController.Init(() => OnInitComplete(callback));
 			}

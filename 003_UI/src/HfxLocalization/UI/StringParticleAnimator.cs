@@ -74,12 +74,9 @@ namespace HfxLocalization.UI
             {
                 Particle particle = m_Particles[i];
                 particle.age += Time.deltaTime;
-                if (particle.text == null || particle.age >= particle.style.lifetime)
+                if (particle.age >= particle.style.lifetime)
                 {
-                    if (particle.text != null)
-                    {
-                        Destroy(particle.text.gameObject);
-                    }
+                    Destroy(particle.text.gameObject);
                     m_Particles.RemoveAt(i);
                     continue;
                 }

@@ -1,18 +1,9 @@
-using UnityEngine;
-using UnityEngine.UI;
-
 namespace UI.Views
 {
     /// <summary>
-    /// The "no rewarded ad available" dialog; its OK button closes it.
+    /// The "no rewarded ad available" dialog; the game only opens it, its OK button is wired in the scene.
     /// </summary>
     public class AdUnavailablePopupDialogView : PopupBaseView
     {
-        public Button okButton;
-
-        void Awake()
-        {
-            okButton.onClick.AddListener(ClosePopup);
-        }
     }
 }

@@ -32,7 +32,7 @@ namespace UI.Views
 
                 // Percentage skills store fractions, so they are scaled by 100 for display. Other
                 // effects are shown as they are.
-                if (model.skillData.skillEffect != Data.SkillData.ESkillEffect.AutoTap)
+                if (model.skillData.skillEffect != Data.SkillData.ESkillEffect.InstantDamage)
                 {
                     // Locked skills show their starting bonus, because currentBonus has no meaning
                     // before unlock.
