@@ -80,13 +80,13 @@ namespace Host
                     break;
                 case "tap":
                     Vector2 at = s_PlayfieldTap;
-                    if (rest != null)
+                    GameObject target = rest != null ? Require(rest) : null;
+                    if (target != null)
                     {
-                        GameObject target = Require(rest);
                         Collider2D col = target.GetComponentInChildren<Collider2D>();
                         at = Camera.main.WorldToScreenPoint((col != null ? col.transform : target.transform).position);
                     }
-                    Engine.Tap(at);
+                    Engine.Tap(at, target);
                     Frames(0f);
                     break;
                 case "click":

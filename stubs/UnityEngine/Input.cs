@@ -15,6 +15,8 @@ namespace UnityEngine
     {
         internal static Touch[] s_Touches = new Touch[0];
         internal static readonly HashSet<KeyCode> s_KeysDown = new HashSet<KeyCode>();
+        /// <summary>The object the current touch was aimed at (a tap on a path), null for a playfield tap.</summary>
+        internal static GameObject s_TouchTarget;
 
         public static Touch[] touches { get { return (Touch[])s_Touches.Clone(); } }
         public static int touchCount { get { return s_Touches.Length; } }
@@ -35,10 +37,11 @@ namespace UnityEngine
 
     public static partial class Engine
     {
-        /// <summary>A touch that begins at position (screen pixels) and lasts the next frame.</summary>
-        public static void Tap(Vector2 position)
+        /// <summary>A touch that begins at position (screen pixels), on target if one is given, and lasts the next frame.</summary>
+        public static void Tap(Vector2 position, GameObject target = null)
         {
             Input.s_Touches = new[] { new Touch { position = position, phase = TouchPhase.Began } };
+            Input.s_TouchTarget = target;
         }
 
         /// <summary>Reports key as pressed down during the next frame.</summary>
@@ -51,6 +54,7 @@ namespace UnityEngine
         internal static void ClearFrameInput()
         {
             Input.s_Touches = new Touch[0];
+            Input.s_TouchTarget = null;
             Input.s_KeysDown.Clear();
         }
     }

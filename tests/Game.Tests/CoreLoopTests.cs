@@ -27,6 +27,8 @@ namespace Game.Tests {
         [Fact]
         public void TapDamagesTheEnemyAndItsCoinsPayGold() {
             Host.Session game = PlayToMain();
+            game.Execute("tap uiRoot/MenuButtonsView/m_MenuButtons3/menuButton");
+            Assert.Equal(3, Container.enemyModel.enemyHealth);
             game.Execute("tap");
             double health = Container.enemyModel.enemyHealth;
             string screen = game.Execute("show uiRoot/GameplayView");

@@ -31,8 +31,9 @@ namespace Game.Tests {
             game.Execute(k_Rewind);
             int reward = Container.rewindMenuModel.prestigeReward;
             Assert.True(reward > 0);
+            Assert.Contains("Your fans now give a 0% gold bonus.", game.Execute("show uiRoot/PrestigeMenuView"));
             game.Execute("click uiRoot/PrestigeMenuView/prestigeBtn");
-            Assert.Contains("You will gain " + reward + " fans", game.Execute("show uiRoot/confirmPopup"));
+            Assert.Contains("You will gain " + reward + " fans, each adding 2% gold.", game.Execute("show uiRoot/confirmPopup"));
             game.Execute("call uiRoot/confirmPopup ConfirmedPressed");
             game.Execute("wait 1");
             Assert.Contains("currentStageText: 1\n", game.Execute("show uiRoot/GameplayView").Replace("\r", ""));
@@ -158,10 +159,13 @@ namespace Game.Tests {
             Assert.Contains("firstPrizeText: 1st place: 50 platinum", game.Execute("show uiRoot/startPopup"));
             game.Execute("click uiRoot/startPopup/confirmButton");
             game.Execute("wait 1");
+            Assert.False(Active("uiRoot/startPopup"));
             Assert.Equal(2, Stat(StatTrackingData.EStatType.Encores));
             Assert.Contains("timerText: 23:59:", game.Execute("show uiRoot/TournamentView"));
             game.Execute("click uiRoot/TournamentView/tournamentButton");
-            Assert.Contains("nameText: Player", game.Execute("show uiRoot/statusPopupView"));
+            string status = game.Execute("show uiRoot/statusPopupView");
+            Assert.Contains("nameText: Player", status);
+            Assert.Contains("statusText: Tournament ends in 23:59:", status);
         }
 
         // A restart keeps the tournament's opponents (their save file), and a finished tournament pays the player's rank.
@@ -185,6 +189,7 @@ namespace Game.Tests {
             game.Execute("click uiRoot/TournamentView/tournamentButton");
             Assert.Contains("tierText: 1st place: 50 platinum", game.Execute("show uiRoot/finishPopup"));
             game.Execute("click uiRoot/finishPopup/claimButton");
+            Assert.False(Active("uiRoot/finishPopup"));
             game.Execute("wait 5");
             Assert.True(Container.tournamentModel.rewardClaimed);
             Assert.Equal(platinum + 50, Container.currencyModel.hardCurrency);
@@ -248,9 +253,12 @@ namespace Game.Tests {
             Assert.True(Container.idleAbilityModel.bonusTimeRemaining.Ticks <= 0);
         }
 
-        // Idle time under a boost that has since ended earns the boost's multiple for its share of the time away.
-        [Fact]
-        public void IdleGoldIsBoostedForTheBoostedShareOfTheTimeAway() {
+        // Idle time under the boost earns the boost's multiple, once, for its share of the time away:
+        // half of it for a boost that has since ended, all of it for one still running.
+        [Theory]
+        [InlineData(40, 1.5)]
+        [InlineData(25, 2.0)]
+        public void IdleGoldIsBoostedForTheBoostedShareOfTheTimeAway(int boostStartedMinutesAgo, double multiple) {
             Seed("idle_farm_model", "\"save_date\":\"" + Ago(TimeSpan.FromMinutes(20)) + "\"");
             Seed("sidekick_model_0", "\"level\":\"10\"");
             Seed("progression_model", "\"stage_progression\":\"1\"");
@@ -258,10 +266,10 @@ namespace Game.Tests {
             double plain = Container.idleFarmModel.IdleCurrencyAccumulated;
             game.Execute("quit");
             Seed("idle_farm_model", "\"save_date\":\"" + Ago(TimeSpan.FromMinutes(20)) + "\"");
-            Seed("idle_ability_model", "\"lastTimerKey\":\"" + Ago(TimeSpan.FromMinutes(40)) + "\"");
+            Seed("idle_ability_model", "\"lastTimerKey\":\"" + Ago(TimeSpan.FromMinutes(boostStartedMinutesAgo)) + "\"");
             Seed("progression_model", "\"stage_progression\":\"1\"");
             game = PlayToMain();
-            Assert.InRange(Container.idleFarmModel.IdleCurrencyAccumulated / plain, 1.49, 1.51);
+            Assert.InRange(Container.idleFarmModel.IdleCurrencyAccumulated / plain, multiple - 0.01, multiple + 0.01);
         }
     }
 }

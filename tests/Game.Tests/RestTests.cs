@@ -83,10 +83,16 @@ namespace Game.Tests {
             Assert.Equal(2, m_Server.RequestCount("game_set"));
             Assert.Contains("hard_currency", m_Server.saves[token]);
 
-            // With the local save gone, the server's copy is the save.
+            // With the local save gone, the server's copy is the save, written to disk whole: a later
+            // change and the next start keep it on both sides.
             Directory.Delete(Path.Combine(m_Dir, "GameSave"), true);
-            Assert.Equal(42, Start().GetPersistentSavedDataValue("currency_model", true, false).GetValue("hard_currency", 0));
+            online = Start();
+            Assert.Equal(42, online.GetPersistentSavedDataValue("currency_model", true, false).GetValue("hard_currency", 0));
             Assert.Equal(2, m_Server.RequestCount("game_set"));
+            online.GetPersistentSavedDataValue("hero_model", true, false).SetValue("level", 3);
+            online.FlushAllDataToPersistentStore();
+            Assert.Equal(42, Start().GetPersistentSavedDataValue("currency_model", true, false).GetValue("hard_currency", 0));
+            Assert.Contains("hard_currency", m_Server.saves[token]);
         }
 
         [Fact]

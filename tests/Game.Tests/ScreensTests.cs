@@ -104,6 +104,23 @@ namespace Game.Tests {
             Assert.True(game.finished);
         }
 
+        [Fact]
+        public void ResetSaveAsksTwiceThenDeletesTheSaveAndTheNextLaunchStartsFresh() {
+            Seed("progression_model", "\"stage_progression\":\"3\"");
+            Host.Session game = PlayToMain();
+            game.Execute("call uiRoot/OptionsMenuView OpenPopup");
+            game.Execute("click uiRoot/OptionsMenuView/resetSaveButton");
+            game.Execute("click uiRoot/resetConfirmationView/yesButton");
+            Assert.False(game.finished);
+
+            game.Execute("click uiRoot/restartAfterSaveView/okButton");
+            game.Execute("wait 2");
+            Assert.True(game.finished);
+            Assert.Empty(Directory.GetFiles(Path.GetDirectoryName(Private("progression_model"))));
+            PlayToMain();
+            Assert.Equal(1, Container.progressionModel.stageProgression);
+        }
+
         // J19
         [Fact]
         public void StatsScreenListsEveryStatAndFollowsPlay() {

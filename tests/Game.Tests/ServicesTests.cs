@@ -76,6 +76,7 @@ namespace Game.Tests {
             game.Execute("click LoadingCanvas/NewVersionPopupView/continueButton");
             game.Execute("wait 2");
             Assert.NotNull(Engine.Find("uiRoot"));
+            Assert.DoesNotContain("A new version is available", game.Execute("show"));
 
             MSDK.houstonKeyOverrides["newversionavailable"] = "3";
             game = Host.Session.Start();

@@ -205,9 +205,11 @@ namespace Game.Tests {
         [Fact]
         public void ShopConsumableIsUsedFromItsSlotAndRunsOut() {
             Host.Session game = PlayToShopWithPlatinum();
+            Assert.False(Active("uiRoot/ConsumableView0/consumableIcon"));
             game.Execute("click " + k_Shop + "SecondaryShopItemView(Clone)/purchaseButton");
             game.Execute("wait 0.2");
             Assert.Equal("ConsGoldenTouch", Container.inventoryModel.GetConsumableInSlot(0).name);
+            Assert.True(Active("uiRoot/ConsumableView0/consumableIcon"));
 
             game.Execute("click uiRoot/ConsumableView0");
             game.Execute("wait 1");
@@ -256,6 +258,16 @@ namespace Game.Tests {
             Assert.Contains("(Clone)/itemNameText: OLD SIX-STRING", game.Execute("show uiRoot/HeroInfoView"));
         }
 
+        // An outfit unlocked by fans adds its crit chance to the hero's.
+        [Fact]
+        public void FanOutfitRaisesTheCritChanceShownInHeroInfo() {
+            Seed("progression_model", "\"prestige_points\":\"50\"");
+            Host.Session game = PlayToMain();
+            game.Execute("click uiRoot/MenuButtonsView/m_MenuButtons0/menuButton");
+            game.Execute("click uiRoot/HeroMenuView/customizeHeroButton");
+            Assert.Contains("critChanceText: 12%\n", game.Execute("show uiRoot/HeroInfoView").Replace("\r", ""));
+        }
+
         [Fact]
         public void FacebookOutfitOpensItsPopupAndStaysLocked() {
             Host.Session game = PlayToMain();
@@ -264,6 +276,7 @@ namespace Game.Tests {
             Assert.Contains("(Clone)#1/itemNameText: FAN PAGE SHIRT", game.Execute("show uiRoot/HeroInfoView"));
             game.Execute("click " + k_Outfits + "#1/actionButton");
             string popup = game.Execute("show uiRoot/FacebookPopupView");
+            Assert.Contains("FacebookPopupView/bandanaEffectText: Critical damage +25%", popup);
             Assert.Contains("FacebookPopupView/shirtNameText: Fan Page Shirt", popup);
             Assert.Contains("FacebookPopupView/guitarNameText: Fan Page Guitar", popup);
 

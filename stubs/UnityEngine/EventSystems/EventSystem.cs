@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: UnityEngine.EventSystems.EventSystem; the host's taps land on the playfield, never over the UI.
+// Stand-in for the Unity engine: UnityEngine.EventSystems.EventSystem; a touch is over the UI when the host tapped a UI object.
 namespace UnityEngine.EventSystems
 {
     /// <summary>The scene's event system; the first one enabled becomes current.</summary>
@@ -26,9 +26,11 @@ namespace UnityEngine.EventSystems
             base.OnDisable();
         }
 
+        /// <summary>True when the touch was aimed at an active UI object (one with a RectTransform, under a canvas).</summary>
         public bool IsPointerOverGameObject(int pointerId)
         {
-            return false;
+            GameObject target = Input.s_TouchTarget;
+            return pointerId < Input.touchCount && target != null && target.activeInHierarchy && target.transform is RectTransform;
         }
     }
 }

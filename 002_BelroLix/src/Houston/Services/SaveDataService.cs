@@ -175,6 +175,7 @@ namespace BelroLix.Houston.Services
                         PersistentDataState state = CreatePersistentDataState( del, false );
                         persistenObjs.Value.PassdownPeristentState( state );
                     }
+                    WriteSaveToDisk();
                     
                     if (callback != null)
                     {
@@ -254,6 +255,29 @@ namespace BelroLix.Houston.Services
                     writer.Write(database.gameSave.privateSavedObjects[m_VersionKey]);
                 }
             }
+        }
+
+        /// <summary>
+        /// Replaces the files on disk with the save in memory, whole and at its own version, so the
+        /// next launch loads the copy taken from the server rather than the older local files.
+        /// </summary>
+        private void WriteSaveToDisk()
+        {
+            long fileVersion = saveFileVersion;
+            foreach (bool isPrivate in new[] { true, false })
+            {
+                foreach (string file in Directory.GetFiles(GetSubObjPath(isPrivate)))
+                {
+                    File.Delete(file);
+                }
+                foreach (string key in GetPersistentValuePairs(isPrivate).Keys)
+                {
+                    SavePersistentValue(key, isPrivate);
+                }
+            }
+            // Each write above raised the version; the copy on disk keeps the server's.
+            saveFileVersion = fileVersion;
+            SavePersistentValue(m_VersionKey, true);
         }
 
         private static bool IsPathInsideFolder(string folder, string fileName)

@@ -194,7 +194,7 @@ namespace UI.Controllers
             if (!m_MainView.gameObject.activeSelf) { return; }
 
             // criticalChance is a fraction, so 0.05 is shown as "5%".
-            m_MainView.SetCritChance((100 * (m_HeroModel.criticalChance)).ToString() + "%");
+            m_MainView.SetCritChance((100 * (m_HeroModel.criticalChance)).ToString("0.##") + "%");
             m_MainView.SetCritDamage(NumberStringGenerator.GetString(100 * (m_HeroModel.criticalDamage)) + "%");
             m_MainView.SetHeroDamage(NumberStringGenerator.GetString(m_HeroModel.tapDamage));
             m_MainView.SetLevel(m_HeroModel.level.ToString());

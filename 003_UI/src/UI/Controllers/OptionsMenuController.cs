@@ -41,6 +41,9 @@ namespace UI.Controllers
 			m_MainView.restartAfterDownloadView.okButton.onClick.AddListener(() =>
 				DownloadFromCloud ());
 
+			m_MainView.restartAfterSaveView.okButton.onClick.AddListener(() =>
+				ResetSave ());
+
 			m_MainView.privacyButton.onClick.AddListener(() =>
 				OpenHyperlink (m_MainView.privacyURL));
 

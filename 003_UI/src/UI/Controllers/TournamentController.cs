@@ -25,9 +25,11 @@ namespace UI.Controllers
 
             m_View.tournamentButton.onClick.AddListener(OnTournamentButtonClicked);
             m_View.startPopup.confirmButton.onClick.AddListener(StartTournament);
+            m_View.startPopup.confirmButton.onClick.AddListener(m_View.startPopup.ClosePopup);
             m_View.finishPopup.claimButton.onClick.AddListener(() => {
                 m_TournamentModel.ClaimReward(m_PlayerRank);
             });
+            m_View.finishPopup.claimButton.onClick.AddListener(m_View.finishPopup.ClosePopup);
             // Re-evaluated on every model update so the button and countdown track tournament
             // state without polling here.
             m_DataContainer.onModelUpdate += CheckTournamentAvailability;

@@ -194,10 +194,12 @@ public class CurrencyModel
     }
 
     //Applies mulipliers here since it seems less scattered then calling it everywhere
-    public double ApplyMultipliers(double goldValue)
+    // The idle gold sums leave the idle boost out (applyIdleBoost false): they apply it themselves
+    // for the share of the idle time it covered.
+    public double ApplyMultipliers(double goldValue, bool applyIdleBoost = true)
     {
         goldValue *= goldMultiplier;
-        if (m_IdleAbilityModel.bonusTimeRemaining.TotalSeconds > 0.0)
+        if (applyIdleBoost && m_IdleAbilityModel.bonusTimeRemaining.TotalSeconds > 0.0)
         {
             goldValue *= m_IdleAbilityModel.idleAbilityData.multiplier;
         }

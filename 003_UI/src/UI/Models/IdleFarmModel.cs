@@ -153,10 +153,10 @@ namespace UI.Models
                 // reduce the number of gold gotten (the 10x gold isn't part of this)
                 enemiesKilled -= num10xGold;
                 // get all the prices of the main rewards
-                double goldRewardBefore = m_CurrencyModel.ApplyMultipliers(enemiesKilled * m_ProgressionModel.GetValueDroppedForProgressionState(m_ProgressionModel.stageProgression));
+                double goldRewardBefore = m_CurrencyModel.ApplyMultipliers(enemiesKilled * m_ProgressionModel.GetValueDroppedForProgressionState(m_ProgressionModel.stageProgression), false);
                 // A share of kills, set by tenTimesGoldChance, drop ten times the usual gold. For
                 // example, 1000 kills at 0.02 gives 20 kills at 10x and 980 at 1x.
-                double goldReward10xBefore = 10 * m_CurrencyModel.ApplyMultipliers(num10xGold * m_ProgressionModel.GetValueDroppedForProgressionState(m_ProgressionModel.stageProgression));
+                double goldReward10xBefore = 10 * m_CurrencyModel.ApplyMultipliers(num10xGold * m_ProgressionModel.GetValueDroppedForProgressionState(m_ProgressionModel.stageProgression), false);
                 double totalGoldRewardBefore = goldRewardBefore + goldReward10xBefore;
 
                 // calculate the number of seconds which were affected by the bonus
@@ -213,8 +213,8 @@ namespace UI.Models
                 // reduce the number of gold gotten (the 10x gold isn't part of this)
                 enemiesKilled -= num10xGold;
                 // get all the prices of the main rewards
-                double goldRewardBefore = m_CurrencyModel.ApplyMultipliers(enemiesKilled * m_ProgressionModel.GetValueDroppedForProgressionState(m_ProgressionModel.stageProgression));
-                double goldReward10xBefore = 10 * m_CurrencyModel.ApplyMultipliers(num10xGold * m_ProgressionModel.GetValueDroppedForProgressionState(m_ProgressionModel.stageProgression));
+                double goldRewardBefore = m_CurrencyModel.ApplyMultipliers(enemiesKilled * m_ProgressionModel.GetValueDroppedForProgressionState(m_ProgressionModel.stageProgression), false);
+                double goldReward10xBefore = 10 * m_CurrencyModel.ApplyMultipliers(num10xGold * m_ProgressionModel.GetValueDroppedForProgressionState(m_ProgressionModel.stageProgression), false);
                 double totalGoldRewardBefore = goldRewardBefore + goldReward10xBefore;
 
                 // calculate the number of seconds which were affected by the bonus

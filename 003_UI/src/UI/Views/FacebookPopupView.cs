@@ -43,11 +43,11 @@ namespace UI.Views{
 			guitarImage.sprite = facebookGuitar.menuSprite;
 
 			// Each effect string has its loc placeholders expanded first and is then used as a
-			// format string with buffAmount as argument {0}, so a literal brace in it would make
-			// string.Format throw.
-			bandanaEffectText.SetTemplateText (string.Format (TextLocalizationHelper.ExpandLocPlaceholders (facebookBandana.effectString), facebookBandana.buffAmount));
-			shirtEffectText.SetTemplateText (string.Format (HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders (facebookShirt.effectString), facebookShirt.buffAmount));
-			guitarEffectText.SetTemplateText (string.Format (TextLocalizationHelper.ExpandLocPlaceholders (facebookGuitar.effectString), facebookGuitar.buffAmount));
+			// format string with buffAmount as a percentage as argument {0}, so a literal brace in
+			// it would make string.Format throw.
+			bandanaEffectText.SetTemplateText (string.Format (TextLocalizationHelper.ExpandLocPlaceholders (facebookBandana.effectString), 100d * facebookBandana.buffAmount));
+			shirtEffectText.SetTemplateText (string.Format (HfxLocalization.UI.TextLocalizationHelper.ExpandLocPlaceholders (facebookShirt.effectString), 100d * facebookShirt.buffAmount));
+			guitarEffectText.SetTemplateText (string.Format (TextLocalizationHelper.ExpandLocPlaceholders (facebookGuitar.effectString), 100d * facebookGuitar.buffAmount));
 		}
 	}
 }

@@ -55,6 +55,8 @@ namespace UI.Views
 
 			DownloadFromCloudButton.onClick.AddListener(OnDownloadSave);
 			UploadToCloudButton.onClick.AddListener(OnUploadSave);
+			resetSaveButton.onClick.AddListener(OnResetSave);
+			resetConfirmationView.yesButton.onClick.AddListener(OnResetSaveConfirm);
 
 
 			noInternetConnectionView.okButton.onClick.AddListener(() => { noInternetConnectionView.ClosePopup(); });

@@ -55,9 +55,11 @@ namespace BelroLix.Houston.Services
 			m_PublicSavedObjects.Clear();
 			
 			// States are dropped after the dictionaries are cleared, so FlushToDisk has nothing to
-			// write and existing files stay on disk.
+			// write; the save files are deleted, so the next launch starts fresh.
 			m_AllDataStates.Clear ();
 			FlushToDisk ();
+			new DirectoryInfo(m_PrivatePath).GetFiles().ToList().ForEach(file => {file.Delete();});
+			new DirectoryInfo(m_PublicPath).GetFiles().ToList().ForEach(file => {file.Delete();});
 		}
 
 		#endregion
