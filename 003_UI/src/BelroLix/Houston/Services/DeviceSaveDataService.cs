@@ -58,8 +58,7 @@ namespace BelroLix.Houston.Services
 			// write; the save files are deleted, so the next launch starts fresh.
 			m_AllDataStates.Clear ();
 			FlushToDisk ();
-			new DirectoryInfo(m_PrivatePath).GetFiles().ToList().ForEach(file => {file.Delete();});
-			new DirectoryInfo(m_PublicPath).GetFiles().ToList().ForEach(file => {file.Delete();});
+			DeleteSaveFiles ();
 		}
 
 		#endregion
@@ -207,11 +206,7 @@ namespace BelroLix.Houston.Services
 		{
 			// Any failure while deleting is ignored, and writing goes ahead anyway.
 			try {
-				//delete cached save folder
-				DirectoryInfo directory = new DirectoryInfo(m_PrivatePath); 
-				directory.GetFiles().ToList().ForEach(file => {file.Delete();});
-				directory = new DirectoryInfo(m_PublicPath); 
-				directory.GetFiles().ToList().ForEach(file => {file.Delete();});
+				DeleteSaveFiles ();
 			}
 			catch (Exception) {}
 			
@@ -220,6 +215,15 @@ namespace BelroLix.Houston.Services
 
 			//Save Public Cloud Keys into a file
 			SaveDataToFiles (m_CloudSavePublic, m_PublicPath);
+		}
+
+		//delete cached save folder
+		private void DeleteSaveFiles ()
+		{
+			DirectoryInfo directory = new DirectoryInfo(m_PrivatePath); 
+			directory.GetFiles().ToList().ForEach(file => {file.Delete();});
+			directory = new DirectoryInfo(m_PublicPath); 
+			directory.GetFiles().ToList().ForEach(file => {file.Delete();});
 		}
 
 		private void SaveDataToFiles (Dictionary<string, string> dictionary, string path)
