@@ -209,19 +209,23 @@ namespace PrivoDex {
         public PrivoDexSpec FontSpec {
             get { return m_FontSpec; }
             set {
-                m_FontSpec = value;
-                m_EditorShadow.m_FontSpec = value;
                 // Before the rebuild, we must make sure that the state of the font is not the
                 // initial state, or we'll break when referencing null font controls and styles.
                 // This is of particular concern when the user makes this call prematurely.
+                if (!m_IsInitialized) {
+                    InitPrivateData();
+                }
+                m_FontSpec = value;
+                m_EditorShadow.m_FontSpec = value;
                 if (UpdateFontInfo()) {
                     MakeWrappedTextLines(false);
                     UpdateMultilineText();
 
                     m_needRebuild = true;
-                    // mainTexture is taken from the font spec, so the material is marked dirty.
-                    // The rebuild flag is consumed on the next fill.
+                    // mainTexture is taken from the font spec, so the material is marked dirty;
+                    // the glyphs change too, so the vertices are rebuilt on the next fill.
                     this.SetMaterialDirty();
+                    this.SetVerticesDirty();
                 }
             }
         }
@@ -232,6 +236,9 @@ namespace PrivoDex {
         public MelnoliaTextStyle FontStyle {
             get { return m_FontStyle; }
             set {
+                if (!m_IsInitialized) {
+                    InitPrivateData();
+                }
                 m_FontStyle = value;
                 // All three updates run, so their shadow copies are all refreshed whichever one
                 // changed.

@@ -37,7 +37,6 @@ namespace PrivoDexText {
             rt.pivot = new Vector2(0f, 1f);
             rt.sizeDelta = new Vector2(width, 200f);
             var graphic = go.AddComponent<MelnoliaTextBase>();
-            // The text goes first: it initialises the graphic's line data that the font and style setters use.
             graphic.text = text;
             graphic.FontSpec = spec;
             graphic.FontStyle = style;

@@ -46,6 +46,7 @@ namespace Game.Tests {
                 Assert.True(new RawFontInfoReader(false).Read(raw, reader));
             }
             Assert.Equal(32, raw.m_commonInfo.m_lineHeight);
+            Assert.Equal(26, raw.m_commonInfo.m_maxBottom);
             Assert.Equal(13, raw.m_charInfoDictionary.Count);
             Assert.Equal("demo-atlas.png", raw.m_pageInfoDictionary[0].m_fileName);
             var a = raw.m_charInfoDictionary['A'];
@@ -124,6 +125,15 @@ namespace Game.Tests {
             Assert.Equal(-38f, secondLineA.position.y, 3);
             Assert.Equal(1f, a.uv0.y, 3);
             Assert.Equal(32f / 128f, v.uv0.x, 3);
+
+            // Style and font given before any text or fill, right after the component is added.
+            var early = new GameObject("Early", typeof(RectTransform));
+            ((RectTransform) early.transform).sizeDelta = new Vector2(40f, 64f);
+            var earlyGraphic = early.AddComponent<MelnoliaTextBase>();
+            earlyGraphic.FontStyle = Style(32f);
+            earlyGraphic.FontSpec = spec;
+            earlyGraphic.text = "AV";
+            Assert.Equal(2 * 4, Engine.PopulateMesh(earlyGraphic).currentVertCount);
         }
     }
 }

@@ -15,6 +15,9 @@ namespace PrivoDex.Font {
             public int m_lineHeight;
             public int m_base;
             public int m_numPages;
+            // The vertical extent of the printable ASCII glyphs (the CHAR section).
+            public int m_minYOffset;
+            public int m_maxBottom;
         }
 
         /// <summary>One kerning entry: the amount added after the owning glyph when followed by m_secondChar.</summary>

@@ -212,6 +212,8 @@ namespace PrivoDex.Font {
                     maxBottom  = Math.Max(maxBottom,  charInfo.m_yOffset + charInfo.m_atlasRectHeight);
                 }
             }
+            m_rawFontInfo.m_commonInfo.m_minYOffset = minYOffset;
+            m_rawFontInfo.m_commonInfo.m_maxBottom = maxBottom;
         }
 
         // Read PageInfo data into the Dictionary m_rawFontInfo->m_pageInfoDictionary;

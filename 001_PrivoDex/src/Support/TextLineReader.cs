@@ -154,7 +154,12 @@ namespace PrivoDex.Support {
             for (; startIndex < m_contentLength; startIndex++) {
                 var ch = m_contents[startIndex];
                 if (ch == '\n') {
-                    sequentialLB = 0;
+                    // Only the '\r' right before this '\n' pairs with it; earlier ones are lone
+                    // breaks. Kept blank lines back up to them below, as a run of lone '\r's does.
+                    if (sequentialLB > 1 && !m_skipBlankLines) {
+                        break;
+                    }
+                    sequentialLB = System.Math.Max(0, sequentialLB - 1);
                     ++m_nextLine.m_sourceLineNumber;
                     // When skipping blank lines, every '\n' and '\r' is consumed, so a run of
                     // separators collapses into one break.
