@@ -183,7 +183,9 @@ namespace Game.Tests {
                     {'args':[],'trade_id':'101','for':{'product_id':'p1'},'get':{'items':[{'item_id':'1','amount':'5'}]}},
                     {'args':[],'trade_id':'102','start_date':'2021-01-01 00:00:00','for':{'product_id':'p1'},'get':{'items':[{'item_id':'1','amount':'9'}]}},
                     {'args':[],'trade_id':'103','for':{'product_id':'p2'},'get':{'items':[{'item_id':'2','amount':'1'}]}},
-                    {'args':[],'trade_id':'104','for':{'product_id':''},'get':{'items':[{'item_id':'1','amount':'1'}]}} ],
+                    {'args':[],'trade_id':'104','for':{'product_id':''},'get':{'items':[{'item_id':'1','amount':'1'}]}},
+                    {'args':[],'trade_id':'105','max_version':'1.10','for':{'product_id':'p3'},'get':{'items':[{'item_id':'1','amount':'2'}]}},
+                    {'args':[],'trade_id':'106','min_version':'1.9','for':{'product_id':'p3'},'get':{'items':[{'item_id':'1','amount':'3'}]}} ],
                 'secondaryStore': [
                     {'args':[],'trade_id':'200','for':{'items':[{'item_id':'1','amount':'3'}]},'get':{'items':[{'item_id':'1','amount':'1'}]},'category_ids':['10']},
                     {'args':[],'trade_id':'201','for':{'items':[{'item_id':'1','amount':'3'}]},'get':{'items':[{'item_id':'1','amount':'0'}]}} ],
@@ -192,7 +194,7 @@ namespace Game.Tests {
             Assert.Equal(new uint[] { 1 }, db.m_itemDict.Keys);
             Assert.Equal(StoreData.EProductType.durable, db.m_itemDict[1].type);
             Assert.Equal(new uint[] { 10 }, db.m_categoryDict.Keys);
-            Assert.Equal(new uint[] { 100, 102 }, db.m_primaryTradeDict.Keys.OrderBy(k => k));
+            Assert.Equal(new uint[] { 100, 102, 105 }, db.m_primaryTradeDict.Keys.OrderBy(k => k));
             Assert.Equal(new uint[] { 10 }, db.m_primaryTradeDict[100].categoryIds);
             Assert.Equal(new uint[] { 100, 200 }, db.m_categoryDict[10].tradeIds.OrderBy(k => k));
             Assert.Equal(1.99f, db.m_productDict["p1"].price);

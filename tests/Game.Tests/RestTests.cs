@@ -96,6 +96,15 @@ namespace Game.Tests {
         }
 
         [Fact]
+        public void ServerSaveWhoseVersionLacksFileVersionCountsAsVersionZero() {
+            Seed("currency_model", "\"hard_currency\":\"5\"");
+            File.WriteAllText(Path.Combine(m_Dir, "GameSave", "version"), "{\"m_Data\":{},\"m_DataObjects\":{}}");
+            Start();
+            Assert.DoesNotContain("fileVersion", Assert.Single(m_Server.saves).Value);
+            Assert.Equal(5, Start().GetPersistentSavedDataValue("currency_model", true, false).GetValue("hard_currency", 0));
+        }
+
+        [Fact]
         public void FailedSignInAndStoreLeaveTheProfileOfflineAndTheStoreEmpty() {
             m_Server.failing.Add("register");
             m_Server.failing.Add("store");

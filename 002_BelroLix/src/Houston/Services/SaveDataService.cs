@@ -133,7 +133,7 @@ namespace BelroLix.Houston.Services
                         // A server copy whose version entry lacks "fileVersion" or holds a
                         // non-number parses as 0, so any local version above 0 wins and the local
                         // copy is uploaded instead.
-                        long.TryParse(userData[0].privateSavedObjects["version"].m_Data["fileVersion"],out serverCopyFileVersion);
+                        serverCopyFileVersion = userData[0].privateSavedObjects[m_VersionKey].GetValue(m_FileVersionKey, 0L);
 
                         // Equal versions keep the server copy; only a strictly older server copy
                         // is replaced by a full upload of the local save.
@@ -162,16 +162,17 @@ namespace BelroLix.Houston.Services
                     database.gameSave = userData[0];
                     foreach( KeyValuePair<string, PersistentData> persistenObjs in database.gameSave.privateSavedObjects )
                     {
-                        // The lambda captures the loop variable; under the C# rules of this Mono
-                        // profile each closure may see the last pair, so flushes can write the
-                        // wrong key.
-                        PersistentDataState.FlushDelegate del = () => { this.SavePersistentValue( persistenObjs.Key, true ); };
+                        // The key is copied, so each closure keeps its own pair even where the loop
+                        // variable is shared between iterations.
+                        string key = persistenObjs.Key;
+                        PersistentDataState.FlushDelegate del = () => { this.SavePersistentValue( key, true ); };
                         PersistentDataState state = CreatePersistentDataState( del, false );
                         persistenObjs.Value.PassdownPeristentState( state );
                     }
                     foreach( KeyValuePair<string, PersistentData> persistenObjs in database.gameSave.publicSavedObjects )
                     {
-                        PersistentDataState.FlushDelegate del = () => { this.SavePersistentValue( persistenObjs.Key, false ); };
+                        string key = persistenObjs.Key;
+                        PersistentDataState.FlushDelegate del = () => { this.SavePersistentValue( key, false ); };
                         PersistentDataState state = CreatePersistentDataState( del, false );
                         persistenObjs.Value.PassdownPeristentState( state );
                     }
@@ -398,6 +399,8 @@ namespace BelroLix.Houston.Services
             // dictionaries have content and the folders exist.
             if (bSaveFileDataIsDirty == true)
             {
+                // States made for the discarded files go too, so FlushToDisk only writes this save.
+                m_AllDataStates.Clear();
                 string dummyPublicDic = "place_holder";
                 String dummy = "dummy";
                 database.gameSave = new GameSaveData();

@@ -34,9 +34,9 @@ namespace BelroLix.Houston.Services {
                 if (!StoreHelper.IsInVersion(version, iRawTrade.min_version, iRawTrade.max_version)) {
                     continue;
                 }
-                // Runs before cooking, so a trade rejected here still leaves nothing behind; but a
-                // trade accepted here and then dropped by the cook stays in the per-product list
-                // and can block later trades for the same product.
+                // Runs before cooking, so a trade rejected here leaves nothing behind; a trade
+                // accepted here and then dropped by the cook is taken off the per-product list, so
+                // it blocks no later trade for the same product.
                 var accepted = UpdateProducts(iRawTrade, database.m_productDict, productTradeDict);
                 if (accepted) {
                     // Items are cooked first because a trade whose item ids are not in the item
@@ -50,6 +50,8 @@ namespace BelroLix.Houston.Services {
                         // keeps the trade id.
                         LinkTradeToCategories(tradeInfo, iRawTrade.category_ids, database.m_categoryDict.Keys);
                         LinkCategoriesToTrade(database.m_categoryDict, tradeInfo);
+                    } else {
+                        productTradeDict[iRawTrade.@for.product_id].Remove(iRawTrade);
                     }
                 }
             }
@@ -319,13 +321,13 @@ namespace BelroLix.Houston.Services {
             // Game version compatibility
             if (!string.IsNullOrEmpty(a.min_version)
                 && !string.IsNullOrEmpty(b.max_version)
-                && string.Compare(a.min_version, b.max_version, StringComparison.OrdinalIgnoreCase) > 0) {
-                // Versions are compared as text, so "1.10" sorts before "1.9".
+                && !StoreHelper.IsVersionGreaterOrEqual(b.max_version, a.min_version)) {
+                // Versions compare by their numeric parts, as IsInVersion does, so "1.10" follows "1.9".
                 return false;
             }
             if (!string.IsNullOrEmpty(b.min_version)
                 && !string.IsNullOrEmpty(a.max_version)
-                && string.Compare(b.min_version, a.max_version, StringComparison.OrdinalIgnoreCase) > 0) {
+                && !StoreHelper.IsVersionGreaterOrEqual(a.max_version, b.min_version)) {
                 return false;
             }
             // Date range

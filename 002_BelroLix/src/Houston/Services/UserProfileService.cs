@@ -71,9 +71,13 @@ namespace BelroLix.Houston.Services
 				// Any response status other than SUCCESS leaves the profile offline but still runs
 				// the callback.
 				var dict = JsonReader.Deserialize<Dictionary<string, Dictionary<string, string>>>(response);
-				// The indexer throws if the "device" key is missing.
-				var device = dict["device"];
-				if (device != null) {
+				// An empty body, or one without the device entry or one of its fields, leaves the
+				// profile offline.
+				Dictionary<string, string> device = null;
+				if (dict != null) {
+					dict.TryGetValue("device", out device);
+				}
+				if (device != null && device.ContainsKey("federated_id") && device.ContainsKey("ubimobi_access_token") && device.ContainsKey("passport")) {
                     database.profileData.federatedId = device["federated_id"];
 					database.profileData.vallaraAccessToken = device["ubimobi_access_token"];
 					database.profileData.passport = device["passport"];
