@@ -5,6 +5,7 @@ using System.Linq;
 using Assets.Scripts;
 using Assets.Scripts.Online.Controllers;
 using BelroLix.Domain;
+using BelroLix.Houston.Controllers;
 using BelroLix.Houston.DataModel;
 using BelroLix.Houston.Services;
 using UnityEngine;
@@ -103,6 +104,14 @@ namespace Game.Tests {
             Assert.False(OnlineServiceFacade.instance.fetchGameSaveDataFromCloud);
 
             Assert.Equal(500, Restart().GetPersistentSavedDataValue("currency_model", true, false).GetValue("gold", 0));
+        }
+
+        [Fact]
+        public void CloudSaveMergeKeepsTheLatestSaveAndReadsShortText() {
+            string save = "{\"msdk_date\":\"2020-01-01\",\"private\":{}}";
+            Assert.Equal(save, RestAPIController.TestMergeCallback("[" + save + "]"));
+            Assert.Empty(MSDKSaveDataService.ParseSaveObjects(""));
+            Assert.Equal(new[] { "{\"a\":{\"b\":1}}", "{}" }, MSDKSaveDataService.ParseSaveObjects("[{\"a\":{\"b\":1}}, {}"));
         }
 
         [Fact]

@@ -255,10 +255,10 @@ public static partial class MSDK
         }
     }
 
-    /// <summary>The save has left the device and its upload is pending on the (absent) server.</summary>
+    /// <summary>The save completes at once, as the other async calls do.</summary>
     public static msdk_Status UserProfile_SaveGameDataOnlineStatus()
     {
-        return msdk_Status.MSDK_PENDING;
+        return msdk_Status.MSDK_COMPLETED;
     }
 
     public static msdk_Result UserProfile_SaveGameDataOnlineResult()

@@ -359,6 +359,9 @@ namespace BelroLix.Houston.Services
             bool bSaveFileDataIsDirty = true;
             if (Directory.Exists(m_CachedSaveFolder) == true)
             {
+                // A subfolder missing after an interrupted first run is made, as below.
+                Directory.CreateDirectory(m_PrivatePath);
+                Directory.CreateDirectory(m_PublicPath);
                 database.gameSave = new GameSaveData();
                 string version = m_CachedSaveFolder + m_VersionKey;
                 if (File.Exists(version) == true)

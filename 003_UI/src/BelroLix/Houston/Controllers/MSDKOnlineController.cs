@@ -119,13 +119,15 @@ namespace BelroLix.Houston.Controllers
                 Debug.LogError("User Profile Init Failed.");
             }
 
-            // On profile failure the callback is never invoked, so the caller's init never
-            // completes.
+            // On profile failure the game data is not fetched, but the services are still made, so
+            // the caller's init completes.
             if (profileInitPass)
                 m_CoroutineStarter.ExecuteCoroutine(MSDKAsyncPoll(UserProfile_CallGameData, UserProfile_StatusGameData, () =>
                 {
                     OnGameDataRetrieved(callback);
                 }));
+            else
+                OnGameDataRetrieved(callback);
         }
 
         void ConnectSocialNetwork()

@@ -188,6 +188,8 @@ namespace BelroLix.Houston.Controllers
                 {
                     OnGameDataRetrieved(callback);
                 }));
+            else
+                OnGameDataRetrieved(callback);
         }
 
         public void BuyPrimaryItem(uint tradeitemId, Action<uint, bool> callback, UI.Models.TelemetryModel telemetryModel)
@@ -241,9 +243,9 @@ namespace BelroLix.Houston.Controllers
             if (saves != null)
             {
                 Debug.Log("Save to merge is : " + saves);
-                // Any incoming save is replaced by this fixed payload; with no save it returns
-                // null.
-                local = "{\"private\":[], \"public\":{\"key1\":\"123\", \"key2\":\"testValue\"}}";
+                // The save with the latest msdk_date wins, else the local profile, as in the MSDK
+                // controller; with no save it returns null.
+                local = MSDKOnlineController.TestMergeCallback(saves);
             }
 
             return local;

@@ -258,11 +258,11 @@ namespace BelroLix.Houston.Services
 		private void UploadGameDataToCloudSync (OnAsynCallCompleteStatusDel callback)
 		{
 			UserProfile_SaveGameData();
-			// Busy-waits on the calling thread until the status call returns MSDK_PENDING.
+			// Busy-waits on the calling thread while the status call returns MSDK_PENDING.
 			do
 			{
 			}
-			while( UserProfile_SaveGameDataOnlineStatus() != msdk_Status.MSDK_PENDING );
+			while( UserProfile_SaveGameDataOnlineStatus() == msdk_Status.MSDK_PENDING );
 
 			msdk_Result res = UserProfile_SaveGameDataOnlineResult();
 			if (res != msdk_Result.MSDK_SUCCEED) {
@@ -281,6 +281,8 @@ namespace BelroLix.Houston.Services
 		{
 			bool notFoundData = true;
 			if (Directory.Exists (m_CachedSaveFolder)) {
+				Directory.CreateDirectory (m_PrivatePath);
+				Directory.CreateDirectory (m_PublicPath);
 				var files = Directory.GetFiles (m_PrivatePath);
 				
 				foreach (string file in files) {
@@ -302,8 +304,7 @@ namespace BelroLix.Houston.Services
 						m_PublicSavedObjects [gameKey] = PersistentData.CreatePersistentDataFromJSon (gameJson, CreatePersistentDataState(() => { SavePersistentValue(gameKey, false); }, false));
 					}
 				}
-				// Set once the root folder exists; if either subfolder is missing, GetFiles throws
-				// instead of the folders being created.
+				// Set once the root folder exists; a missing subfolder was created above.
 				notFoundData = false;
 			}
 			

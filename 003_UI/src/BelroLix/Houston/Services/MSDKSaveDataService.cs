@@ -141,7 +141,7 @@ namespace BelroLix.Houston.Services
 		{
 			var reader = new System.IO.StringReader (saves);
 			TrimWhitespace( reader );
-			char firstChar = System.Convert.ToChar (reader.Read());
+			char firstChar = (char) reader.Read();
 			
 			List<String> serializedObjectList = new List<string>();
 			
@@ -150,9 +150,9 @@ namespace BelroLix.Houston.Services
 				while (true) {
 					TrimWhitespace (reader);
 					
-					// Peek returns -1 at the end of input, and Convert.ToChar throws on -1, so
-					// input that ends too early throws here.
-					if (System.Convert.ToChar (reader.Peek ()) == '{') {
+					// Peek returns -1 at the end of input, which casts to a char that matches no
+					// delimiter, so input that ends too early gives the objects read so far.
+					if ((char) reader.Peek () == '{') {
 						var jsonObject = ParseObj (reader);
 						if (jsonObject != null) {
 							serializedObjectList.Add (jsonObject.ToString ());
@@ -164,10 +164,10 @@ namespace BelroLix.Houston.Services
 					
 					TrimWhitespace (reader);
 
-					if (System.Convert.ToChar (reader.Peek ()) == ']') {
+					if ((char) reader.Peek () == ']') {
 						break;
 					}
-					if (System.Convert.ToChar (reader.Peek ()) == ',') {
+					if ((char) reader.Peek () == ',') {
 						reader.Read ();
 					} else {
 						// No more objects to decode.
@@ -214,7 +214,7 @@ namespace BelroLix.Houston.Services
 		
 		private static void TrimWhitespace (System.IO.StringReader src)
 		{
-			while (char.IsWhiteSpace (System.Convert.ToChar (src.Peek()))) {
+			while (char.IsWhiteSpace ((char) src.Peek())) {
 				src.Read ();
 				if(src.Peek() == -1){
 					break;
