@@ -67,6 +67,8 @@ namespace Game.Tests {
             game.Execute(k_Menu + "1/menuButton");
             game.Execute("click " + k_Item + "/lvlUpBtn");
             Assert.Contains("lvlText: 1", game.Execute("show " + k_Item));
+            // The first skill comes at level 10, so the skill progress shows a tenth.
+            Assert.Equal(0.1f, Host.Session.Find(k_Item).GetComponent<UI.Views.SidekickMenuItemView>().skillLevelUp.fillAmount, 3);
             Assert.True(Active("sidekickSpawnPoints/SidekickView0"));
             double dealt = Container.statTrackingModel[StatTrackingData.EStatType.TotalDamageDone];
             game.Execute("wait 3");

@@ -34,8 +34,11 @@ namespace Game.Tests {
             Assert.Contains("Your fans now give a 0% gold bonus.", game.Execute("show uiRoot/PrestigeMenuView"));
             game.Execute("click uiRoot/PrestigeMenuView/prestigeBtn");
             Assert.Contains("You will gain " + reward + " fans, each adding 2% gold.", game.Execute("show uiRoot/confirmPopup"));
+            var reported = new System.Collections.Generic.List<int>();
+            Container.progressionModel.onStageChanged += stage => reported.Add(stage);
             game.Execute("call uiRoot/confirmPopup ConfirmedPressed");
             game.Execute("wait 1");
+            Assert.Equal(new[] { 1 }, reported);
             Assert.Contains("currentStageText: 1\n", game.Execute("show uiRoot/GameplayView").Replace("\r", ""));
             Assert.Equal(1, Stat(StatTrackingData.EStatType.Encores));
             game.Execute(k_Rewind);

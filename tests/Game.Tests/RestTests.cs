@@ -118,25 +118,39 @@ namespace Game.Tests {
             Assert.True(File.Exists(Path.Combine(m_Dir, "GameSave", "Private", "currency_model")));
         }
 
-        [Fact]
-        public void HostStartOnRestReachesMainWithTheShopFromTheServersStore() {
+        /// <summary>The host's start on the REST setting, into the Main scene.</summary>
+        private static Host.Session PlayToMainOnRest() {
             Host.Session game = Host.Session.Start();
             typeof(OnlineServiceFacade).GetField("m_UseRestAPI", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(OnlineServiceFacade.instance, true);
             game.Execute("click LoadingCanvas/PrivacyPolicyPopupView/continueButton");
             game.Execute("wait 1");
             game.Execute("click LoadingCanvas/AndroidPermissionGranter/initialPermissionView/okButton");
             Stopwatch clock = Stopwatch.StartNew();
-            DataContainer data = null;
-            while (data == null && clock.ElapsedMilliseconds < 10000) {
+            while (Container == null && clock.ElapsedMilliseconds < 10000) {
                 game.Execute("wait 0.1");
                 Thread.Sleep(1);
-                data = UnityEngine.Object.FindObjectOfType<DataContainer>();
             }
             game.Execute("wait 2");
+            return game;
+        }
+
+        [Fact]
+        public void HostStartOnRestReachesMainWithTheShopFromTheServersStore() {
+            PlayToMainOnRest();
+            DataContainer data = Container;
             Assert.Equal(1, m_Server.RequestCount("store"));
             Assert.Equal(new[] { 100, 550, 1200 }, data.shopMenuModel.primaryStore.ConvertAll(p => p.amount));
             Assert.Equal("$2.99", data.shopMenuModel.unlockSlotPurchase.price);
             Assert.Equal(4, data.shopMenuModel.secondaryStore.Count);
+        }
+
+        [Fact]
+        public void LockedSlotWithoutItsStoreEntryTellsThePurchaseIsUnavailable() {
+            m_Server.failing.Add("store");
+            Host.Session game = PlayToMainOnRest();
+            game.Execute("click uiRoot/ConsumableView2");
+            game.Execute("click uiRoot/lockedItemSlotPopup/buyButton");
+            Assert.True(Active("uiRoot/noConnectionDialog"));
         }
     }
 }

@@ -62,7 +62,7 @@ namespace UI.Controllers
 
 		private void OnSlockUnlockClicked()
 		{
-			if( m_OnlineService.IsIABAvailable() )
+			if( m_OnlineService.IsIABAvailable() && m_ShopMenuModel.unlockSlotPurchase != null )
 			{
 				// The background popup stays open until the purchase callback closes it in
 				// OnSlockUnlockIABProcessComplete.

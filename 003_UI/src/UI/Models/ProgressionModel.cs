@@ -151,8 +151,7 @@ namespace UI.Models
 			{
 				m_UpdateEvents.AddEvent(() =>
 				{
-					// Reports 0 rather than the new stage number.
-					onStageChanged(0);
+					onStageChanged(stageProgression);
 				});
 			}
 		}

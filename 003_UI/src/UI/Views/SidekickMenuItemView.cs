@@ -107,9 +107,8 @@ namespace UI.Views
             dpsText.SetTemplateText(data.dps);
             lvlText.SetTemplateText(data.level);
             heroGraphic.sprite = data.heroImage;
-            // fillAmount is clamped to 0..1, so when the rotation limits lie outside that range
-            // (the minimum defaults to -160) most progress values show as empty or full.
-            skillLevelUp.fillAmount = Mathf.Lerp(skillRotationMin, skillRotationMax, data.nextSkillPercentage);
+            // The progress towards the next skill (0..1) is the fill amount.
+            skillLevelUp.fillAmount = data.nextSkillPercentage;
             
 
             lvlUpBtn.interactable = data.canAfford;

@@ -17,6 +17,7 @@ namespace UI.Models.OnboardingSequences
         private bool m_PopupComplete;
 
         private Button.ButtonClickedEvent m_PopupButtonClickEvent;
+        private PerkModel.OnPerkUnlocked m_PerkUnlockedHandler;
 
         public FirstEncoreSequence(DataContainer dataContainer, BelroLix.Domain.PersistentData persistentData, string sequenceKey)
             : base(dataContainer, persistentData, sequenceKey)
@@ -71,7 +72,8 @@ namespace UI.Models.OnboardingSequences
                             // m_PopupComplete.
                             m_PopupButtonClickEvent.RemoveListener(ClickHandler);
                             m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HighlightStageUpgrade, this);
-                            m_TargetPerk.onPerkUnlocked += (id) => { OnPerkPurchased(); };
+                            m_PerkUnlockedHandler = (id) => { OnPerkPurchased(); };
+                            m_TargetPerk.onPerkUnlocked += m_PerkUnlockedHandler;
                             m_StageUpgradeHighlighted = true;
                         }
                         else if (m_stageUpgradePurchased == false)
@@ -102,7 +104,7 @@ namespace UI.Models.OnboardingSequences
         protected override void EndSequenceHelper()
         {
             m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HideOnboardingPointer, this);
-            m_TargetPerk.onPerkUnlocked -= (id) => { OnPerkPurchased(); };
+            m_TargetPerk.onPerkUnlocked -= m_PerkUnlockedHandler;
         }
 
         /// <summary>

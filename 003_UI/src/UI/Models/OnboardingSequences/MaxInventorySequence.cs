@@ -12,6 +12,7 @@ namespace UI.Models.OnboardingSequences
         private bool m_PopupComplete;
 
         private UnityEngine.UI.Button.ButtonClickedEvent m_ClickEvent;
+        private InventoryModel.InventoryCallback m_InventoryItemAddedHandler;
 
         public MaxInventorySequence(DataContainer dataContainer, PersistentData persistentData, string sequenceKey)
             : base(dataContainer, persistentData, sequenceKey)
@@ -26,7 +27,8 @@ namespace UI.Models.OnboardingSequences
 
         protected override void ActivationHelper()
         {
-            m_InventoryModel.onInventoryItemAdded += (id) => { OnInventoryItemAdded(); };
+            m_InventoryItemAddedHandler = (id) => { OnInventoryItemAdded(); };
+            m_InventoryModel.onInventoryItemAdded += m_InventoryItemAddedHandler;
         }
 
         private void OnInventoryItemAdded()
@@ -71,7 +73,7 @@ namespace UI.Models.OnboardingSequences
                 {
                     if (m_MainModel.SetCurrentSequence(this))
                     {
-                        m_InventoryModel.onInventoryItemAdded -= (index) => { OnInventoryItemAdded(); };
+                        m_InventoryModel.onInventoryItemAdded -= m_InventoryItemAddedHandler;
                         m_MainModel.connectPopupButton += OnPopupButtonConnect;
                         m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.ShowMaxInventoryPopup, this);
                     }

@@ -9,6 +9,7 @@ namespace UI.Models.OnboardingSequences
     public class PurchasePlayerSkillSequence : OnboardingSequence
     {
         private bool m_SkillPurchased;
+        private SkillModel.OnSkillCB m_SkillUnlockedHandler;
 
         public PurchasePlayerSkillSequence(DataContainer dataContainer, PersistentData persistentData, string sequenceKey)
             : base(dataContainer, persistentData, sequenceKey)
@@ -30,7 +31,8 @@ namespace UI.Models.OnboardingSequences
                     if (m_MainModel.SetCurrentSequence(this))
                     {
                         m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HighlightPlayerSkill, this);
-                        m_TargetSkill.onUnlockedCB += (id) => { OnPlayerSkillPurchased(); };
+                        m_SkillUnlockedHandler = (id) => { OnPlayerSkillPurchased(); };
+                        m_TargetSkill.onUnlockedCB += m_SkillUnlockedHandler;
                     }
                 }
             }
@@ -57,7 +59,7 @@ namespace UI.Models.OnboardingSequences
         protected override void EndSequenceHelper()
         {
             m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HideOnboardingPointer, this);
-            m_TargetSkill.onUnlockedCB -= (id) => { OnPlayerSkillPurchased(); };
+            m_TargetSkill.onUnlockedCB -= m_SkillUnlockedHandler;
         }
 
         private void OnPlayerSkillPurchased()

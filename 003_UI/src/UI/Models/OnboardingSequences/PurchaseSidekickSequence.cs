@@ -14,6 +14,7 @@ namespace UI.Models.OnboardingSequences
         private bool m_PopupComplete;
 
         private UnityEngine.UI.Button.ButtonClickedEvent m_ClickEvent;
+        private SidekickModel.OnHeroCB m_SidekickLeveledUpHandler;
 
         public PurchaseSidekickSequence(DataContainer dataContainer, PersistentData persistentData, string sequenceKey)
             : base(dataContainer, persistentData, sequenceKey)
@@ -51,7 +52,8 @@ namespace UI.Models.OnboardingSequences
                         m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HighlightFirstSidekick, this);
                         // Listens on every sidekick, so levelling up any of them counts, not only
                         // the highlighted one.
-                        m_SidekickModelList.ForEach(x => { x.onSidekickLeveledUp += (level) => { OnSidekickLevelup(); }; });
+                        m_SidekickLeveledUpHandler = (level) => { OnSidekickLevelup(); };
+                        m_SidekickModelList.ForEach(x => { x.onSidekickLeveledUp += m_SidekickLeveledUpHandler; });
                     }
                 }
             }
@@ -64,7 +66,7 @@ namespace UI.Models.OnboardingSequences
                     if (m_PopupShown == false)
                     {
                         m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HideOnboardingPointer, this);
-                        m_SidekickModelList.ForEach(x => { x.onSidekickLeveledUp -= (level) => { OnSidekickLevelup(); }; });
+                        m_SidekickModelList.ForEach(x => { x.onSidekickLeveledUp -= m_SidekickLeveledUpHandler; });
 
                         m_MainModel.connectPopupButton += OnPopupButtonConnect;
                         m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.ShowSidekickPopup, this);
@@ -110,7 +112,7 @@ namespace UI.Models.OnboardingSequences
         protected override void EndSequenceHelper()
         {
             m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HideOnboardingPointer, this);
-            m_SidekickModelList.ForEach(x => { x.onSidekickLeveledUp -= (level) => { OnSidekickLevelup(); }; });
+            m_SidekickModelList.ForEach(x => { x.onSidekickLeveledUp -= m_SidekickLeveledUpHandler; });
         }
 
         private void OnSidekickLevelup()

@@ -30,9 +30,9 @@ namespace UI.Models.OnboardingSequences
             {
                 if (m_ProgressionModel.stageProgression >= k_TargetStage)
                 {
-                    // The slot is claimed even when offline. The popup is then never shown, so the
-                    // sequence keeps the slot until a button click sets m_PopupComplete.
-                    if (m_MainModel.SetCurrentSequence(this))
+                    // The slot is claimed only when online, since the popup is shown only then;
+                    // offline the check repeats on later updates.
+                    if (UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable && m_MainModel.SetCurrentSequence(this))
                     {
                         m_MainModel.connectPopupButton += OnPopupConnect;
 

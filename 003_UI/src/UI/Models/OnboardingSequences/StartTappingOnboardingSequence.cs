@@ -9,6 +9,7 @@ namespace UI.Models.OnboardingSequences
     public class StartTappingOnboardingSequence : OnboardingSequence
     {
         private bool m_PlayerStartedTapping;
+        private EnemyModel.TakeDmgCB m_TakeDamageHandler;
 
         public StartTappingOnboardingSequence(DataContainer dataContainer, PersistentData persistentData, string sequenceKey)
             : base(dataContainer, persistentData, sequenceKey)
@@ -26,7 +27,8 @@ namespace UI.Models.OnboardingSequences
                 // holds it.
                 if (m_MainModel.SetCurrentSequence(this))
                 {
-                    m_EnemyModel.takeDamageEvent += (dmg, isCrit, isHero) => { OnPlayerStartsTapping(); };
+                    m_TakeDamageHandler = (dmg, isCrit, isHero) => { OnPlayerStartsTapping(); };
+                    m_EnemyModel.takeDamageEvent += m_TakeDamageHandler;
                     m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.ShowStartTapping, this);
                 }
             }
@@ -42,7 +44,7 @@ namespace UI.Models.OnboardingSequences
         protected override void EndSequenceHelper()
         {
             m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HideStartTapping, this);
-            m_EnemyModel.takeDamageEvent -= (dmg, isCrit, isHero) => { OnPlayerStartsTapping(); };
+            m_EnemyModel.takeDamageEvent -= m_TakeDamageHandler;
         }
 
         private void OnPlayerStartsTapping()
