@@ -105,6 +105,8 @@ namespace Game.Tests {
             Assert.Contains("popupText: Deals 10x your tap damage at once!", screen);
             Assert.Contains("HeroMenuItemView(Clone)/infoText: Deals 10x your tap damage at once!", screen);
             Assert.Contains("HeroMenuItemView(Clone)#1/infoText: Critical chance +25%", screen);
+            // The next level of a skill bought at 20 costs one growth step (x1.5) more.
+            Assert.Contains("HeroMenuItemView(Clone)/upgradeCostText: 30\n", screen.Replace("\r", ""));
             Assert.Matches(@"SkillView0/timerText: 00:(29|30)", screen);
             Assert.Equal(1, Container.statTrackingModel[StatTrackingData.EStatType.InstantKillsUsed]);
         }

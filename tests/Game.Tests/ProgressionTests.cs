@@ -100,6 +100,10 @@ namespace Game.Tests {
             Assert.Contains("rewardViews0/dayText: Day 1", game.Execute("show uiRoot/popup"));
             game.Execute("click uiRoot/popup/confirmButton");
             Assert.True(Active("uiRoot/GameplayView/dailyDungeonHealthBarSlider"));
+            TapUntil(game, () => Container.gameplayModel.currentState == UI.Models.EGameplayState.DailyBoss);
+            // The day's boss has boss health at the dungeon's difficulty.
+            Assert.Equal(Container.formulaData.CalculateBossHP(Container.dailyDungeonModel.difficultyLevel) * Container.enemyModel.bossHealthReduction,
+                         Container.enemyModel.maxEnemyHealth);
             TapUntil(game, () => Active("uiRoot/popup/claimButton"));
             game.Execute("click uiRoot/popup/claimButton");
             Assert.Equal(1, Container.dailyDungeonModel.consecutiveDays);
@@ -108,6 +112,22 @@ namespace Game.Tests {
             double gold = Container.currencyModel.softCurrency;
             game.Execute("wait 5");
             Assert.True(Container.currencyModel.softCurrency > gold);
+        }
+
+        // An encore starts a new ghost recording: its stages count from the start again and survive a restart.
+        [Fact]
+        public void GhostRecordingAfterAnEncoreKeepsItsOwnStageTimes() {
+            Seed("progression_model", "\"stage_progression\":\"12\"");
+            Seed("ghost_model_key", "\"highest_stage_this_run_key\":\"12\",\"saved_ghost_string_key\":\"TestGhostData:2:40:95\"");
+            Host.Session game = PlayToMain();
+            Encore(game);
+            TapUntil(game, () => Container.progressionModel.stageProgression == 2);
+            game.Execute("wait 1");
+            game.Execute("quit");
+            game = PlayToMain();
+            UnityEngine.Engine.SetKeyDown(UnityEngine.KeyCode.Return);
+            game.Execute("wait 0.1");
+            Assert.StartsWith("TestGhostData:1:", Container.ghostModel.savedGhostString);
         }
 
         [Fact]
@@ -254,6 +274,16 @@ namespace Game.Tests {
             game.Execute("click uiRoot/GameplayView/idleAbilityView/startTimerButton");
             Assert.True(Active("uiRoot/unavaliblePopupDialog"));
             Assert.True(Container.idleAbilityModel.bonusTimeRemaining.Ticks <= 0);
+        }
+
+        // A boost still running covers the predicted time from now until it ends: half of the next hour.
+        [Fact]
+        public void PredictedIdleGoldIsBoostedForTheBoostLeft() {
+            Seed("sidekick_model_0", "\"level\":\"10\"");
+            PlayToMain();
+            double plain = Container.idleFarmModel.PredictIdleCurrencyCollected(TimeSpan.FromHours(1));
+            Container.idleAbilityModel.timeLastBonusStarted = DateTime.UtcNow;
+            Assert.InRange(Container.idleFarmModel.PredictIdleCurrencyCollected(TimeSpan.FromHours(1)) / plain, 1.49, 1.51);
         }
 
         // Idle time under the boost earns the boost's multiple, once, for its share of the time away:

@@ -151,6 +151,21 @@ namespace Game.Tests {
             Assert.Contains("PopBin:0", ab.parameters["ABAdFriction"]);
         }
 
+        // The server writes the probability with a point, whatever the device's locale.
+        [Fact]
+        public void AbTestAdWatchSubjectReadsItsProbabilityInAnyLocale() {
+            MSDK.houstonKeyOverrides["abtesting"] = "{\"testName\":\"AdWatches\",\"testState\":true,\"populationBins\":[100],"
+                + "\"subjects\":[{\"subjectname\":\"ABAdWatches\",\"subjectParams\":[{\"RewardType\":\"plat\",\"ProbabilityTarget\":\"0.5\"}]}]}";
+            System.Globalization.CultureInfo culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+            try {
+                PlayToMain();
+            } finally {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+            Assert.Equal(0.5f, Container.abTestingModel.GetABTestSubject<UI.Models.ABAdWatches>().GetTargettedProbability());
+        }
+
         [Fact]
         public void AbTestBinStoredOnFirstStartIsKeptOnTheNext() {
             AbTest("0, 100");

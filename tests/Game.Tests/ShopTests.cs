@@ -225,6 +225,18 @@ namespace Game.Tests {
             Assert.DoesNotContain("timerReadout", game.Execute("show uiRoot/ActiveAbilityMasterView"));
         }
 
+        // Band practice gives each hired bandmate its bonus levels once.
+        [Fact]
+        public void BandPracticeAddsItsLevelsToEachHiredBandmate() {
+            Seed("sidekick_model_0", "\"level\":\"10\"");
+            Seed("inventory_model", "\"inventory_slot_0\":\"7\"");
+            Host.Session game = PlayToMain();
+            game.Execute("click uiRoot/ConsumableView0");
+            game.Execute("wait 1");
+            Assert.Equal(12, Container.sidekickModelList[0].level);
+            Assert.Equal(0, Container.sidekickModelList[1].level);
+        }
+
         [Fact]
         public void LockedSlotOffersTheUnpaidUnlock() {
             Host.Session game = PlayToMain();

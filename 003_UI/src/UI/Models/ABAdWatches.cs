@@ -52,7 +52,7 @@ namespace UI.Models
 			// The probability is not range checked here, and a failed parse resets it to 0.
 			if (subjectParams.TryGetValue(probabilityTargettedParamName, out buffer) )
 			{
-				if(!float.TryParse(buffer, out this.targettedProb))
+				if(!float.TryParse(buffer, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out this.targettedProb))
 				{
 					hasError = true;
 				}

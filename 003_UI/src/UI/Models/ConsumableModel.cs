@@ -267,7 +267,7 @@ public class ConsumableModel
                     {
                         for (int i = 0; i < m_ConsumableData.m_EffectAmount; i++)
                         {
-                            sidekick.AddBonusLevels((int)m_ConsumableData.m_EffectAmount);
+                            sidekick.AddBonusLevels(1);
                         }
                     }
                 }

@@ -77,8 +77,11 @@ namespace UI.Models
                     break;
 
                 case EGameplayState.DailyProgression:
-                case EGameplayState.DailyBoss:
                     m_EnemyModel.SetEnemyHealth(m_DailDungeonModel.difficultyLevel);
+                    break;
+
+                case EGameplayState.DailyBoss:
+                    m_EnemyModel.SetBossHealth(m_DailDungeonModel.difficultyLevel);
                     break;
 
                 default:

@@ -218,7 +218,7 @@ namespace UI.Models
                 double totalGoldRewardBefore = goldRewardBefore + goldReward10xBefore;
 
                 // calculate the number of seconds which were affected by the bonus
-                var secondsBonusAffected = m_IdleAbilityModel.timeBonusEnds - (DateTime.UtcNow.Add(futureTime));
+                var secondsBonusAffected = m_IdleAbilityModel.timeBonusEnds - DateTime.UtcNow;
                 // calculate how much of the gold gotten should have the bonus applied to it
                 var bonusMultiplier = Math.Max(0.0, Math.Min(secondsBonusAffected.TotalSeconds / secondsPassed, 1.0));
                 // calculate the total bonused and not gold for the time afk

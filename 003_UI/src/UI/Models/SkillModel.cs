@@ -133,7 +133,7 @@ namespace UI.Models
         /// </summary>
         public double nextLevelCost
         {
-            get { return (level == 0) ? baseCost : CalculateSkillCost(level+1); }
+            get { return (level == 0) ? baseCost : CalculateSkillCost(level); }
         }
 
         public double currentBonus
@@ -183,10 +183,10 @@ namespace UI.Models
             {
                 Unlock( true );
                 // A skill still running at load gets its effect reapplied, since effects are not
-                // saved, only timestamps.
+                // saved, only timestamps; the use was counted when it started.
                 if( durationTimer > 0)
                 {
-                    ApplyEffect(level);
+                    ApplyEffect(level, false);
                 }
             }
         }
@@ -227,7 +227,7 @@ namespace UI.Models
             ApplyEffect( effectiveLevel );
         }
 
-        private void ApplyEffect( int effectiveLevel )
+        private void ApplyEffect( int effectiveLevel, bool countUse = true )
         {
             switch (skillData.skillEffect)
             {
@@ -241,7 +241,7 @@ namespace UI.Models
                     lastUsedBonus = CalculateSkillBonus(effectiveLevel);
                     needsUndoing = true;
 
-                    m_StatTrackingModel[StatTrackingData.EStatType.CritBoostsUsed] += 1;
+                    if (countUse) m_StatTrackingModel[StatTrackingData.EStatType.CritBoostsUsed] += 1;
 
                     if (onSkillStart != null) m_UpdateEvents.AddEvent(() => onSkillStart(m_ID, true));
                     break;
@@ -253,7 +253,7 @@ namespace UI.Models
                     lastUsedBonus = CalculateSkillBonus(effectiveLevel);
                     needsUndoing = true;
 
-                    m_StatTrackingModel[StatTrackingData.EStatType.SpeedBoostsUsed] += 1;
+                    if (countUse) m_StatTrackingModel[StatTrackingData.EStatType.SpeedBoostsUsed] += 1;
 
                     if (onSkillStart != null) m_UpdateEvents.AddEvent(() => onSkillStart(m_ID, true));
                     break;

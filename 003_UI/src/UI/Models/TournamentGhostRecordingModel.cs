@@ -20,8 +20,8 @@ namespace UI.Models
 		const string k_SavedGhostStringKey = "saved_ghost_string_key";
 
 		/// <summary>
-		/// Stage times live only in memory until SaveGhost; the constructor reloads them from the
-		/// saved string if a recording was in progress.
+		/// Stage times are written to the saved string as each is recorded (SaveGhost), so the
+		/// constructor can reload them if the app restarts while a recording is in progress.
 		/// </summary>
 		List<int> m_Times = new List<int>();
 
@@ -117,7 +117,7 @@ namespace UI.Models
 		void UpdateModel()
 		{
 			//end of time limit
-			if( ( recording && ( DateTime.UtcNow - m_RecordingTimeStart ).TotalDays >= 1.0f ) || Input.GetKeyDown( KeyCode.Return ) )
+			if( recording && ( ( DateTime.UtcNow - m_RecordingTimeStart ).TotalDays >= 1.0f || Input.GetKeyDown( KeyCode.Return ) ) )
 			{
 				// SaveGhost must run while recording is still true, because it writes nothing
 				// otherwise.
@@ -140,8 +140,10 @@ namespace UI.Models
 			if( !recording )
 			{
 				m_Times.Clear();
+				m_HighestStageThisRun = 0;
 				m_RecordingTimeStart = DateTime.UtcNow;
 				recording = true;
+				SaveGhost();
 				if( onRecordingStarted != null )
 				{
 					m_UpdateEvents.AddEvent( () =>
@@ -199,6 +201,7 @@ namespace UI.Models
 				m_HighestStageThisRun = stageReached;
 				// Time is whole seconds since recording start, truncated by the int cast.
 				m_Times.Add( (int)DateTime.UtcNow.Subtract( m_RecordingTimeStart ).TotalSeconds );
+				SaveGhost();
 			}
 		}
 	}
