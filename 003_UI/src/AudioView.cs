@@ -84,7 +84,7 @@ public class AudioView : MonoBehaviour
 		//i is a helper variable, as to not change the starting datapoint 
 
 		//while the audioview is currently playing, the source is actively moving forward to find the correct tag to read the pitch off of		
-		while (m_GuitarSource.time > m_SongData [currentSong].tags[i].seconds)
+		while (m_GuitarSource.time >= m_SongData [currentSong].tags[i].seconds)
 		{	
 			i++;
 		}

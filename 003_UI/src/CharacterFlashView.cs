@@ -76,6 +76,11 @@ public class CharacterFlashView : MonoBehaviour
 
     private void OnDisable()
     {
+        // The renderers go back to the atlas material before the flash material is destroyed.
+        for( int i = 0; i < m_RendererList.Count; ++i )
+        {
+            m_RendererList[i].opaqueMaterial = null;
+        }
         m_RendererList.Clear();
 
         if( m_FlashMaterial != null )

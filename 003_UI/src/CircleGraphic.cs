@@ -24,8 +24,8 @@ public class CircleGraphic : MaskableGraphic
 		Rect rect = rectTransform.rect;
 
 		//We are going to make a circle which is centered on the pivot and reaches the farthest rect corner, scaled by the radius ratio.
-		float rectWidth = Mathf.Max(rect.xMax - pivot.x, pivot.x - rect.xMin);
-		float rectHeight = Mathf.Max(rect.yMax - pivot.y, pivot.y - rect.yMin);
+		float rectWidth = Mathf.Max(rect.xMax, -rect.xMin);
+		float rectHeight = Mathf.Max(rect.yMax, -rect.yMin);
 		// The radius reaches the pivot's farthest corner and is then scaled; with ratio 0.5 it
 		// reaches half that distance.
 		float radius = Mathf.Sqrt(rectWidth * rectWidth + rectHeight * rectHeight) * radiusRatio;

@@ -36,9 +36,8 @@ public class ProgressionSetManager : MonoBehaviour {
 
 		public Sprite GetSprite(int progressionLevel)
 		{
-			// Index zero is rejected along with out-of-range values, so the first sprite is never
-			// returned.
-			if (progressionLevel > 0 && progressionLevel < m_Backgrounds.Count)
+			// Only indices outside the list are rejected.
+			if (progressionLevel >= 0 && progressionLevel < m_Backgrounds.Count)
 			{
 				return m_Backgrounds[progressionLevel];
 			}

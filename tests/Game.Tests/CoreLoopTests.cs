@@ -59,6 +59,34 @@ namespace Game.Tests {
             Assert.Equal(gold - 5, Container.currencyModel.softCurrency);
         }
 
+        // Gold past the last suffix is written with its own power of ten.
+        [Fact]
+        public void GoldPastTheLastSuffixShowsInExponentForm() {
+            Seed("currency_model", "\"soft_currency\":\"2.5E+94\"");
+            Host.Session game = PlayToMain();
+            Assert.Contains("goldText: 2.50e94\n", game.Execute("show uiRoot/GameplayView").Replace("\r", ""));
+        }
+
+        // A view switched off and on again leaves no pickups or flash material of its first life behind.
+        [Fact]
+        public void ViewsSwitchedOffAndOnAgainLeaveNothingBehind() {
+            Host.Session game = PlayToMain();
+            UnityEngine.GameObject coins = Host.Session.Find("uiRoot/CollectableManagerView");
+            int objects = coins.GetComponentsInChildren<UnityEngine.Transform>(true).Length;
+            coins.SetActive(false);
+            coins.SetActive(true);
+            game.Execute("wait 0.1");
+            Assert.Equal(objects, coins.GetComponentsInChildren<UnityEngine.Transform>(true).Length);
+
+            UnityEngine.GameObject hero = Host.Session.Find("fullSceneHeroSpawn/HeroView");
+            SVGImporter.SVGRenderer part = hero.GetComponentsInChildren<SVGImporter.SVGRenderer>(true)[0];
+            hero.SetActive(false);
+            hero.SetActive(true);
+            hero.SetActive(false);
+            game.Execute("wait 0.1");
+            Assert.Null((object) part.opaqueMaterial);
+        }
+
         // J3
         [Fact]
         public void BoughtBandmateJoinsTheStageAndAttacks() {

@@ -80,29 +80,29 @@ namespace Gameplay.Views
             softCurrencyCollectionTarget = null;
             hardCurrencyCollectionTarget = null;
 
-            // Destroy receives the component, not its GameObject, so these calls remove only the
-            // component.
+            // Each pickup's GameObject is destroyed, so no pooled, active or flying pickup is left
+            // behind.
             while( m_SoftCurrencyPool.Count > 0 )
             {
-                Destroy( m_SoftCurrencyPool.Dequeue() );
+                Destroy( m_SoftCurrencyPool.Dequeue().gameObject );
             }
             m_SoftCurrencyPool = null;
 
             while( m_HardCurrencyPool.Count > 0 )
             {
-                Destroy( m_HardCurrencyPool.Dequeue() );
+                Destroy( m_HardCurrencyPool.Dequeue().gameObject );
             }
             m_HardCurrencyPool = null;
 
             for( int i = 0; i < m_ActiveCurrency.Count; ++i )
             {
-                Destroy( m_ActiveCurrency[i] );
+                Destroy( m_ActiveCurrency[i].gameObject );
             }
             m_ActiveCurrency = null;
 
             for( int i = 0; i < m_CollectedCurrency.Count; ++i )
             {
-                Destroy( m_CollectedCurrency[i] );
+                Destroy( m_CollectedCurrency[i].gameObject );
             }
             m_CollectedCurrency = null;
         }

@@ -58,7 +58,9 @@ namespace UI.Controllers
 
         void SetTimer(int skillIndex, float timer)
         {
-            m_CannonViews[skillIndex].CannonIsFiring();
+            // Skills beyond the cannon count are ignored, as in ActivateCannon.
+            if (skillIndex < m_CannonViews.Count)
+                m_CannonViews[skillIndex].CannonIsFiring();
         }
 
         void SetTimerInstant(int skillIndex)
