@@ -144,12 +144,13 @@ namespace Assets.Scripts
                 m_RewindMenuController = new UI.Controllers.RewindMenuController(dataContainer, _uiViewPrestigeMenu);
                 m_ConsumableMenuController = new UI.Controllers.ConsumableMenuController(dataContainer, _uiViewStoreMenu, onlineServices, genericPopupView);
 
-                // Any exception while populating the store is swallowed, so the remaining wiring
-                // still runs.
+                // Any exception while populating the store is logged and not rethrown, so the
+                // remaining wiring still runs.
                 try {
                     dataContainer.shopMenuModel.PopulateStore();
                 }
-                catch (System.Exception) {
+                catch (System.Exception e) {
+                    Debug.LogException(e);
                 }
 
 

@@ -167,7 +167,7 @@ namespace GameClient.Localization
                 {
                     case ELocalizationResourceType.stringTableStreamingCookieJar:
                         // The counter is raised before each coroutine starts; each reader lowers
-                        // it once after processing its file.
+                        // it once when it finishes, even if opening or processing its file fails.
                         ++m_LoadsPending;
                         StartCoroutine(OpenTextReader(Path.Combine(Application.streamingAssetsPath, source.name), LoadCookieJar));
                         break;
@@ -190,22 +190,34 @@ namespace GameClient.Localization
 
         private IEnumerator OpenTextReader(string filePath, TextFileProcessor tfp)
         {
-            using (TextReader tr = new StreamReader(filePath))
+            // Reading is deferred one frame before the file is opened, so a stopped loader leaves
+            // no file open.
+            yield return null;
+            try
             {
-				// Reading is deferred one frame after the file is opened; the file stays open
-				// across that frame.
-				yield return null;
-                tfp(tr, filePath);
+                using (TextReader tr = new StreamReader(filePath))
+                {
+                    tfp(tr, filePath);
+                }
+            }
+            finally
+            {
                 --m_LoadsPending;
             }
         }
 
         private IEnumerator OpenBinaryReader(string filePath, BinaryFileProcessor bfp)
         {
-            using (Stream stream = File.OpenRead(filePath))
+            yield return null;
+            try
             {
-                yield return null;
-                bfp(stream, filePath);
+                using (Stream stream = File.OpenRead(filePath))
+                {
+                    bfp(stream, filePath);
+                }
+            }
+            finally
+            {
                 --m_LoadsPending;
             }
         }

@@ -248,8 +248,8 @@ namespace UI.Controllers {
 		{
 			// Moving both dates back one day makes today's dungeon look not yet started or
 			// completed.
-			m_DailyDungeonModel.lastDailyCompletedDate = DateTime.Now.AddDays(-1);
-			m_DailyDungeonModel.lastDailyStartedDate = DateTime.Now.AddDays(-1);
+			m_DailyDungeonModel.lastDailyCompletedDate = DateTime.UtcNow.AddDays(-1);
+			m_DailyDungeonModel.lastDailyStartedDate = DateTime.UtcNow.AddDays(-1);
 
 			UpdateView();
 		}

@@ -99,9 +99,9 @@ namespace UI.Controllers
 
             // Scales gold by skill 4's level times its per-level bonus; at level 0 the drop is 0.
             goldForBossValue *= m_SkillModelList[4].level * m_DataContainer.skillDataList[4].bonusPerLevel;
-            // The ×10 applies when the roll is above tenTimesGoldChance, so a chance of 0.1 gives
-            // the bonus on about 90% of rolls.
-            if (UnityEngine.Random.Range(0f, 1f) > m_DataContainer.currencyModel.tenTimesGoldChance)
+            // The ×10 applies when the roll is below tenTimesGoldChance, so a chance of 0.1 gives
+            // the bonus on about 10% of rolls.
+            if (UnityEngine.Random.Range(0f, 1f) < m_DataContainer.currencyModel.tenTimesGoldChance)
             {
                 goldForBossValue *= 10;
             }

@@ -209,9 +209,9 @@ namespace UI.Models
 
         public void StartDungeon()
         {
-            // Counts starts and reports them to telemetry; the counter is cleared below on the
-            // first start of a UTC day.
-            int numDailys = m_PersistentData.GetValue(numberOfTimesDailyStarted, 0) + 1;
+            // Counts the starts of the current UTC day and reports them to telemetry; the first
+            // start of a UTC day counts from 1.
+            int numDailys = (dailyDungeonStarted ? m_PersistentData.GetValue(numberOfTimesDailyStarted, 0) : 0) + 1;
             m_PersistentData.SetValue(numberOfTimesDailyStarted, numDailys);
             m_DataContainer.telemetryModel.DailyStart(numDailys);
 
@@ -230,7 +230,7 @@ namespace UI.Models
                 // below minStartingDifficultyLevel. Example: gig 40 with factor 0.5 gives 20.
                 baseDifficultyLevel = Mathf.Max(currentyDailyDungeonData.minStartingDifficultyLevel, (int)(m_StatTrackingModel[StatTrackingData.EStatType.HighestGigReached] * currentyDailyDungeonData.startingLevelFactor));
                 lastDailyStartedDate = DateTime.UtcNow;
-                m_PersistentData.SetValue(numberOfTimesDailyStarted, 0);
+                m_PersistentData.SetValue(numberOfTimesDailyStarted, numDailys);
             }
             // Must follow the reset above, since setting the state sets enemy health from
             // difficultyLevel.

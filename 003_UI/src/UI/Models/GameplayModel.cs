@@ -90,7 +90,7 @@ namespace UI.Models
             }
             if (onGameplayStateChanged != null)
             {
-                m_UpdateEvents.AddEvent(() => onGameplayStateChanged(currentState));
+                m_UpdateEvents.AddEvent(() => onGameplayStateChanged(state));
             }
         }
 

@@ -185,9 +185,9 @@ namespace UI.Models
                         return (int)(normValue1 * m_RiftData.baseNonAdHardCurrencyAmount);
 
                     case ERiftRewardType.HardCurrency_Ad:
-                        // This case uses the spawn timer, not the ad-offer timer, normalised
-                        // against the ad decay time.
-                        float timeToMaxDecayNorm_NonAd = Mathf.Clamp01(m_SatyrTimer / m_RiftData.timeToMaxAdDecay);
+                        // This case uses the ad-offer timer, normalised against the ad decay
+                        // time.
+                        float timeToMaxDecayNorm_NonAd = Mathf.Clamp01(m_AdOfferTimer / m_RiftData.timeToMaxAdDecay);
                         float normValue2 = m_RiftData.adOfferDecayRate.Evaluate(timeToMaxDecayNorm_NonAd);
                         normValue2 -= m_RiftData.adOfferDecayRate.Evaluate(0f);
                         normValue2 *= m_RiftData.adHardCurrencyDecayScalar;

@@ -380,14 +380,14 @@ namespace UI.Models {
         }
 
         /// <summary>
-        /// Grants levels for free, with no currency charge. The purchase stat still adds
-        /// nextLevelIncrement, not numBonusLevels.
+        /// Grants levels for free, with no currency charge. The purchase stat adds
+        /// numBonusLevels.
         /// </summary>
         public void AddBonusLevels(int numBonusLevels)
         {
 
             level += numBonusLevels;
-            m_StatTrackingModel[StatTrackingData.EStatType.SidekickPurchases] += nextLevelIncrement;
+            m_StatTrackingModel[StatTrackingData.EStatType.SidekickPurchases] += numBonusLevels;
 
             m_StatTrackingModel[StatTrackingData.EStatType.HighestBandmateLevel] = Mathf.Max((int)m_StatTrackingModel[StatTrackingData.EStatType.HighestBandmateLevel], level);
 

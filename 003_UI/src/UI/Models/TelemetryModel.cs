@@ -332,7 +332,7 @@ namespace UI.Models
 
         public void StartSession()
         {
-            gameLanguage = Application.systemLanguage.ToString();
+            gameLanguage = MSDK.DeviceLanguageCode();
             operatingSystem = SystemInfo.operatingSystem;
             ++sessionNumber;
             userCountry = MSDK.DeviceCountryCode();
