@@ -20,7 +20,6 @@ public class CircleGraphic : MaskableGraphic
 	
 	protected override void OnPopulateMesh (VertexHelper vh)
 	{
-		Vector2 pivot = rectTransform.pivot;
 		Rect rect = rectTransform.rect;
 
 		//We are going to make a circle which is centered on the pivot and reaches the farthest rect corner, scaled by the radius ratio.
