@@ -133,9 +133,12 @@ namespace Gameplay.Views
 			}
 			
 			// Destroy is deferred to frame end, so the callback below still runs;
-			// m_OnCollectionEnd must have been set by the start callback.
+			// m_OnCollectionEnd is set only by a start callback.
 			UnityEngine.Object.Destroy(base.gameObject);
-			this.m_OnCollectionEnd();
+			if (this.m_OnCollectionEnd != null)
+			{
+				this.m_OnCollectionEnd();
+			}
 		}
 	}
 }

@@ -26,7 +26,8 @@ namespace UI.Controllers
                         
             for (int i = 0; i < m_StatTrackingData.Count; ++i)
             {
-                m_MainView.AddItem(m_StatTrackingData[i].labelString, NumberStringGenerator.GetString(m_StatTrackingModel[m_StatTrackingData[i].statType]));
+                double value = m_StatTrackingModel[m_StatTrackingData[i].statType];
+                m_MainView.AddItem(m_StatTrackingData[i].labelString, m_StatTrackingData[i].statType == StatTrackingData.EStatType.TotalPlaytime ? TimeSpan.FromSeconds(Math.Floor(value)).ToString() : NumberStringGenerator.GetString(value));
 
                 int index = i;
 

@@ -118,8 +118,8 @@ namespace UI.Models
 				int slot = i;
 				if (null != this.GetConsumableInSlot(i))
 				{
-					// With no add listener, an occupied slot is reported as cleared instead; this
-					// path calls onClearInventorySlot without a null check.
+					// With no add listener, an occupied slot is reported as cleared instead, when
+					// a clear listener is there.
 					if(null != this.onInventoryItemAdded)
 					{
 						this.m_UpdateEvents.AddEvent(
@@ -130,7 +130,7 @@ namespace UI.Models
 								() => this.onInventoryShowAddedItem.Invoke(slot));
 						}
 					}
-					else
+					else if (null != this.onClearInventorySlot)
 					{
 						this.m_UpdateEvents.AddEvent(
 							() => this.onClearInventorySlot.Invoke(slot));
