@@ -80,7 +80,6 @@ namespace PrivoDex {
             m_multi = null;
             m_textLineList = null;
             m_wrappedLineList = null;
-            m_CachedVbo = null;
             m_IsInitialized = false;
         }
 

@@ -42,8 +42,7 @@ namespace PrivoDex.Font {
             // rather than false.
             m_rawFontInfo = rawFontInfo;
             m_reader = reader;
-            var success = ReadSection(k_rawFontMagic);
-            return success;
+            return ReadSection(k_rawFontMagic);
         }
 
 
