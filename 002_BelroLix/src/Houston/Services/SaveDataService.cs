@@ -46,8 +46,7 @@ namespace BelroLix.Houston.Services
         {
             get
             {
-                long defaultVersion = (long)0;
-                return database.gameSave.privateSavedObjects[m_VersionKey].GetValue(m_FileVersionKey, defaultVersion);
+                return database.gameSave.privateSavedObjects[m_VersionKey].GetValue(m_FileVersionKey, 0L);
             }
             set { database.gameSave.privateSavedObjects[m_VersionKey].SetValue(m_FileVersionKey, value); }
         }
@@ -108,8 +107,7 @@ namespace BelroLix.Houston.Services
                     // them deserialize into the dictionary fields instead of failing.
                     sanitizedString.Replace( "\"m_Data\":[]", "\"m_Data\":{}" ).Replace( "\"m_DataObjects\":[]", "\"m_DataObjects\":{}" );
 
-                    string cleanedString = sanitizedString.ToString();
-                    userData = JsonReader.Deserialize<GameSaveData[]>(cleanedString);
+                    userData = JsonReader.Deserialize<GameSaveData[]>(sanitizedString.ToString());
                }
                 catch(Exception e)
                 {
@@ -331,9 +329,7 @@ namespace BelroLix.Houston.Services
             }
             
             PersistentData value = null;
-            bool hasKey = persistentValuePair.TryGetValue(key, out value);
-            
-            if (!hasKey)
+            if (!persistentValuePair.TryGetValue(key, out value))
             {
                 // New values get a state that flushes them under this key; existing values keep
                 // their state and only change auto-update.

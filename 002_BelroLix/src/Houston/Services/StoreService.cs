@@ -192,8 +192,7 @@ namespace BelroLix.Houston.Services
                 try
                 {
                     // A failed parse keeps the old store data and only logs the exception.
-                    var jStore = JsonReader.Deserialize<JsonStoreData>(response);
-                    m_Database.storeData = jStore;
+                    m_Database.storeData = JsonReader.Deserialize<JsonStoreData>(response);
                 }
                 catch (Exception e)
                 {
