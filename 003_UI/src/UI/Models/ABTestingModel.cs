@@ -34,10 +34,9 @@ namespace UI.Models
                     m_ABSubjectsForTest = new List<IABSubject>();
 
                     var interfaceType = typeof(IABSubject);
-                    Dictionary<string, Type> availableABSubjects = new Dictionary<string, Type>();
                     // Every concrete IABSubject carrying ABSubjectNameAttribute is keyed by its
                     // subject name; two types with the same name make ToDictionary throw.
-                    availableABSubjects = AppDomain.CurrentDomain.GetAssemblies()
+                    Dictionary<string, Type> availableABSubjects = AppDomain.CurrentDomain.GetAssemblies()
                         .SelectMany(x => x.GetTypes())
                         .Where(x => interfaceType.IsAssignableFrom(x)
                                     && !x.IsInterface
@@ -54,12 +53,12 @@ namespace UI.Models
                         // Bins are percentages laid end to end: with bins {50, 30, 20}, a roll of
                         // 65 lands in [50, 80) and picks bin 1. If the bins sum to less than 100,
                         // a high roll matches none and the player stays unassigned.
-                        int randomIndex = UnityEngine.Random.Range(0, 100);
+                        int roll = UnityEngine.Random.Range(0, 100);
                         int intervalLow = 0;
                         for (int i = 0; i < abData.abTestingData.populationBins.Length; i++)
                         {
                             int intervalHigh = intervalLow + abData.abTestingData.populationBins[i];
-                            if (randomIndex >= intervalLow && randomIndex < intervalHigh)
+                            if (roll >= intervalLow && roll < intervalHigh)
                             {
                                 storedBinVal = i;
                                 break;

@@ -105,9 +105,7 @@ namespace UI.Models
 		{
 			get
 			{
-				DateTime value = DateTime.MinValue;
-				value = this.m_PersistentDb.GetValue (k_SatyrRestrictionDelayKey, value);
-				return value;
+				return this.m_PersistentDb.GetValue (k_SatyrRestrictionDelayKey, DateTime.MinValue);
 			}
 			set
 			{

@@ -58,8 +58,7 @@ namespace UI.Models
                     return 0;
                 else if(level < maxLevel)
                 {
-                    var levelData = m_Data.levels[level];
-                    return levelData.threshold;
+                    return m_Data.levels[level].threshold;
                 }
 
                 return m_Data.levels[maxLevel-1].threshold;

@@ -63,9 +63,9 @@ namespace UI.Models
         {
             // Counts are captured now, but events run later from the queue and report the values
             // from this call.
-            var unlockedVariations = m_VariationModelList.FindAll((x) => { return x.shouldNotify; });
+            var variationsToNotify = m_VariationModelList.FindAll((x) => { return x.shouldNotify; });
             if(onVariationNotify != null)
-                m_UpdateEvents.AddEvent(() => onVariationNotify(unlockedVariations.Count));                 
+                m_UpdateEvents.AddEvent(() => onVariationNotify(variationsToNotify.Count));                 
 
             // Find skill nodes that need to notified
             m_NotifiedSkills = m_SkillModelList.FindAll((x) => { return x.canAfford && m_HeroModel.level >= x.unlockLevel; });

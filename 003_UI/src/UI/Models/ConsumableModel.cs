@@ -159,7 +159,7 @@ public class ConsumableModel
     {
         get
         {
-            return (DateTime)m_PersistentData.GetValue(m_StartOfActivationKey, DateTime.MinValue);
+            return m_PersistentData.GetValue(m_StartOfActivationKey, DateTime.MinValue);
         }
         set
         {
@@ -321,9 +321,9 @@ public class ConsumableModel
 
             value *= m_ConsumableData.m_EffectAmount;
 
-            float dec = UnityEngine.Random.Range(0f, 1f);
+            float roll = UnityEngine.Random.Range(0f, 1f);
 
-            if( dec < m_DataContainer.currencyModel.tenTimesGoldChance )
+            if( roll < m_DataContainer.currencyModel.tenTimesGoldChance )
                 value *= 10;
 
             m_CollectableManagerModel.SpawnSoftCurrencyCoins(1, value, 0);

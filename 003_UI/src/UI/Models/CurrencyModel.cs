@@ -76,7 +76,7 @@ public class CurrencyModel
     {
         get
         {
-            return (double)m_PersistentData.GetValue(k_KeyGoldAmount, 0.0);
+            return m_PersistentData.GetValue(k_KeyGoldAmount, 0.0);
         }
         set
         {
@@ -105,7 +105,7 @@ public class CurrencyModel
     {
         get
         {
-            return (int)m_PersistentData.GetValue(k_KeyHardCurrencyAmount, 0);
+            return m_PersistentData.GetValue(k_KeyHardCurrencyAmount, 0);
         }
         set
         {

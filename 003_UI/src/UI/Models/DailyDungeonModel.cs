@@ -44,7 +44,7 @@ namespace UI.Models
         private string m_ConsecutiveDaysKey = "consecutive_days_key";
         private string m_DailyBattleProgressionKey = "daily_battle_progression_key";
         private string m_DifficultyLevelKey = "difficulty_level_key";
-        private string numberOfTimesDailyStarted = "Number_Of_Times_Daily_Dungeon_Started";
+        private string m_NumberOfTimesDailyStartedKey = "Number_Of_Times_Daily_Dungeon_Started";
 
         #endregion Keys
 
@@ -211,8 +211,8 @@ namespace UI.Models
         {
             // Counts the starts of the current UTC day and reports them to telemetry; the first
             // start of a UTC day counts from 1.
-            int numDailys = (dailyDungeonStarted ? m_PersistentData.GetValue(numberOfTimesDailyStarted, 0) : 0) + 1;
-            m_PersistentData.SetValue(numberOfTimesDailyStarted, numDailys);
+            int numDailys = (dailyDungeonStarted ? m_PersistentData.GetValue(m_NumberOfTimesDailyStartedKey, 0) : 0) + 1;
+            m_PersistentData.SetValue(m_NumberOfTimesDailyStartedKey, numDailys);
             m_DataContainer.telemetryModel.DailyStart(numDailys);
 
             if (onDailyDungeonEntered != null)
@@ -230,7 +230,7 @@ namespace UI.Models
                 // below minStartingDifficultyLevel. Example: gig 40 with factor 0.5 gives 20.
                 baseDifficultyLevel = Mathf.Max(currentyDailyDungeonData.minStartingDifficultyLevel, (int)(m_StatTrackingModel[StatTrackingData.EStatType.HighestGigReached] * currentyDailyDungeonData.startingLevelFactor));
                 lastDailyStartedDate = DateTime.UtcNow;
-                m_PersistentData.SetValue(numberOfTimesDailyStarted, numDailys);
+                m_PersistentData.SetValue(m_NumberOfTimesDailyStartedKey, numDailys);
             }
             // Must follow the reset above, since setting the state sets enemy health from
             // difficultyLevel.

@@ -70,7 +70,7 @@ namespace UI.Models
         public Data.MainHeroProgressSkillData GetNextSkill()
         {
             var minLevelThreshold = int.MaxValue;
-            Data.MainHeroProgressSkillData retSkillModel = null;
+            Data.MainHeroProgressSkillData retSkillData = null;
             // Skills whose threshold is above the current level are the ones still ahead. If there
             // are none, this returns null, which GetSkillProgress treats as fully progressed.
             var skillModels = m_MainHeroProgressSkillModelList.FindAll(y => y.m_SkillData.levelThreshold > level);
@@ -82,17 +82,17 @@ namespace UI.Models
                 if (skill.m_SkillData.levelThreshold < minLevelThreshold)
                 {
                     minLevelThreshold = skill.m_SkillData.levelThreshold;
-                    retSkillModel = skill.m_SkillData;
+                    retSkillData = skill.m_SkillData;
                 }
             }
 
-            return retSkillModel;
+            return retSkillData;
         }
 
         public Data.MainHeroProgressSkillData GetLastSkill()
         {
             var maxLevelThreshold = int.MinValue;
-            Data.MainHeroProgressSkillData retSkillModel = null;
+            Data.MainHeroProgressSkillData retSkillData = null;
             // Thresholds equal to the current level count as reached. This matches the unlock
             // checks in Init, LevelUp and AddBonusLevels, which all use <=.
             var skillModels = m_MainHeroProgressSkillModelList.FindAll(y => { return y.m_SkillData.levelThreshold <= level; });
@@ -104,11 +104,11 @@ namespace UI.Models
                 if (skill.m_SkillData.levelThreshold > maxLevelThreshold)
                 {
                     maxLevelThreshold = skill.m_SkillData.levelThreshold;
-                    retSkillModel = skill.m_SkillData;
+                    retSkillData = skill.m_SkillData;
                 }
             }
 
-            return retSkillModel;
+            return retSkillData;
         }
 
         public float GetSkillProgress()

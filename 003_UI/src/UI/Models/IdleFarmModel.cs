@@ -115,21 +115,20 @@ namespace UI.Models
 
             m_TimeSpentIdle = ( DateTime.UtcNow - dateTime ).TotalSeconds;
 
-            // First calculate the total dps
-            double totalPlayerDPS = 0D;
+            // First calculate the total damage
+            double totalIdleDamage = 0D;
 
             foreach (var sidekick in m_DataContainer.sidekickModelList)
             {
                 if (sidekick.isPurchased)
                 {
-                    // This is total damage over the idle time, not DPS: seconds idle multiplied by
-                    // each sidekick's DPS.
-                    totalPlayerDPS += m_TimeSpentIdle * sidekick.totalDps;
+                    // Seconds idle multiplied by each sidekick's DPS.
+                    totalIdleDamage += m_TimeSpentIdle * sidekick.totalDps;
                 }
             }
 
             // Next Calculate the number of enemies killeds
-            long enemiesKilled = ( long )(totalPlayerDPS / m_DataContainer.enemyModel.maxEnemyHealth);
+            long enemiesKilled = ( long )(totalIdleDamage / m_DataContainer.enemyModel.maxEnemyHealth);
 
             //this can sometimes overrun to negative due to multiplication with a large number
             if (enemiesKilled < 0)
@@ -164,9 +163,7 @@ namespace UI.Models
                 // calculate how much of the gold gotten should have the bonus applied to it
                 var bonusMultiplier = Math.Max(0.0, Math.Min(secondsBonusAffected.TotalSeconds / m_TimeSpentIdle, 1.0));
                 // calculate the total bonused and not gold for the time afk
-                double goldOutput = (1 - bonusMultiplier) * totalGoldRewardBefore + bonusMultiplier * (totalGoldRewardBefore * m_IdleAbilityModel.idleAbilityData.multiplier);
-
-                m_CurrencyCollected = goldOutput;
+                m_CurrencyCollected = (1 - bonusMultiplier) * totalGoldRewardBefore + bonusMultiplier * (totalGoldRewardBefore * m_IdleAbilityModel.idleAbilityData.multiplier);
             }
             else
             {
@@ -181,19 +178,19 @@ namespace UI.Models
         public double PredictIdleCurrencyCollected(TimeSpan futureTime)
         {
             double secondsPassed = futureTime.TotalSeconds;
-            // First calculate the total dps
-            double totalPlayerDPS = 0D;
+            // First calculate the total damage
+            double totalIdleDamage = 0D;
 
             foreach (var sidekick in m_DataContainer.sidekickModelList)
             {
                 if (sidekick.isPurchased)
                 {
-                    totalPlayerDPS += secondsPassed * sidekick.totalDps;
+                    totalIdleDamage += secondsPassed * sidekick.totalDps;
                 }
             }
 
             // Next Calculate the number of enemies killeds
-            long enemiesKilled = (long)(totalPlayerDPS / m_DataContainer.enemyModel.maxEnemyHealth);
+            long enemiesKilled = (long)(totalIdleDamage / m_DataContainer.enemyModel.maxEnemyHealth);
 
             //this can sometimes overrun to negative due to multiplication with a large number
             if (enemiesKilled < 0)
@@ -222,9 +219,7 @@ namespace UI.Models
                 // calculate how much of the gold gotten should have the bonus applied to it
                 var bonusMultiplier = Math.Max(0.0, Math.Min(secondsBonusAffected.TotalSeconds / secondsPassed, 1.0));
                 // calculate the total bonused and not gold for the time afk
-                double goldOutput = (1 - bonusMultiplier) * totalGoldRewardBefore + bonusMultiplier * (totalGoldRewardBefore * m_IdleAbilityModel.idleAbilityData.multiplier);
-
-                return goldOutput;
+                return (1 - bonusMultiplier) * totalGoldRewardBefore + bonusMultiplier * (totalGoldRewardBefore * m_IdleAbilityModel.idleAbilityData.multiplier);
             }
             else
             {

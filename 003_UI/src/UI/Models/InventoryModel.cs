@@ -88,9 +88,8 @@ namespace UI.Models
 			if (index >= this.maxSlots)
 				return null;
 
-			// A missing key reads as -1, the same value as EmptySlot, so a slot never written
-			// counts as empty.
-			int res = this.m_PersistentData.GetValue(this.m_KeyInventorySlot + index.ToString(), -1);
+			// A missing key reads as EmptySlot, so a slot never written counts as empty.
+			int res = this.m_PersistentData.GetValue(this.m_KeyInventorySlot + index.ToString(), (int)EConsumableFetchResult.EmptySlot);
 			if (res == (int)EConsumableFetchResult.EmptySlot)
 				return null;
 			else

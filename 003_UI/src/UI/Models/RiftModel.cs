@@ -152,20 +152,20 @@ namespace UI.Models
                         // Decay curve offset so that at time zero the value equals the curve's
                         // start, with only the growth beyond it scaled. For example, start 1,
                         // current 1.5, scalar 2 gives 1 + 0.5*2 = 2.
-                        float timeToMaxDecayNorm_Ad = Mathf.Clamp01(m_SatyrTimer / m_RiftData.timeToMaxSpawnDecay);
-                        float normValue1 = m_RiftData.satyrSpawnDecayRate.Evaluate(timeToMaxDecayNorm_Ad);
-                        normValue1 -= m_RiftData.satyrSpawnDecayRate.Evaluate(0f);
-                        normValue1 *= m_RiftData.nonAdSoftCurrencyDecayScalar;
-                        normValue1 += m_RiftData.satyrSpawnDecayRate.Evaluate(0f);
-                        return normValue1 * m_RiftData.baseNonAdSoftCurrencyMultiplier * m_CurrencyModel.ApplyMultipliers(m_FormulaData.CalculateEnemyGoldDropped(m_ProgressionModel.stageProgression));
+                        float timeToMaxDecayNorm_NoAd = Mathf.Clamp01(m_SatyrTimer / m_RiftData.timeToMaxSpawnDecay);
+                        float noAdDecayValue = m_RiftData.satyrSpawnDecayRate.Evaluate(timeToMaxDecayNorm_NoAd);
+                        noAdDecayValue -= m_RiftData.satyrSpawnDecayRate.Evaluate(0f);
+                        noAdDecayValue *= m_RiftData.nonAdSoftCurrencyDecayScalar;
+                        noAdDecayValue += m_RiftData.satyrSpawnDecayRate.Evaluate(0f);
+                        return noAdDecayValue * m_RiftData.baseNonAdSoftCurrencyMultiplier * m_CurrencyModel.ApplyMultipliers(m_FormulaData.CalculateEnemyGoldDropped(m_ProgressionModel.stageProgression));
 
                     case ERiftRewardType.SoftCurrency_Ad:
-                        float timeToMaxDecayNorm_NonAd = Mathf.Clamp01(m_AdOfferTimer / m_RiftData.timeToMaxAdDecay);
-                        float normValue2 = m_RiftData.adOfferDecayRate.Evaluate(timeToMaxDecayNorm_NonAd);
-                        normValue2 -= m_RiftData.adOfferDecayRate.Evaluate(0f);
-                        normValue2 *= m_RiftData.adSoftCurrencyDecayScalar;
-                        normValue2 += m_RiftData.adOfferDecayRate.Evaluate(0f);
-                        return normValue2 * m_RiftData.baseAdSoftCurrencyMultiplier * m_CurrencyModel.ApplyMultipliers(m_FormulaData.CalculateEnemyGoldDropped(m_ProgressionModel.stageProgression));
+                        float timeToMaxDecayNorm_Ad = Mathf.Clamp01(m_AdOfferTimer / m_RiftData.timeToMaxAdDecay);
+                        float adDecayValue = m_RiftData.adOfferDecayRate.Evaluate(timeToMaxDecayNorm_Ad);
+                        adDecayValue -= m_RiftData.adOfferDecayRate.Evaluate(0f);
+                        adDecayValue *= m_RiftData.adSoftCurrencyDecayScalar;
+                        adDecayValue += m_RiftData.adOfferDecayRate.Evaluate(0f);
+                        return adDecayValue * m_RiftData.baseAdSoftCurrencyMultiplier * m_CurrencyModel.ApplyMultipliers(m_FormulaData.CalculateEnemyGoldDropped(m_ProgressionModel.stageProgression));
                 }
                 return 0;
             }
@@ -177,22 +177,22 @@ namespace UI.Models
                 switch (currentRewardType)
                 {
                     case ERiftRewardType.HardCurrency_NoAd:
-                        float timeToMaxDecayNorm_Ad = Mathf.Clamp01(m_SatyrTimer / m_RiftData.timeToMaxSpawnDecay);
-                        float normValue1 = m_RiftData.satyrSpawnDecayRate.Evaluate(timeToMaxDecayNorm_Ad);
-                        normValue1 -= m_RiftData.satyrSpawnDecayRate.Evaluate(0f);
-                        normValue1 *= m_RiftData.nonAdHardCurrencyDecayScalar;
-                        normValue1 += m_RiftData.satyrSpawnDecayRate.Evaluate(0f);
-                        return (int)(normValue1 * m_RiftData.baseNonAdHardCurrencyAmount);
+                        float timeToMaxDecayNorm_NoAd = Mathf.Clamp01(m_SatyrTimer / m_RiftData.timeToMaxSpawnDecay);
+                        float noAdDecayValue = m_RiftData.satyrSpawnDecayRate.Evaluate(timeToMaxDecayNorm_NoAd);
+                        noAdDecayValue -= m_RiftData.satyrSpawnDecayRate.Evaluate(0f);
+                        noAdDecayValue *= m_RiftData.nonAdHardCurrencyDecayScalar;
+                        noAdDecayValue += m_RiftData.satyrSpawnDecayRate.Evaluate(0f);
+                        return (int)(noAdDecayValue * m_RiftData.baseNonAdHardCurrencyAmount);
 
                     case ERiftRewardType.HardCurrency_Ad:
                         // This case uses the ad-offer timer, normalised against the ad decay
                         // time.
-                        float timeToMaxDecayNorm_NonAd = Mathf.Clamp01(m_AdOfferTimer / m_RiftData.timeToMaxAdDecay);
-                        float normValue2 = m_RiftData.adOfferDecayRate.Evaluate(timeToMaxDecayNorm_NonAd);
-                        normValue2 -= m_RiftData.adOfferDecayRate.Evaluate(0f);
-                        normValue2 *= m_RiftData.adHardCurrencyDecayScalar;
-                        normValue2 += m_RiftData.adOfferDecayRate.Evaluate(0f);
-                        return (int)(normValue2 * m_RiftData.baseAdHardCurrencyAmount);
+                        float timeToMaxDecayNorm_Ad = Mathf.Clamp01(m_AdOfferTimer / m_RiftData.timeToMaxAdDecay);
+                        float adDecayValue = m_RiftData.adOfferDecayRate.Evaluate(timeToMaxDecayNorm_Ad);
+                        adDecayValue -= m_RiftData.adOfferDecayRate.Evaluate(0f);
+                        adDecayValue *= m_RiftData.adHardCurrencyDecayScalar;
+                        adDecayValue += m_RiftData.adOfferDecayRate.Evaluate(0f);
+                        return (int)(adDecayValue * m_RiftData.baseAdHardCurrencyAmount);
                 }
                 return 0;
             }
@@ -340,10 +340,10 @@ namespace UI.Models
         }
         public void DetermineNextAdOfferTime()
         {
-            float timeToNextSpawn = m_RiftData.baseTimeBetweenAdOffers + UnityEngine.Random.Range(-m_RiftData.adOfferTimeVariability, m_RiftData.adOfferTimeVariability);
+            float timeToNextAdOffer = m_RiftData.baseTimeBetweenAdOffers + UnityEngine.Random.Range(-m_RiftData.adOfferTimeVariability, m_RiftData.adOfferTimeVariability);
             float timeToMaxDecayNorm = Mathf.Clamp01(m_AdOfferTimer / m_RiftData.timeToMaxAdDecay);
             float timeMultiplier = m_RiftData.adOfferDecayRate.Evaluate(timeToMaxDecayNorm);
-            float actualTime = timeToNextSpawn * timeMultiplier;
+            float actualTime = timeToNextAdOffer * timeMultiplier;
             m_TimeOfNextAdOffer = DateTime.UtcNow + TimeSpan.FromSeconds(actualTime);
         }
 

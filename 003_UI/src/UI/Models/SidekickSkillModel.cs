@@ -19,13 +19,13 @@ namespace UI.Models
         private string m_KeyIsUnlocked = "is_unlocked";
         private int m_UnlockLevel;
 
-        public SidekickSkillModel(SidekickSkillData skillData, DataContainer dc, int id, int ul, PersistentData persistentData )
+        public SidekickSkillModel(SidekickSkillData skillData, DataContainer dc, int id, int unlockLevel, PersistentData persistentData )
         {
             m_DataContainer = dc;
             m_PersistentData = persistentData;
             m_SkillData = skillData;
             m_HeroId = id;
-            m_UnlockLevel = ul;
+            m_UnlockLevel = unlockLevel;
         }
 
         public SidekickSkillData skillData { get { return m_SkillData; } }

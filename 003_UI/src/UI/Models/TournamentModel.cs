@@ -486,7 +486,7 @@ namespace UI.Models
 				int burstCount = UnityEngine.Random.Range( m_ArtificialOpponentData.minNumberOfBurstsPerDay, m_ArtificialOpponentData.maxNumberOfBurstsPerDay );
 				// Stronger opponents get one extra burst of play for each levelsPerBonusBurst
 				// levels.
-				int bonusBursts = (int)( maxLevel / m_ArtificialOpponentData.levelsPerBonusBurst );
+				int bonusBursts = maxLevel / m_ArtificialOpponentData.levelsPerBonusBurst;
 				burstCount += bonusBursts;
 				float totalWeight = 0;
 				//calculate weight
@@ -514,19 +514,18 @@ namespace UI.Models
 					levelsPerBurst[ 0 ] += remainingLevelCount;//add the remainder to the largest burst since it is index 0
 
 
-				int[] millisPerBurst = new int[ burstCount ];
-				int[] millisPerLevel = new int[ burstCount ];
+				int[] secondsPerBurst = new int[ burstCount ];
+				int[] secondsPerLevel = new int[ burstCount ];
 
 				//calc actual time for each burst
 				for( j = 0; j < burstCount; j++ )
 				{
-					int millis = UnityEngine.Random.Range( m_ArtificialOpponentData.minBurstDurationInSeconds, m_ArtificialOpponentData.maxBurstDurationInSeconds );
-					int mPL = millis + (int)( UnityEngine.Random.Range( m_ArtificialOpponentData.minSecondsPerLevel, m_ArtificialOpponentData.maxSecondsPerLevel ) * levelsPerBurst[ j ] );
-					millisPerBurst[ j ] = mPL;
+					int burstOverheadSeconds = UnityEngine.Random.Range( m_ArtificialOpponentData.minBurstDurationInSeconds, m_ArtificialOpponentData.maxBurstDurationInSeconds );
+					secondsPerBurst[ j ] = burstOverheadSeconds + (int)( UnityEngine.Random.Range( m_ArtificialOpponentData.minSecondsPerLevel, m_ArtificialOpponentData.maxSecondsPerLevel ) * levelsPerBurst[ j ] );
 					// Seconds per level for the burst: a random burst overhead plus a random per
 					// level time, divided by its level count. For example, 600 plus 30 times 10
 					// levels gives 900, so 90 per level.
-					millisPerLevel[ j ] = millisPerBurst[ j ] / levelsPerBurst[ j ];
+					secondsPerLevel[ j ] = secondsPerBurst[ j ] / levelsPerBurst[ j ];
 				}
 				//burst start times
 				int[] burstStartTimes = new int[ burstCount ];
@@ -558,7 +557,7 @@ namespace UI.Models
 
 					for( int level = 0; level < levelsPerBurst[ burst ]; level++ )
 					{
-						accumlativeTime += millisPerLevel[ burst ];
+						accumlativeTime += secondsPerLevel[ burst ];
 						try
 						{
 							opponentArray[ i ].times[ count ] = accumlativeTime;
@@ -651,8 +650,7 @@ namespace UI.Models
 					m_CollectableManagerModel.SpawnHardCurrencyCoins( (int)prize.rewardAmount );
 					break;
 				case EEventRewardType.SoftCurrency:
-					int progressionState = playerMaxLevel;
-					double value = prize.rewardAmount * m_CurrencyModel.ApplyMultipliers( m_ProgressionModel.GetValueDroppedForProgressionState( progressionState ) );
+					double value = prize.rewardAmount * m_CurrencyModel.ApplyMultipliers( m_ProgressionModel.GetValueDroppedForProgressionState( playerMaxLevel ) );
 					// The soft currency value is split evenly over 20 coins.
 					m_CollectableManagerModel.spawnSCCoinsEvent( 20, value / 20, 0 );
 					break;

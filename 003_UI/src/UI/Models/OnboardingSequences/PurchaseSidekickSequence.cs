@@ -52,7 +52,7 @@ namespace UI.Models.OnboardingSequences
                         m_MainModel.SendOnboardingEvent(EOnboardingSequenceLabel.HighlightFirstSidekick, this);
                         // Listens on every sidekick, so levelling up any of them counts, not only
                         // the highlighted one.
-                        m_SidekickLeveledUpHandler = (level) => { OnSidekickLevelup(); };
+                        m_SidekickLeveledUpHandler = (id) => { OnSidekickLevelup(); };
                         m_SidekickModelList.ForEach(x => { x.onSidekickLeveledUp += m_SidekickLeveledUpHandler; });
                     }
                 }
