@@ -66,7 +66,7 @@ namespace UI.Views {
 
             // Progress is capped at the threshold, so the text never reads over 100%, for example
             // 12 / 10 shows as 10 / 10.
-            double progress = Math.Min(data.progress, (double)data.threshold);
+            double progress = Math.Min(data.progress, data.threshold);
             m_ProgressText.SetTemplateText(NumberStringGenerator.GetString(progress) + " / " + NumberStringGenerator.GetString(data.threshold));
 
             for(int i = 0; i < m_ProgressStars.Count; i++) {

@@ -101,8 +101,8 @@ namespace UI.Views
             float lummaSum = (maxVal + minVal);
             // This is the HSL chroma limit 1 - |2L - 1|; for max 0.8 and min 0.2 it is 1.0, and
             // saturation is 0.6.
-            float lumma = 1f - Mathf.Abs(lummaSum - 1f);
-            float saturation = Mathf.Clamp01(chroma / lumma + saturationShift);
+            float chromaLimit = 1f - Mathf.Abs(lummaSum - 1f);
+            float saturation = Mathf.Clamp01(chroma / chromaLimit + saturationShift);
 
             float huePrime;
             if (maxVal == r)
@@ -122,7 +122,7 @@ namespace UI.Views
             // Wraps the hue into 0 to 6 after the shift: -1 becomes 5 and 7 becomes 1.
             huePrime = huePrime % 6f + (huePrime < 0f ? 6 : 0f);
 
-            float chromaSaturated = lumma * saturation;
+            float chromaSaturated = chromaLimit * saturation;
 
             // Piecewise ramps give the red, green and blue shares at the new hue; hue 0 gives full
             // red and nothing else.
@@ -155,8 +155,8 @@ namespace UI.Views
                 if( chroma != 0f )
                 {
                     float lummaSum = ( maxVal + minVal );
-                    float lumma = 1f - Mathf.Abs( lummaSum - 1f );
-                    float saturation = Mathf.Clamp01( chroma / lumma + saturationShift );
+                    float chromaLimit = 1f - Mathf.Abs( lummaSum - 1f );
+                    float saturation = Mathf.Clamp01( chroma / chromaLimit + saturationShift );
 
                     float huePrime;
                     if( maxVal == r )
@@ -175,7 +175,7 @@ namespace UI.Views
                     huePrime += hueShift;
                     huePrime = huePrime % 6f + ( huePrime < 0f ? 6 : 0f );
 
-                    float chromaSaturated = lumma * saturation;
+                    float chromaSaturated = chromaLimit * saturation;
 
                     float x = Mathf.Clamp01( Mathf.Abs( huePrime - 3f ) - 1f ) * chromaSaturated;
                     float y = Mathf.Clamp01( 2f - Mathf.Abs( huePrime - 2f ) ) * chromaSaturated;

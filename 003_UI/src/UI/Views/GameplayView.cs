@@ -218,13 +218,13 @@ namespace UI.Views
         {
             // Becomes the new map: it collects reused and newly spawned objects, and anything not
             // in it is destroyed afterwards.
-            Dictionary<int, GameObject> toDelete = new Dictionary<int, GameObject>();
+            Dictionary<int, GameObject> keptEnemies = new Dictionary<int, GameObject>();
 
             for (int i = 0; i < enemyData.Count; i++)
             {
                 EnemyData data = enemyData[i];
                 int instance = data.GetInstanceID();
-                if (!toDelete.ContainsKey(instance))
+                if (!keptEnemies.ContainsKey(instance))
                 {
                     GameObject enemy;
                     if (!m_EnemyObjList.TryGetValue(instance, out enemy))
@@ -238,7 +238,7 @@ namespace UI.Views
                         enemy.transform.localPosition = Vector3.zero;
                     }
                     
-                    toDelete.Add(instance, enemy);
+                    keptEnemies.Add(instance, enemy);
                 }
             }
 
@@ -246,13 +246,13 @@ namespace UI.Views
             // them all.
             foreach (var kvp in m_EnemyObjList)
             {
-                if (!toDelete.ContainsKey(kvp.Key))
+                if (!keptEnemies.ContainsKey(kvp.Key))
                 {
                     Destroy(kvp.Value);
                 }
             }
 
-            m_EnemyObjList = toDelete;
+            m_EnemyObjList = keptEnemies;
         }
 
 
@@ -472,12 +472,10 @@ namespace UI.Views
             m_PlayingDeathAnim = true;
 
             Vector3 effectControllerScale = enemyDeathEffectAnimator.gameObject.transform.localScale;
-            float effectControllerX = effectControllerScale.x;
             // Mirrors the death effect at random by flipping the sign of its x scale about half
             // the time.
-            var random = UnityEngine.Random.value > 0.5;
-            int randomDirection = random ? -1 : 1;
-            effectControllerScale.x = effectControllerX * randomDirection;
+            int randomDirection = UnityEngine.Random.value > 0.5 ? -1 : 1;
+            effectControllerScale.x *= randomDirection;
             enemyDeathEffectAnimator.gameObject.transform.localScale = effectControllerScale;
 
             while (m_EnemyDeathTimer > 0) {

@@ -190,17 +190,16 @@ namespace UI.Views
 					// Not inverted, the pointer sits at the highest corner Y, the top edge;
 					// inverted, it sits at the lowest, the bottom edge, starting from MaxValue so
 					// Min can only shrink it.
-					float x = !m_IsInverted ? 0f : float.MaxValue;
-					float y = 0f;
+					float edgeY = !m_IsInverted ? 0f : float.MaxValue;
+					float sumX = 0f;
 					for (int i = 0; i < s_FourCorners.Length; ++i)
 					{
-						// Despite the names, x collects the vertical edge and y sums horizontal
-						// positions; the result is the horizontal centre at that edge. Corners at
-						// X 100, 100, 300, 300 give 200.
-						x = m_IsInverted ? Mathf.Min(x, s_FourCorners[i].y) : Mathf.Max(x, s_FourCorners[i].y);
-						y += s_FourCorners[i].x;
+						// The result is the horizontal centre at that edge. Corners at X 100, 100,
+						// 300, 300 give 200.
+						edgeY = m_IsInverted ? Mathf.Min(edgeY, s_FourCorners[i].y) : Mathf.Max(edgeY, s_FourCorners[i].y);
+						sumX += s_FourCorners[i].x;
 					}
-					pointerObj.transform.position = new Vector3(y / s_FourCorners.Length, x);
+					pointerObj.transform.position = new Vector3(sumX / s_FourCorners.Length, edgeY);
 				}
 				else
 				{

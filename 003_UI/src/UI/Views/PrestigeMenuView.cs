@@ -97,10 +97,6 @@ namespace UI.Views
 			{
 				noData = true;
 			}
-			if (null == confirmPopup)
-			{
-				noData = true;
-			}
 
 			if (noData)
 			{
@@ -226,9 +222,9 @@ namespace UI.Views
 			perksForSale[index].SetEnabled(canAfford);
 		}
 
-		public void SetShowTicket(bool flag)
+		public void SetShowTicket(bool show)
 		{
-			prestigeButtonAnimator.gameObject.SetActive(flag);
+			prestigeButtonAnimator.gameObject.SetActive(show);
 		}
 	}
 }

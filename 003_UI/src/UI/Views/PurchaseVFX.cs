@@ -86,18 +86,18 @@ namespace UI.Views
             for (int i = 0; i < maxParticles; i++)
             {
                 // create a new particle with an image
-                GameObject s_particle = new GameObject();
+                GameObject particle = new GameObject();
                 // Parenting to this transform makes particles draw on the same canvas as the
                 // effect.
-                s_particle.transform.parent = this.transform;
-                s_particle.transform.localScale = Vector3.one * particleSize;
-                m_particleImageComponents[i] = s_particle.AddComponent<Image>();
+                particle.transform.parent = this.transform;
+                particle.transform.localScale = Vector3.one * particleSize;
+                m_particleImageComponents[i] = particle.AddComponent<Image>();
                 // Particles must not block clicks on the buttons beneath them.
                 m_particleImageComponents[i].raycastTarget = false;
 
                 // store it into the list and deactivate it
-                s_particle.SetActive(false);
-                m_particles[i] = s_particle;
+                particle.SetActive(false);
+                m_particles[i] = particle;
             }
         }
 

@@ -47,37 +47,37 @@ namespace UI.Views
         public void Init(int numSidekicks)
         {
             // dynamically instantiate and add heroes to content window
-            GameObject a_hero = null;
+            GameObject sidekickObject = null;
             // The list is replaced rather than cleared, and views from an earlier Init stay in the
             // container.
             this.sidekickViewList = new List<SidekickMenuItemView>();
             for ( int i = 0; i < numSidekicks; i++)
             {
                 // instantiate the object for manipulation;
-                a_hero = Instantiate(sidekickItemPrefab) as GameObject;
-                // A prefab that is not a GameObject gives null from the "as" cast; that slot is
-                // skipped, so the list can end up shorter than numSidekicks.
-                if (null == a_hero)
+                sidekickObject = Instantiate(sidekickItemPrefab);
+                // A failed instantiation is skipped, so the list can end up shorter than
+                // numSidekicks.
+                if (null == sidekickObject)
                 {
                     Debug.LogError("Failed to create side kick menu prefab.");
                     continue;
                 }
 
                 // parent it
-                a_hero.transform.SetParent(sidekickContainer, false);
+                sidekickObject.transform.SetParent(sidekickContainer, false);
 
                 // try to grab the view
-                SidekickMenuItemView heroMenuItemView = a_hero.GetComponent<SidekickMenuItemView>();
+                SidekickMenuItemView sidekickItemView = sidekickObject.GetComponent<SidekickMenuItemView>();
                 // A view that fails to load is never added, so the indexes in the list shift for
                 // every item that comes after it.
-                if (null == heroMenuItemView)
+                if (null == sidekickItemView)
                 {
                     Debug.LogError("No HeroMenuItemView on sidekickItemPrefab");
                     continue;
                 }
                 else
                 {
-                    this.sidekickViewList.Add(heroMenuItemView);
+                    this.sidekickViewList.Add(sidekickItemView);
                 }
             }
         }

@@ -19,11 +19,11 @@ namespace UI.Views
         {
             m_PartDictionary = new Dictionary<int, List<SpriteRenderer>>();
 
-            List<SpriteRenderer> dic = new List<SpriteRenderer>();
+            List<SpriteRenderer> renderers = new List<SpriteRenderer>();
             // Passing true includes inactive children, so hidden parts are still found.
-            gameObject.GetComponentsInChildren<SpriteRenderer>(true, dic);
+            gameObject.GetComponentsInChildren<SpriteRenderer>(true, renderers);
 
-            foreach (SpriteRenderer item in dic)
+            foreach (SpriteRenderer item in renderers)
             {
                 // Every child SpriteRenderer name must start with two digits. For example,
                 // "03Tree" goes to part 3. Any other name makes int.Parse throw and ends Init

@@ -32,8 +32,7 @@ namespace UI.Views
         /// </summary>
         public void ChangeValue(int index, string value)
         {
-            StatScreenItemView scrV = m_ItemViews[index];
-            scrV.SetValue(value);
+            m_ItemViews[index].SetValue(value);
         }
     }
 }

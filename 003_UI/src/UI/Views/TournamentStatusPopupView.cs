@@ -28,10 +28,9 @@ namespace UI.Views
             string locString = TextLocalizationHelper.ExpandLocPlaceholders(statusLocString);
             // Hours is only the hours component, so whole days are dropped. For example, 1 day 2 h
             // 3 min 4 s shows "02:03:04".
-            string formatted = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timeRemaining.Hours, (int)timeRemaining.Minutes, (int)timeRemaining.Seconds);
+            string formatted = string.Format("{0:D2}:{1:D2}:{2:D2}", timeRemaining.Hours, timeRemaining.Minutes, timeRemaining.Seconds);
             // statusLocString must expand to a format holding {0} for the time.
-            string output = string.Format(locString, formatted);
-            statusText.SetTemplateText(output);
+            statusText.SetTemplateText(string.Format(locString, formatted));
         }
 
         /// <summary>

@@ -21,8 +21,7 @@ namespace UI.Views
         /// </summary>
         public void SetTimeRemaining(TimeSpan timeLeft)
         {
-            string value = string.Format("{0:D2}:{1:D2}:{2:D2}", (int)timeLeft.Hours, (int)timeLeft.Minutes, (int)timeLeft.Seconds);
-            timerText.text = value;
+            timerText.text = string.Format("{0:D2}:{1:D2}:{2:D2}", timeLeft.Hours, timeLeft.Minutes, timeLeft.Seconds);
             statusPopupView.SetTimeRemaining(timeLeft);
         }
     }

@@ -19,7 +19,7 @@ namespace UI.Views
 
         void Start()
         {
-            m_BaseDimensions = (Vector2)this.GetComponent<RectTransform>().localScale;
+            m_BaseDimensions = this.GetComponent<RectTransform>().localScale;
             m_BaseColor = this.GetComponent<Image>().color;
             // Starting at the full duration keeps the effect idle until ResetEffect.
             m_Timer = effectDuration;
