@@ -235,7 +235,7 @@ namespace UI.Controllers {
 		
 		public void DecreaseFans() {
 			// Integer division truncates: 15 becomes 1, 9 becomes 0.
-			m_ProgressionModel.prestigePoints = Mathf.Max(0, (int) m_ProgressionModel.prestigePoints / 10);
+			m_ProgressionModel.prestigePoints = Mathf.Max(0, m_ProgressionModel.prestigePoints / 10);
 			UpdateView();
 		}
 

@@ -60,14 +60,14 @@ namespace UI.Controllers
 		private Models.HeroModel m_HeroModel { get { return m_DataContainer.heroModel; } }
 		private Models.CallToActionModel m_CallToActionModel { get { return m_DataContainer.callToActionModel; } }
 		private Models.InterstitialAdModel m_InterstitialAdModel { get { return m_DataContainer.interstitialAdModel; } }
-		private List<Models.PerkModel> m_PerModelList { get { return m_DataContainer.perkModelList; } }
+		private List<Models.PerkModel> m_PerkModelList { get { return m_DataContainer.perkModelList; } }
 
-		private void SetHeroMenuNotification( int numPerks )
+		private void SetHeroMenuNotification( int numSkills )
 		{
-			m_MainView.SetNotification( Views.EMenuIndex.Hero, numPerks );
+			m_MainView.SetNotification( Views.EMenuIndex.Hero, numSkills );
 		}
 
-		private void SetSidekickMenuNotification( int numPerks )
+		private void SetSidekickMenuNotification( int numSidekicks )
 		{
 			// Uses the model's sidekick count and ignores the argument it is given.
 			m_MainView.SetNotification( Views.EMenuIndex.Sidekick, m_CallToActionModel.numSidekicksNotified );
@@ -203,9 +203,9 @@ namespace UI.Controllers
 			Models.PerkModel model;
 			// Sends a flash for each perk that still needs one, but only when no menu covers the
 			// screen.
-			for( int i = 0; i < m_PerModelList.Count; ++i )
+			for( int i = 0; i < m_PerkModelList.Count; ++i )
 			{
-				model = m_PerModelList[i];
+				model = m_PerkModelList[i];
 				if( model.flashNeeded )
 				{
 					model.SendFlash();

@@ -98,8 +98,7 @@ namespace UI.Controllers
 
 		private bool IsRegisteredForPush()
 		{
-			int result = MSDK.Notification_IsRegisteredForPush();
-			return 0 != result;
+			return MSDK.MSDK_FALSE != MSDK.Notification_IsRegisteredForPush();
 		}
 
 		private void TryIdleGoldNotification()
@@ -129,15 +128,15 @@ namespace UI.Controllers
 					// The "{X}" placeholder in the message is replaced with the formatted
 					// predicted amount.
 					message = message.Replace( "{X}", NumberStringGenerator.GetString( amountCollected ) );
-					MSDK.msdk_LocalNotification nif = MSDK.Notification_CreateLocalNotification();
-					MSDK.Notification_SetBody( nif, message );
-					MSDK.Notification_SetFireTime( nif, ( uint ) toSchedule.TotalSeconds );
-					MSDK.Notification_SetTitle( nif, "Rock Gods Tap Tour" );
-					MSDK.Notification_SetIcon( nif, "icon_notification" );
-					MSDK.Notification_ScheduleLocal( nif );
+					MSDK.msdk_LocalNotification notification = MSDK.Notification_CreateLocalNotification();
+					MSDK.Notification_SetBody( notification, message );
+					MSDK.Notification_SetFireTime( notification, ( uint ) toSchedule.TotalSeconds );
+					MSDK.Notification_SetTitle( notification, "Rock Gods Tap Tour" );
+					MSDK.Notification_SetIcon( notification, "icon_notification" );
+					MSDK.Notification_ScheduleLocal( notification );
 					// Kept in the list so CancelandDeleteNotifications can cancel and release it
 					// later.
-					m_IdleGoldNotifications.Add( nif );
+					m_IdleGoldNotifications.Add( notification );
 				}
 			}
 		}

@@ -50,10 +50,10 @@ namespace UI.Controllers
 			m_MainView.contactUsButton.onClick.AddListener(() =>
 				OpenHyperlink (m_MainView.contactUsURL));
 
-			m_MainView.guitarVolumeSlider.onValueChanged.AddListener(action =>
+			m_MainView.guitarVolumeSlider.onValueChanged.AddListener(value =>
 				SetGuitarVolume ());
 			
-			m_MainView.bandmateVolumeSlider.onValueChanged.AddListener(action =>
+			m_MainView.bandmateVolumeSlider.onValueChanged.AddListener(value =>
 				SetBandmateVolume ());
 
 			// Contact us has two listeners: one opens the link, this one records a support

@@ -106,8 +106,7 @@ namespace UI.Controllers
 			List<int> purchaseCosts = new List<int> (perkData.Count);
 			foreach (PerkData p in perkData) {
 				PerkModel m = m_PerkModelList.Find (x => x.perkData == p);
-				// Costs are truncated to int for display, so a tier cost of 12.9 shows as 12.
-				purchaseCosts.Add ((int)m.m_Tier.m_Cost);
+				purchaseCosts.Add (m.m_Tier.m_Cost);
 			}
 			// Tells the shared confirm button this is a new purchase rather than an upgrade.
 			m_IsNewStageUpgrade = true;
@@ -149,8 +148,8 @@ namespace UI.Controllers
 			// Listeners are added on every refresh; if the view reuses the same buttons, one click
 			// calls the upgrade handler again for each refresh.
 			for (int i = 0; i < m_MainView.purchasedPerks.Count; i++) {
-				int weirdIndex = i;
-				m_MainView.purchasedPerks [i].levelUpBtn.onClick.AddListener (() => OnPerkLevelupClicked (weirdIndex));
+				int perkIndex = i;
+				m_MainView.purchasedPerks [i].levelUpBtn.onClick.AddListener (() => OnPerkLevelupClicked (perkIndex));
 				m_MainView.SetPurchasedEnabled (i, m_RewindMenuModel.GetPurchasedPerks()[i].canAfford);
 			}
 
@@ -273,15 +272,15 @@ namespace UI.Controllers
 			List<int> purchaseCosts = new List<int> (perkData.Count);
 			foreach (PerkData p in perkData) {
 				PerkModel m = m_PerkModelList.Find (x => x.perkData == p);
-				purchaseCosts.Add ((int)m.m_Tier.m_Cost);
+				purchaseCosts.Add (m.m_Tier.m_Cost);
 			}
 			m_MainView.SetPerksForSale (perkData, purchaseCosts);
 
 			// Re-adds purchase listeners each time the screen opens; the same stacking applies as
 			// for upgrade buttons.
 			for (int i = 0; i < m_MainView.perksForSale.Count; i++) {
-				int weirdIndex = i;
-				m_MainView.perksForSale [i].purchaseButton.onClick.AddListener (() => OnPerkPurchased (weirdIndex));
+				int perkIndex = i;
+				m_MainView.perksForSale [i].purchaseButton.onClick.AddListener (() => OnPerkPurchased (perkIndex));
 				m_MainView.SetSellingEnabled (i, m_PerkModelList.Find(x => x.perkData == m_RewindMenuModel.GetPerksForSale()[i]).canAfford);
 			}
 

@@ -117,8 +117,8 @@ namespace UI.Controllers
                 {
                     // Opponent levels are derived from elapsed tournament seconds, so the same
                     // opponent can score differently on each opening.
-                    int playerLevel = (int)m_TournamentModel.elapsedTournamentTime.TotalSeconds;
-                    int opponentLevel = m_TournamentModel.opponents[i].GetLevel(playerLevel);
+                    int elapsedSeconds = (int)m_TournamentModel.elapsedTournamentTime.TotalSeconds;
+                    int opponentLevel = m_TournamentModel.opponents[i].GetLevel(elapsedSeconds);
 
 
                     // The player is inserted just before the first opponent they match or beat, so
@@ -268,8 +268,8 @@ namespace UI.Controllers
 
                 for (int i = 0; i < m_TournamentModel.opponents.Length; i++)
                 {
-                    int playerLevel = (int)m_TournamentModel.elapsedTournamentTime.TotalSeconds;
-                    int opponentLevel = m_TournamentModel.opponents[i].GetLevel(playerLevel);
+                    int elapsedSeconds = (int)m_TournamentModel.elapsedTournamentTime.TotalSeconds;
+                    int opponentLevel = m_TournamentModel.opponents[i].GetLevel(elapsedSeconds);
 
 
                     if (!foundPlayer && playerMaxLevel >= opponentLevel)
