@@ -69,9 +69,9 @@ public class AndroidPermissionGranter : MonoBehaviour
         // Creates a host object only when Awake has not already registered one.
         if(instance == null)
         {
-            var x = new GameObject();
-            instance = x.AddComponent<AndroidPermissionGranter>();
-            x.name = ANDROID_PERMISSION_GRANTER;
+            var hostObject = new GameObject();
+            instance = hostObject.AddComponent<AndroidPermissionGranter>();
+            hostObject.name = ANDROID_PERMISSION_GRANTER;
         }
 
         androidPermissionGranterClass = new AndroidJavaClass("com.valdemex.hfx.unityplugins.AndroidPermissionGranter");

@@ -55,7 +55,7 @@ public class AudioView : MonoBehaviour
 	/// Tag cursor for SidekickStrum; it only moves forward and goes back to 0 when the song nears
 	/// its end in Update.
 	/// </summary>
-	private int i;
+	private int m_TagIndex;
 
 	private int pitchChange;
 	public int pitchMinInstrument;
@@ -72,7 +72,7 @@ public class AudioView : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The tag walk stops at the first tag that starts after the current guitar time, so tags[i-1]
+	/// The tag walk stops at the first tag that starts after the current guitar time, so tags[m_TagIndex-1]
 	/// is the one in effect. This needs at least one tag at or before the playback time, and a tag
 	/// past the end of the song.
 	/// </summary>
@@ -81,12 +81,12 @@ public class AudioView : MonoBehaviour
 		sidekickId = sidekick;
 
 		//This finds the apppropriate tag in the list
-		//i is a helper variable, as to not change the starting datapoint 
+		//m_TagIndex is a helper variable, as to not change the starting datapoint 
 
 		//while the audioview is currently playing, the source is actively moving forward to find the correct tag to read the pitch off of		
-		while (m_GuitarSource.time >= m_SongData [currentSong].tags[i].seconds)
+		while (m_GuitarSource.time >= m_SongData [currentSong].tags[m_TagIndex].seconds)
 		{	
-			i++;
+			m_TagIndex++;
 		}
 		//If the sidekick is a vocal, then use the Vocal pitch range, otherwise use the instrument ones
 		if(sidekickId == 1 || sidekickId == 2 || sidekickId == 4 || sidekickId == 8)
@@ -94,14 +94,14 @@ public class AudioView : MonoBehaviour
 			// Picks a random semitone offset around the tag's pitch. Abs folds negative results
 			// upward; for example with pitchChange 2, min 5 and max 3 the range is -3..4, and -3
 			// becomes 3.
-			pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData [currentSong].tags [i-1].pitchChange - pitchMinVocal,
-				m_SongData [currentSong].tags [i-1].pitchChange + pitchMaxVocal));
+			pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData [currentSong].tags [m_TagIndex-1].pitchChange - pitchMinVocal,
+				m_SongData [currentSong].tags [m_TagIndex-1].pitchChange + pitchMaxVocal));
 			pitch = Mathf.Pow (noteDifference, pitchChange);
 		}
 		else
 		{
-			pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData [currentSong].tags [i-1].pitchChange - pitchMinInstrument,
-				m_SongData [currentSong].tags [i-1].pitchChange + pitchMaxInstrument));
+			pitchChange = Mathf.Abs(UnityEngine.Random.Range(m_SongData [currentSong].tags [m_TagIndex-1].pitchChange - pitchMinInstrument,
+				m_SongData [currentSong].tags [m_TagIndex-1].pitchChange + pitchMaxInstrument));
 			pitch = Mathf.Pow (noteDifference, pitchChange);
 		}
 		//actually change the pitch!
@@ -229,8 +229,8 @@ public class AudioView : MonoBehaviour
 		//When the song is about to loop, reset the sidekick pitch to the first tag.
 		if (m_GuitarSource.time + 1f > m_SongData [currentSong].song.length) 
 		{
-			i = 0;
-			m_SidekickSource [sidekickId].pitch = Mathf.Pow (noteDifference, m_SongData [currentSong].tags [i].pitchChange);
+			m_TagIndex = 0;
+			m_SidekickSource [sidekickId].pitch = Mathf.Pow (noteDifference, m_SongData [currentSong].tags [m_TagIndex].pitchChange);
 		}
 	}
 	

@@ -53,8 +53,7 @@ public class CharacterFlashView : MonoBehaviour
         // Infinity keeps Update idle until TriggerFlash is called.
         m_Timer = float.PositiveInfinity;
 
-        SVGAtlas instance = SVGAtlas.Instance;
-        Material gradientMaterial = instance.opaqueGradient;
+        Material gradientMaterial = SVGAtlas.Instance.opaqueGradient;
 
         // Copies the atlas gradient material so its textures and settings carry over, then only
         // the shader is swapped.

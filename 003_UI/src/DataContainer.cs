@@ -391,7 +391,7 @@ public class DataContainer : MonoBehaviour
             this.m_CallToActionModel.UpdateNotifications();
 
             this.m_QuickBuySidekickModel.Init();
-        //  --- stat tracking 5 - hooking up models
+        //  --- stat tracking
             m_StatTrackingModel.Init();
             
             // The tournament model is initialized after stat tracking, and telemetry comes last.

@@ -98,7 +98,7 @@ public class FormulaData : ScriptableObject
     {
         // Stage 1 gives base HP. Example: base 10 with rate 1.1 gives floor(10×1.1^4) = 14 at
         // stage 5. Stages below 1 shrink the value instead of failing.
-        return System.Math.Floor(m_BaseEnemyHP * System.Math.Pow(m_EnemyHPGrowthRate.GetGrowthRate(), (double)(stage - 1)));
+        return System.Math.Floor(m_BaseEnemyHP * System.Math.Pow(m_EnemyHPGrowthRate.GetGrowthRate(), stage - 1));
     }
     
     public double       CalculateBossHP( int stage )
@@ -124,30 +124,30 @@ public class FormulaData : ScriptableObject
     {
         // Adds stage - 1 so that gold still rises by at least one per stage while the floored
         // exponential term stays flat.
-        return stage - 1 + System.Math.Floor( m_BaseEnemyGold * System.Math.Pow(m_EnemyGoldGrowthRate.GetGrowthRate(), (double)(stage - 1)));
+        return stage - 1 + System.Math.Floor( m_BaseEnemyGold * System.Math.Pow(m_EnemyGoldGrowthRate.GetGrowthRate(), stage - 1));
     }
     
     public double       CalculateBaseTapDamage( int level )      
     {
         // Level is a linear factor on top of the compounding, so level 0 gives 0 damage.
-        return System.Math.Floor( m_TapDamageFudgeFactor * level * System.Math.Pow(m_TapDamageGrowthRate.GetGrowthRate(), (double)(level - 1)));
+        return System.Math.Floor( m_TapDamageFudgeFactor * level * System.Math.Pow(m_TapDamageGrowthRate.GetGrowthRate(), level - 1));
     }
     
     public double       CalculatHeroCost( int level )            
     {
         // The exponent is level, not level - 1, so level 0 already costs the base.
-        return System.Math.Floor( m_BaseTapUpgradeCost * System.Math.Pow(m_TapUpgradeCostGrowthRate.GetGrowthRate(), (double)(level )));
+        return System.Math.Floor( m_BaseTapUpgradeCost * System.Math.Pow(m_TapUpgradeCostGrowthRate.GetGrowthRate(), level));
     }
 
     public double       CalculateSidekickDPS( double startingDPS, int sidekickLevel )
     {
         // Sidekick level 0 gives 0 DPS.
-        return System.Math.Floor( m_SidekickDamageFudgeFactor * sidekickLevel * startingDPS * System.Math.Pow(m_SidekickDamageGrowthRate.GetGrowthRate(), (double)(sidekickLevel - 1)));
+        return System.Math.Floor( m_SidekickDamageFudgeFactor * sidekickLevel * startingDPS * System.Math.Pow(m_SidekickDamageGrowthRate.GetGrowthRate(), sidekickLevel - 1));
     }
     
     public double       CalculateSidekickCost( double baseCost, int level )
     {
-        return System.Math.Floor(baseCost * System.Math.Pow(m_SidekickCostGrowthRate.GetGrowthRate(), (double)(level)));
+        return System.Math.Floor(baseCost * System.Math.Pow(m_SidekickCostGrowthRate.GetGrowthRate(), level));
     }
 
     public int          CalculatePrestigeProgressReward(int maxStage)
@@ -156,11 +156,10 @@ public class FormulaData : ScriptableObject
         maxStage = System.Math.Max( 0, maxStage - m_MinPrestigeLevel );
 
         // Whole intervals past the minimum. An interval of 0 divides by zero (infinity or NaN).
-        var fudged = System.Math.Floor( (double) maxStage / (double)m_PrestigeInterval );
+        var intervals = System.Math.Floor( (double) maxStage / (double)m_PrestigeInterval );
         // Example: 40 stages past the minimum, an interval of 10, a rate of 1.5 and a factor of 10
         // give floor(4^1.5) = 8, so the reward is 80.
-        var reward = (int) System.Math.Floor( m_PrestigeFudgeFactor * (int)System.Math.Floor( System.Math.Pow( fudged, m_PrestigeGrowthRate.GetGrowthRate() ) ));
-        return reward;
+        return (int) System.Math.Floor( m_PrestigeFudgeFactor * (int)System.Math.Floor( System.Math.Pow( intervals, m_PrestigeGrowthRate.GetGrowthRate() ) ));
     }
     
     /// <summary>

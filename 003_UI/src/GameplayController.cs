@@ -148,7 +148,7 @@ public sealed class GameplayController {
 
 	    // Stages start at 1. Stage 1 uses list 1 and stage 6 uses list 1 again.
 	    stage--;
-        stage %= 5;
+        stage %= m_EraChangeOnStageChange;
         
 	    switch (stage) {
 	        case 0:
@@ -195,7 +195,7 @@ public sealed class GameplayController {
 	/// </summary>
 	Data.EnemyData GetRandomBossData(int stage) {
 	    stage--;
-        stage %= 5;
+        stage %= m_EraChangeOnStageChange;
 
 		return m_CurrentEra.bossData[stage];
 	}
@@ -383,7 +383,7 @@ public sealed class GameplayController {
                 enemyData = GetRandomBossData(m_ProgressionModel.stageProgression);
 				// Only every fifth stage, such as 5, 10 or 15, has a main boss; other boss states
 				// are mini-bosses and show their own timer.
-				isBoss = m_ProgressionModel.stageProgression % 5 == 0;
+				isBoss = m_ProgressionModel.stageProgression % m_EraChangeOnStageChange == 0;
                 showBossTimer = !isBoss;
 				m_MainView.ShowBossText(isBoss);
                 m_MainView.StartBossTimer(m_DataContainer.formulaData.m_BaseBossTimeLimit * m_DataContainer.enemyModel.bossTimerIncrease);

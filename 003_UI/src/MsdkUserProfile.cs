@@ -15,7 +15,7 @@ public static class MsdkUserProfile
     {
         int returnVal = defaultVal;
         string data = UserProfile_GetData(key, msdk_UserProfileDomain.MSDK_USERPROFILE_DOMAIN_PRIVATE);
-        try { returnVal = int.Parse(data); } catch { };
+        try { returnVal = int.Parse(data); } catch { }
         return returnVal;
     }
 
@@ -25,7 +25,7 @@ public static class MsdkUserProfile
         string data = UserProfile_GetData(key, msdk_UserProfileDomain.MSDK_USERPROFILE_DOMAIN_PRIVATE);
         // float.Parse uses the current culture, so the decimal separator depends on the device
         // locale.
-        try { returnVal = float.Parse(data); } catch { } ;
+        try { returnVal = float.Parse(data); } catch { }
         return returnVal;
     }
 }

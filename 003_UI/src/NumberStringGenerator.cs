@@ -33,7 +33,7 @@ public static class NumberStringGenerator
             // with numSize minus one as exponent.
             if (suffixIndex >= m_Suffixes.Length)
             {
-                return (number / System.Math.Pow(10, numSize - 1)).ToString("F2") + "e" + (numSize - 1).ToString(); ;
+                return (number / System.Math.Pow(10, numSize - 1)).ToString("F2") + "e" + (numSize - 1).ToString();
             }
             else if (suffixIndex < 1)
             {
@@ -77,7 +77,7 @@ public static class NumberStringGenerator
         {
             if (suffixIndex >= m_Suffixes.Length)
             {
-                return (number / System.Math.Pow(10, numSize - 1)).ToString("F2") + "e" + (numSize - 1).ToString(); ;
+                return (number / System.Math.Pow(10, numSize - 1)).ToString("F2") + "e" + (numSize - 1).ToString();
             }
             else if (suffixIndex < 1)
             {

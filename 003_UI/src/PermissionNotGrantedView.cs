@@ -12,7 +12,6 @@ public class PermissionNotGrantedView : MonoBehaviour
   void Start()
   {
     retryButton.onClick.AddListener(() => {});
-    retryButton.onClick.AddListener(() => { });
   }
 
   public void OpenPopup()

@@ -26,15 +26,15 @@ namespace Extensions
             // This builds the whole result eagerly into a list, unlike the deferred LINQ version.
             // Later changes to source do not alter the returned list, and the predicate runs for
             // every item right away.
-            var input = new List<T>(0);
+            var result = new List<T>(0);
             foreach (T item in source)
             {
                 if (pred(item))
                 {
-                    input.Add(item);
+                    result.Add(item);
                 }
             }
-            return input;
+            return result;
         } 
 
         /// <summary>
@@ -42,8 +42,7 @@ namespace Extensions
         /// </summary>
         public static List<T> ToList<T>(this IEnumerable<T> input)
         {
-            var list = new List<T>(input);
-            return list;
+            return new List<T>(input);
         }
 
         /// <summary>

@@ -67,7 +67,7 @@ namespace Gameplay
 				{
 					m_Collider.enabled = false;
 					m_Rigidbody.isKinematic = true;
-					m_StartPoint = (Vector2)this.transform.position;
+					m_StartPoint = this.transform.position;
 					m_Collected = true;
 				}
 			}
@@ -81,11 +81,7 @@ namespace Gameplay
 		{
 			m_TravelProgress += progress;
 
-			Vector3 pos = this.transform.position;
-			
-			pos = Vector2.Lerp(m_StartPoint, destination, m_TravelProgress);
-			
-			this.transform.position = pos;
+			this.transform.position = Vector2.Lerp(m_StartPoint, destination, m_TravelProgress);
 		}
 		
 		private void Touched()

@@ -23,7 +23,7 @@ namespace Gameplay
 			}
 			else
 			{
-				effectInstance = Instantiate(tapEffectPrefab) as GameObject;
+				effectInstance = Instantiate(tapEffectPrefab);
 				effectInstance.name = "EffectsGameobject";
 				effectInstance.transform.SetParent(this.transform);
 			}

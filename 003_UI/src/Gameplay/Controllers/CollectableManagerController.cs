@@ -107,8 +107,8 @@ namespace Gameplay.Controllers
 		private void SpawnConsummableCollectables(ConsumableData consummData)
 		{
 			m_CollectableMgrView.SpawnConsumable(consummData.m_ConsumableIcon, 
-				(ref Vector3 a, ref OnCollectConsumableEnd callComplete) =>{
-					return this.OnCollectStartConsummable(ref a, consummData, ref callComplete);
+				(ref Vector3 collectPos, ref OnCollectConsumableEnd callComplete) =>{
+					return this.OnCollectStartConsummable(ref collectPos, consummData, ref callComplete);
 				});	
 		}
 		
@@ -126,7 +126,7 @@ namespace Gameplay.Controllers
 			if(index < 0)
 				return false;
 			
-			collectPos = (Vector3)m_CollectableMgrView.GetConsumableDestination(index);
+			collectPos = m_CollectableMgrView.GetConsumableDestination(index);
 			
 			return true;
 		}

@@ -130,8 +130,8 @@ namespace Gameplay.Views
 
                     // Uses Camera.main, not cameraRenderedAgainst, to turn the coin's world
                     // position into screen pixels for the text particle.
-                    var wpos = Camera.main.WorldToScreenPoint(cc.transform.position);
-                    m_StringParticleManager.FireCoinParticle( cc.value, wpos );
+                    var screenPos = Camera.main.WorldToScreenPoint(cc.transform.position);
+                    m_StringParticleManager.FireCoinParticle( cc.value, screenPos );
                 }
             }
 

@@ -42,15 +42,11 @@ namespace Gameplay.Views
 			
 			float xForce = UnityEngine.Random.Range(this.minForces.x, this.maxForces.x);
 			float yForce = UnityEngine.Random.Range(this.minForces.y, this.maxForces.y);
-			Vector2 force = new Vector2(xForce, yForce);
-			this.m_RigidBody.velocity = force;
+			this.m_RigidBody.velocity = new Vector2(xForce, yForce);
 			
 			this.m_OnCollectionStart = onCollectStart;
 			this.m_MoveToCollect = null;
-			{
-				TouchTrigger component = base.GetComponent<TouchTrigger>();
-				component.Init(new TouchTrigger.Callback(this.OnTouch));
-			}
+			base.GetComponent<TouchTrigger>().Init(this.OnTouch);
 			
 			this.m_Countdown = this.Countdown(this.collectionDelay);
 			base.StartCoroutine(this.m_Countdown);
@@ -81,8 +77,7 @@ namespace Gameplay.Views
 			Collider2D[] components = base.gameObject.GetComponentsInChildren<Collider2D>();
 			for (int i = 0; i < components.Length; i++)
 			{
-				Collider2D collider2D = components[i];
-				collider2D.enabled = false;
+				components[i].enabled = false;
 			}
 			
 			Vector3 pos = Vector3.zero;
@@ -107,8 +102,8 @@ namespace Gameplay.Views
 		
 		private IEnumerator MoveToCollect(Vector3 collectPos)
 		{
-			Vector2 startPos = (Vector2)base.transform.position;
-			float distance = Vector2.Distance((Vector2)collectPos, startPos);
+			Vector2 startPos = base.transform.position;
+			float distance = Vector2.Distance(collectPos, startPos);
 			// Progress per second so the speed is constant; e.g. 7.5 units/s over 15 units
 			// finishes in 2 seconds.
 			float deltaProg = collectionVelocity / distance;
@@ -117,7 +112,7 @@ namespace Gameplay.Views
 			while (progress < 1f)
 			{
 				progress += Time.deltaTime * deltaProg;
-				base.transform.position = (Vector3)Vector2.Lerp(startPos, (Vector2)collectPos, progress);
+				base.transform.position = Vector2.Lerp(startPos, collectPos, progress);
 				yield return null;
 			}
 			

@@ -15,15 +15,15 @@ namespace Unity.IO.Compression
 
         public void GetBlock(DeflateInput input, OutputBuffer output, bool isFinal)
         {
-            int num = 0;
+            int count = 0;
             if (input != null)
             {
                 // Leaves room for the header and length fields; stored length is capped at 65531
                 // here.
-                num = Math.Min(input.Count, output.FreeBytes - 5 - output.BitsInBuffer);
-                if (num > 65531)
+                count = Math.Min(input.Count, output.FreeBytes - PaddingSize - output.BitsInBuffer);
+                if (count > 65531)
                 {
-                    num = 65531;
+                    count = 65531;
                 }
             }
             if (isFinal)
@@ -38,11 +38,11 @@ namespace Unity.IO.Compression
             // Stored block data must start on a byte boundary.
             output.FlushBits();
             // Always written, so a null input or zero count still emits an empty block.
-            this.WriteLenNLen((ushort)num, output);
-            if (input != null && num > 0)
+            this.WriteLenNLen((ushort)count, output);
+            if (input != null && count > 0)
             {
-                output.WriteBytes(input.Buffer, input.StartIndex, num);
-                input.ConsumeBytes(num);
+                output.WriteBytes(input.Buffer, input.StartIndex, count);
+                input.ConsumeBytes(count);
             }
         }
 
