@@ -21,12 +21,10 @@ namespace Data
         /// </summary>
         public string GetFormatedAndLocalizedInfostring()
         {
-            var localizedDescString = this.m_Info;
-            var expandedString = TextLocalizationHelper.ExpandLocPlaceholders(localizedDescString);
+            var expandedString = TextLocalizationHelper.ExpandLocPlaceholders(this.m_Info);
             // Any new count-style effect must be added here, or it will be shown ×100.
             var scalar = this.m_Effect == EConsumableEffect.AddLevel || this.m_Effect == EConsumableEffect.AddLevelSidekicks ? 1 : 100;
-            var str = string.Format(expandedString, this.m_EffectAmount * scalar);
-            return str;
+            return string.Format(expandedString, this.m_EffectAmount * scalar);
         }
     }
 }

@@ -68,8 +68,7 @@ namespace Data
 
 		public string GetDamageString( int level )
 		{
-			var localizedInfoString = this.damageString;
-			var expandedString = TextLocalizationHelper.ExpandLocPlaceholders(localizedInfoString);
+			var expandedString = TextLocalizationHelper.ExpandLocPlaceholders(this.damageString);
 			// Example: with 0.2 and 0.1 at level 3, this gives 0.4. It is not multiplied by 100,
 			// so the template must handle the percent itself.
 			double value = m_BaseDamageBonus + ( level - 1 ) * m_DamageBonusPerLevel;
@@ -96,8 +95,7 @@ namespace Data
 			// Level 1 gives exactly the base amount.
 			double value = m_BaseBonusAmount + ( level - 1 ) * m_BonusAmountPerLevel;
             
-			var localizedInfoString = this.m_InfoString;
-			var expandedString = TextLocalizationHelper.ExpandLocPlaceholders(localizedInfoString);
+			var expandedString = TextLocalizationHelper.ExpandLocPlaceholders(this.m_InfoString);
 			return string.Format( expandedString, value * scalar, secondScalar * m_BonusAmountPerLevel );
 		}
 	}

@@ -46,7 +46,7 @@ namespace Assets.Scripts
         private UI.Controllers.QuickBuySidekickController m_QuickBuySidekickController;
         private IOnlineController onlineServices;
         private UI.Controllers.BuffPopupController m_BuffPopupController;
-        private bool m_OnlineServiceInitialialized = false;
+        private bool m_OnlineServiceInitialized = false;
         private UI.Controllers.DailyDungeonController m_DailyDungeonController;
         public ViewUpdateEvents viewUpdateEvents;
        
@@ -56,7 +56,7 @@ namespace Assets.Scripts
 
         void Start() {
             // Init completes through a callback; no controller exists until it fires.
-            onlineServices = (IOnlineController)HfxCore.BehaviourSingleton<OnlineServiceFacade>.instance;
+            onlineServices = HfxCore.BehaviourSingleton<OnlineServiceFacade>.instance;
             onlineServices.Init(OnOnlineServicesInitComplete);
         }
 
@@ -71,7 +71,7 @@ namespace Assets.Scripts
                 dataContainer.Init(onlineServices, viewUpdateEvents);
 
                 // This flag gates saving and resume handling.
-                m_OnlineServiceInitialialized = true;
+                m_OnlineServiceInitialized = true;
 
                 // Passing true includes inactive objects, so hidden panels are found too. Every
                 // lookup indexed with [0] throws if its view is absent from the hierarchy.
@@ -115,7 +115,7 @@ namespace Assets.Scripts
                 // Views are indexed by sidekick data index, so there must be at least as many
                 // views as entries in sidekickDataList.
                 UI.Views.SidekickView[] _uiSidekickViews = sidekickSpawnPoints.GetComponentsInChildren<UI.Views.SidekickView>(true);
-                Gameplay.Views.HeroView _uiHeroViews = fullSceneHeroSpawn.GetComponentsInChildren<Gameplay.Views.HeroView>(true)[0];
+                Gameplay.Views.HeroView _uiHeroView = fullSceneHeroSpawn.GetComponentsInChildren<Gameplay.Views.HeroView>(true)[0];
 
                 UI.Views.StageView _uiViewStage = fullSceneGameplayObjects.GetComponentsInChildren<UI.Views.StageView>(true)[0];
                 // The stage view is initialised before any controller is built.
@@ -175,7 +175,7 @@ namespace Assets.Scripts
                 m_QuickBuyMainHeroController = new UI.Controllers.QuickBuyMainHeroController(dataContainer, _uiViewQuickBuyHero);
                 m_QuickBuySidekickController = new UI.Controllers.QuickBuySidekickController(dataContainer, _uiViewQuickBuySidekick);
 
-                new Gameplay.Controllers.HeroController(dataContainer, _uiHeroViews);
+                new Gameplay.Controllers.HeroController(dataContainer, _uiHeroView);
                 new Gameplay.Controllers.CollectableManagerController(dataContainer, collectableManagerViews);
                 new UI.Controllers.StageController(dataContainer, _uiViewStage);
                 new Gameplay.Controllers.CrowdController(dataContainer, _uiCrowdView);
@@ -275,7 +275,7 @@ namespace Assets.Scripts
             } else {
                 // Resume work needs the controllers, so it is skipped before wiring finishes.
                 // OnResume is called either way.
-                if (m_OnlineServiceInitialialized) {
+                if (m_OnlineServiceInitialized) {
                     m_IdleGoldPopupController.ShowViewIfNeeded();
                     m_RiftController.StartSession();
                     m_DailyDungeonController.Update();
@@ -289,7 +289,7 @@ namespace Assets.Scripts
 
         void SavePersistentDataToDisk() {
             // Nothing is saved before wiring completes, so a pause during loading writes no data.
-            if (m_OnlineServiceInitialialized) {
+            if (m_OnlineServiceInitialized) {
                 dataContainer.telemetryModel.UpdateConnectionTelemetry();
                 // The save moment is stored in UTC, so it does not depend on the device time zone.
                 dataContainer.idleFarmModel.dateTime = System.DateTime.UtcNow;

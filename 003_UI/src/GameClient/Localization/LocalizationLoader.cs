@@ -58,8 +58,7 @@ namespace GameClient.Localization
         /// </summary>
         public static ELocalization ChooseBestLocalization(SystemLanguage systemLanguage)
         {
-            ELocalization result = ELocalization.english;
-            return result;
+            return ELocalization.english;
         }
 
         private delegate void BinaryFileProcessor(Stream stream, string filePath);

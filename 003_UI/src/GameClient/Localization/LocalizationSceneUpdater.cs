@@ -61,8 +61,8 @@ namespace GameClient.Localization
 
         private static void UpdateUiTextLocalizer(Object o, StringTable stringTable)
         {
-            UiTextLocalizer localizedText = (UiTextLocalizer)o;
-            localizedText.UpdateTarget();
+            UiTextLocalizer textLocalizer = (UiTextLocalizer)o;
+            textLocalizer.UpdateTarget();
         }
     }
 }

@@ -96,8 +96,7 @@ namespace BelroLix.Houston.Controllers
             Userprofile_RegisterMergeCallback(s_OnMerge);
             UserProfile_RegisterWindowCallbacks(s_DisplayAccSelection, s_DisplayMergeAccounts, s_DisplayUnregisterAccount);
 
-            string abTestingDataJson = GetHoustonKey("abtesting");
-            m_ABTestingData.Init(abTestingDataJson);
+            m_ABTestingData.Init(GetHoustonKey("abtesting"));
 
             m_CoroutineStarter.ExecuteCoroutine(MSDKAsyncPoll(
                 UserProfile_CallInit,
@@ -267,9 +266,7 @@ namespace BelroLix.Houston.Controllers
                                     msdk_ProfileInfo p_newProfile)
         {
             // Always keeps the current profile; the new profile is ignored.
-            msdk_ProfileInfo p_defaultProfile = p_currentProfile;
-
-            UserProfile_OnAccountSelection(p_defaultProfile);
+            UserProfile_OnAccountSelection(p_currentProfile);
         }
 
         [AOT.MonoPInvokeCallback(typeof(UserProfile_DisplayMergeAccounts))]

@@ -29,8 +29,7 @@ namespace BelroLix.Houston.Data
                 try
                 {
                     JsonReader reader = new JsonReader(json, new JsonReaderSettings());
-                    HoustonABTestModel abTestingData = reader.Deserialize<HoustonABTestModel>();
-                    m_ABTestingData = abTestingData;
+                    m_ABTestingData = reader.Deserialize<HoustonABTestModel>();
                 }
                 catch (Exception e)
                 {

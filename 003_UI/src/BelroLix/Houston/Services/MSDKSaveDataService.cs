@@ -155,7 +155,7 @@ namespace BelroLix.Houston.Services
 					if ((char) reader.Peek () == '{') {
 						var jsonObject = ParseObj (reader);
 						if (jsonObject != null) {
-							serializedObjectList.Add (jsonObject.ToString ());
+							serializedObjectList.Add (jsonObject);
 						}
 						
 					} else {
