@@ -441,11 +441,11 @@ namespace UI.Models
             // Max mode buys as many levels as current gold covers, adding costs level by level.
             if( m_HeroMenuModel.denomination == MenuModel.EDenomination.max )
             {
-                double ugp = m_CurrencyModel.softCurrency;
+                double availableGold = m_CurrencyModel.softCurrency;
                 while (true)
                 {
                     double cost = m_FormulaData.CalculatHeroCost(level + purchaseAmount) * costReduction;
-                    if (cost + totalCost > ugp)
+                    if (cost + totalCost > availableGold)
                     {
                         // If even one level is unaffordable, the purchase is still shown as 1
                         // level at that cost, so the button never shows 0.
